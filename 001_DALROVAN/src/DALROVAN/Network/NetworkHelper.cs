@@ -1,0 +1,25 @@
+using DALROVAN.User;
+
+namespace DALROVAN.Network
+{
+    public class NetworkHelper
+    {
+        public static T readMessage<T> (byte[] buffer, int offset = 0, int length = -1) where T: class
+        {
+            return readMessage (typeof(T), buffer, offset, length) as T;
+        }
+        
+        public static object readMessage (System.Type type, byte[] buffer, int offset = 0, int length = -1)
+        {
+            if (length == -1) {
+                length = buffer.Length;
+            }
+            com.dalrovan.ProtobufSerializer serializer = new com.dalrovan.ProtobufSerializer ();
+            object ret = null;
+            using (System.IO.MemoryStream msStream = new System.IO.MemoryStream (buffer, offset, length)) {
+                ret = serializer.Deserialize (msStream, null, type);
+            }
+            return ret;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class HuAction : MonoBehaviour {
+	void OnClick()
+	{
+        GameObject go = new GameObject();
+        go.AddComponent<ActionInfo>();
+        go.GetComponent<ActionInfo>().actionType = "hu";
+        Messenger.Broadcast<int, GameObject>("do_action_request_2", 0, go);
+    }
+}

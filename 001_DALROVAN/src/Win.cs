@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class Win : MonoBehaviour {
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+
+	}
+}

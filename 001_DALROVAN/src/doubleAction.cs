@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class doubleAction : MonoBehaviour {
+	void OnClick()
+	{
+		GameObject actObj = new GameObject();
+		actObj.AddComponent<ActionInfo>();
+		actObj.GetComponent<ActionInfo>().actionType = "double";
+		Messenger.Broadcast<int, GameObject>("do_action_request_2", 0, actObj);
+	}
+}
