@@ -7,6 +7,7 @@ public enum GameCtrlState
 	VsPlayer=1,
 	Match=2,
 	BackPlay=3,
+	Lobby=4,
 }
 
 

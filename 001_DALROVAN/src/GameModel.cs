@@ -7,6 +7,7 @@ using System.Collections.Generic;
 /// 于mj系统相关的数据，提供访问接口
 /// </summary>
 public class GameModel : MonoBehaviour {
+	public const int SELF_SEAT = LocalGame.PLAYER_SEAT;	//自己的座位
 	//外部数据
 	public bool m_isZhuang;		//是否是庄家
 	public bool m_isAutoPlay;	//是否托管

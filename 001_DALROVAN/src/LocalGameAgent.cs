@@ -119,6 +119,19 @@ public sealed class TingActionItemData
 public class LocalGameAgent : MonoBehaviour
 {
     public const int MAX_TILE_TYPE = 18;
+    public const string THROW = "throw";
+    public const string CHI = "chi";
+    public const string PENG = "peng";
+    public const string GANG = "gang";
+    public const string TING = "ting";
+    public const string HU = "hu";
+    public const string DOUBLE = "double";
+    public const string GRAB = "grab";
+    public const string PASS = "pass";
+    public const string DEAL = "deal";
+    public const string ACTION = "action";
+    public const string RESULT = "result";
+    public const string BADNEWS = "badnews";
     public const int MAXFANS = 128;
 
     [DllImport("MahjongAuth")]

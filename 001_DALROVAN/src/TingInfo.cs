@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Mahjong;
 
 public class TingInfo : MonoBehaviour {
     public float elementWide = 3;

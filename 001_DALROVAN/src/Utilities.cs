@@ -5,6 +5,7 @@ using System.IO.Compression;
 using UnityEngine;
 
 public class Utilities : object{
+	public const int MAX_TILE_INDEX = LocalGameAgent.MAX_TILE_TYPE - 1;
 	public Utilities()
 	{
 	}
