@@ -219,7 +219,7 @@ public class LocalGame
                     AppGameData.getInstance().Player[ROBOT_SEAT].Ting = true;
                     if (AppGameData.getInstance().checkTTing(1))
                         AppGameData.getInstance().Player[ROBOT_SEAT].TTing = true;
-                    LocalGameAgent.main.playAction(ROBOT_SEAT, PLAERACTIONTYPE.TING, ref tile, 0);
+                    LocalGameAgent.main.playAction(ROBOT_SEAT, PLAERACTIONTYPE.TING, ref action.tile1, 0);
 
                     tiles.Add(action.tile1);
                     MJMessageHelper.sendAction(1, "ting", tiles);
@@ -441,11 +441,8 @@ public class LocalGame
 
         LocalGameAgent.main.playAction(AppGameData.getInstance()._dealerSeat, PLAERACTIONTYPE.GRAB, ref _latestGrabTile, 0);
         Debug.Log("grab tile : " + _latestGrabTile);
-        if (AppGameData.getInstance()._dealerSeat != ROBOT_SEAT)
-        {
-            Debug.Log("dealerSeat : " + AppGameData.getInstance()._dealerSeat);
-            LocalGameAgent.main.addPai(AppGameData.getInstance()._dealerSeat, _latestGrabTile);
-        }
+        Debug.Log("dealerSeat : " + AppGameData.getInstance()._dealerSeat);
+        LocalGameAgent.main.addPai(AppGameData.getInstance()._dealerSeat, _latestGrabTile);
 
         MessageBase mbInitCard = new MessageBase();
         mbInitCard._messageName = "Game.Message.initcard";
@@ -490,8 +487,7 @@ public class LocalGame
         {
             Debug.Log("last grad tile : " + _latestGrabTile);
             AppGameData.getInstance().NoDealCount--;
-            LocalGameAgent.main.addPai(ROBOT_SEAT, _latestGrabTile);
-            NotifyRobot(PLAERACTIONTYPE.GRAB, _latestGrabTile);
+            NotifyRobot(PLAERACTIONTYPE.GRAB, -1);
         }else
         {
             MJMessageHelper.checkAndSendAction(PLAYER_SEAT, -1, true, true);
@@ -514,7 +510,7 @@ public class LocalGame
         _tmp2 = _latestGrabTile;
         Debug.Log("bu hua tile :" + _latestGrabTile);
         AppGameData.getInstance().NoDealCount--;
-        if (seat == ROBOT_SEAT)
+        if (seat == ROBOT_SEAT && _latestGrabTile < 16)
             _tmp2 = tile;
         else
             AppGameData.getInstance().NoDealTileIndexs[_tmp2]--;
@@ -600,7 +596,7 @@ public class LocalGame
             if (!LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.GRAB, ref _latestGrabTile, _tmp2))
             {
                 Debug.Log("huang zhuang la !!!!");
-                MJMessageHelper.sendAction(PLAYER_SEAT, "Game.Message.huangzhuang", new ArrayList());
+                MJMessageHelper.onHuangZhuang();
                 return;
             }
 
@@ -623,8 +619,7 @@ public class LocalGame
         }
         if (seat == ROBOT_SEAT)
         {
-            tileIDs.Clear();
-            tileIDs.Add(-1);
+            tileIDs[tileIDs.Count - 1] = -1;
         }else
         {
             dict.Add("actions", actions);
