@@ -1,0 +1,69 @@
+// Queue of server-side game messages for the table; GameProxy ticks it and one message is handed to its named listener per tick, none while paused.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class MessageDispatcher
+{
+	static MessageDispatcher _instance;
+
+	Queue<MessageBase> queue = new Queue<MessageBase>();
+	Dictionary<string, Action<MessageBase>> listeners = new Dictionary<string, Action<MessageBase>>();
+	bool paused;
+
+	public static MessageDispatcher Instance()
+	{
+		if (_instance == null) {
+			_instance = new MessageDispatcher();
+		}
+		return _instance;
+	}
+
+	public void RegistEventListener(string messageName, Action<MessageBase> listener)
+	{
+		listeners[messageName] = listener;
+	}
+
+	public void pushMessage(MessageBase mb)
+	{
+		queue.Enqueue(mb);
+	}
+
+	public void OnTick()
+	{
+		if (paused || queue.Count == 0) {
+			return;
+		}
+		MessageBase mb = queue.Dequeue();
+		Action<MessageBase> listener;
+		if (listeners.TryGetValue(mb._messageName, out listener)) {
+			listener(mb);
+		} else {
+			Debug.LogWarning("MessageDispatcher: no listener for " + mb._messageName);
+		}
+	}
+
+	public void pauseMsg()
+	{
+		paused = true;
+	}
+
+	public void continueMsg()
+	{
+		paused = false;
+	}
+
+	public void Clear()
+	{
+		queue.Clear();
+		paused = false;
+	}
+
+	public void printMessageList()
+	{
+		Debug.Log("MessageDispatcher: " + queue.Count + " pending" + (paused ? ", paused" : ""));
+		foreach (MessageBase mb in queue) {
+			Debug.Log("  " + mb._messageName + " " + mb._messageValue);
+		}
+	}
+}

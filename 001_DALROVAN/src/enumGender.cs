@@ -1,0 +1,6 @@
+// Voice of the action sounds.
+public enum enumGender
+{
+	male,
+	female
+}

@@ -1,0 +1,7 @@
+namespace mj
+{
+    [global::ProtoBuf.ProtoContract(Name = @"ResPlayAction")]
+    public partial class ResPlayAction
+    {
+    }
+}
