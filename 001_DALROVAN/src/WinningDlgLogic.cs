@@ -86,28 +86,6 @@ public class WinningDlgLogic : MonoBehaviour {
 		opponentDefeatedLabel = transform.FindChild( "OpponentDefeated/Label" ).GetComponent<UILabel>();
 	}
 	
-	private void PutAbove( UIWidget widget, Transform target, int margin ) {
-		int height = widget.height;
-		widget.topAnchor.target = target;
-		widget.topAnchor.relative = 1;
-		widget.topAnchor.absolute = margin + height;
-			
-		widget.bottomAnchor.target = target;
-		widget.bottomAnchor.relative = 1;
-		widget.bottomAnchor.absolute = margin;
-	}
-	
-	private void PutBelow( UIWidget widget, Transform target, int margin ) {
-		int height = widget.height;
-		widget.topAnchor.target = target;
-		widget.topAnchor.relative = 0;
-		widget.topAnchor.absolute = -margin;
-			
-		widget.bottomAnchor.target = target;
-		widget.bottomAnchor.relative = 0;
-		widget.bottomAnchor.absolute = -( margin + height );
-	}
-	
 	// Update is called once per frame
 	void Update () 
     {

@@ -1,0 +1,8 @@
+// Which focus highlight GUIEffect draws.
+public enum GUIEffectType
+{
+    normal,
+    inGame,
+    dialog,
+    close
+}

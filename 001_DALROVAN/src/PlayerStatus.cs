@@ -1,0 +1,4 @@
+// A match player's status, cast from mj.Player.status (no named value is used).
+public enum PlayerStatus
+{
+}

@@ -1,0 +1,7 @@
+// One row of a leaderboard.
+public class RankData
+{
+    public string name;
+    public string value;
+    public string faceURL;
+}
