@@ -7,7 +7,7 @@ using Xunit;
 public class StartTests
 {
     // each test starts the game as the start does, on a fresh engine and an empty PlayerPrefs folder
-    public static void Boot()
+    internal static void Boot()
     {
         Engine.Reset();
         Engine.DataPath = Directory.CreateTempSubdirectory("dalrovan").FullName;
