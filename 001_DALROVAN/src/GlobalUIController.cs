@@ -126,7 +126,7 @@ public class GlobalUIController : MonoBehaviour
         Messenger.Broadcast("ui_close_cur_dlg");
 
 
-        Messenger.Broadcast<bool>("set_lobby_ui_visiable_1", false);
+        Messenger.Broadcast<bool>("set_lobby_ui_visiable_1", true);
     }
 
     void lobbyToMatch()
@@ -204,7 +204,7 @@ public class GlobalUIController : MonoBehaviour
     {
 		myHeadUI.GetComponent<GlobalUI>().searchToLobby(0);
 		enemyHeadUI.GetComponent<GlobalUI>().searchToLobby(1);
-		Messenger.Broadcast<bool>("set_lobby_ui_visiable_1", false);
+		Messenger.Broadcast<bool>("set_lobby_ui_visiable_1", true);
     }
 
     void gameToLobby()
@@ -212,7 +212,7 @@ public class GlobalUIController : MonoBehaviour
 		myHeadUI.GetComponent<GlobalUI>().gameToLobby(0);
 		enemyHeadUI.GetComponent<GlobalUI>().gameToLobby(1);
 		enemyHeadUI.SetActive(false);
-		Messenger.Broadcast<bool>("set_lobby_ui_visiable_1", false);
+		Messenger.Broadcast<bool>("set_lobby_ui_visiable_1", true);
     }
 
     void ReConnToGame()

@@ -5,8 +5,8 @@ using MiniJSON;
 
 public class URLs
 {
-    static string webBase;
-    static string faceBase;
+    public static string webBase;
+    public static string faceBase;
 
     static void Load()
     {
