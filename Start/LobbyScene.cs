@@ -8,7 +8,6 @@ public static class LobbyScene
     public static void Build()
     {
         Transform ui = FindPath("UI Root").transform;
-        Obj("GameController", null, typeof(GameController)); // TEMP until the table part builds it
 
         // MiscData and MiscUICtrl: the lobby buttons, own and enemy head and money, the dialogs
         GameObject misc = Obj("MiscUICtrl", ui, typeof(MiscUICtrl), typeof(MiscData));
@@ -26,6 +25,8 @@ public static class LobbyScene
             ("TaskCompleteItem", typeof(TaskCompleteItemLogic)) })
             Obj(d.Item1, m, d.Item2).SetActive(false);
         TableScene.BuildWinningDlg(m);
+        DialogScene.Build(m);
+        ShopScene.Build(m);
 
         GameObject lobby = Obj("LobbyUI", m, typeof(UIWidget), typeof(TweenAlpha));
         Tween(lobby.GetComponent<TweenAlpha>(), 1, 0);
