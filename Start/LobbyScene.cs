@@ -56,7 +56,8 @@ public static class LobbyScene
         Obj("money", enemyBack.transform, typeof(UILabel));
         Obj("userName", enemyBack.transform, typeof(UILabel));
         Obj("CacheFillLabel", m, typeof(UILabel)).SetActive(false);
-        GameObject back = Button("button_back_widget", m, typeof(TweenAlpha));
+        GameObject back = Obj("button_back_widget", m, typeof(UISprite), typeof(BoxCollider), typeof(UIButton), typeof(secondDecide), typeof(TweenAlpha));
+        back.GetComponent<UISprite>().spriteName = "button_back_widget";
         Tween(back.GetComponent<TweenAlpha>(), 0, 1);
         back.transform.localPosition = new Vector3(-500, 300, 0);
 
@@ -89,7 +90,6 @@ public static class LobbyScene
         tv.mailObject = mail;
         tv.myHead = myHead;
         tv.btnSetting = setting;
-        Obj("TaskCardGroup", ui, typeof(TaskCardGroupCtrl));
 
         // notices (marquee) and the wait overlay
         PaoMaDengCtrl paoMa = Obj("PaoMaDeng", ui, typeof(PaoMaDengCtrl)).GetComponent<PaoMaDengCtrl>();

@@ -501,6 +501,11 @@ public class MiscUICtrl : MonoBehaviour
 	}
 	private void onInitLoadDone()
 	{
+		if (MiscData.Instance().newTaskCount > 0)
+		{
+			TaskCardGroupCtrl.Instance().Prepare();
+			TaskCardGroupCtrl.Instance().StartEffect();
+		}
 	}
 	private void onShowLocalEnemyInfo()
 	{

@@ -36,7 +36,12 @@ public class PurchaseManager : MonoBehaviour {
             } 
         } else {
             var resDict = MiniJSON.Json.Deserialize(w.text) as Dictionary<string, object>;
-            string purchaseId = resDict["purchaseId"] as string;
+            string purchaseId = JsonHelper.JsonDataContainsKey(resDict, "purchaseId") ? resDict["purchaseId"] as string : null;
+            if (purchaseId == null) {
+                dismissWait();
+                Messenger.Broadcast<string, float>("show_prompt", Strings.getString(StringEnum.PAY_FAILED), waitDuration);
+                yield break;
+            }
 
 			using (AndroidJavaClass jc = new AndroidJavaClass("cn.lorlerio.MjChannel")){
 				jc.CallStatic("Pay", MiscData.Instance().getSkuMoney(sku),

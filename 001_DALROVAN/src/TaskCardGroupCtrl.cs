@@ -23,12 +23,13 @@ public class TaskCardGroupCtrl : MonoBehaviour {
     void Awake()
     {
         ins_ = this;
+        Dismissed = true;
+        Messenger.AddListener("hide_task_cards", Dismiss);
     }
 
     void Start()
     {
         initPos = this.transform.position;
-        Dismissed = true;
     }
 
     void Update()

@@ -56,16 +56,24 @@ namespace DalrovanServer
                 try
                 {
                     string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+                    if (ctx.Request.Url.AbsolutePath.StartsWith("/face/")) { Reply(ctx, 200, "image/png", Face); continue; }
                     lock (this) answer = Handle(ctx.Request, body, ref status);
                 }
                 catch (Exception e) { Console.WriteLine(e); status = 500; answer = null; }
                 Console.WriteLine($"web {ctx.Request.HttpMethod} {ctx.Request.RawUrl} -> {status}");
-                ctx.Response.StatusCode = status;
-                byte[] bytes = Encoding.UTF8.GetBytes(answer == null ? "" : answer.ToJsonString());
-                ctx.Response.ContentType = "application/json";
-                ctx.Response.OutputStream.Write(bytes);
-                ctx.Response.Close();
+                Reply(ctx, status, "application/json", Encoding.UTF8.GetBytes(answer == null ? "" : answer.ToJsonString()));
             }
+        }
+
+        // every face is the same 1x1 picture
+        static readonly byte[] Face = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+
+        static void Reply(HttpListenerContext ctx, int status, string type, byte[] bytes)
+        {
+            ctx.Response.StatusCode = status;
+            ctx.Response.ContentType = type;
+            ctx.Response.OutputStream.Write(bytes);
+            ctx.Response.Close();
         }
 
         JsonNode Seed(string key) => data[key].DeepClone();
@@ -121,6 +129,7 @@ namespace DalrovanServer
                 case "POST /user/updtmtrc":
                     return UpdateMetrics(user, args);
                 case "GET /iap/newpurchase":
+                    if (path.Length < 3 || !data["skus"].AsArray().Any(x => (string)x["id"] == path[2])) return new JsonObject { ["status"] = 1 };
                     return new JsonObject { ["purchaseId"] = "P" + ++purchases };
             }
             status = 404;

@@ -23,7 +23,7 @@ public class LobbyTests : System.IDisposable
     }
 
     // the start on a given PlayerPrefs folder, run until the lobby is up
-    static void StartGame(string dataPath)
+    internal static void StartGame(string dataPath)
     {
         Engine.Reset();
         Messenger.Cleanup();
@@ -33,7 +33,7 @@ public class LobbyTests : System.IDisposable
         Engine.RunFor(3);
     }
 
-    static string Label(string path)
+    internal static string Label(string path)
     {
         return Scenes.FindPath(path).GetComponent<UILabel>().text;
     }
