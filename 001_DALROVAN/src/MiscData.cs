@@ -424,6 +424,7 @@ public class MiscData : MonoBehaviour
             GameServer.Instance().startGame(false);
             if (dataStore.resumeHandData.gameId != string.Empty)
             {
+                (Singleton.getInstance(ClassName.GAME_CONTROLLER) as GameController).switchGameState(GameCtrlState.BackPlay);
             }
             RefreshShopData();            
         }
@@ -671,7 +672,7 @@ public class MiscData : MonoBehaviour
                 float duration = 5.0f;
                 if (JsonHelper.JsonDataContainsKey(args, "duration"))
                 {
-                    duration = float.Parse(args["duration"] as string);
+                    duration = float.Parse(args["duration"].ToString());
                 }
                 Messenger.Broadcast<string, float>("show_prompt", args["text"] as string, duration);
             }

@@ -47,6 +47,7 @@ public class MsgDlgLogic : MonoBehaviour {
         list.Sort((MsgData m1, MsgData m2) => { return m1.timeStamp.CompareTo(m2.timeStamp); });
 
         this.Build(list);
+        StartCoroutine(DelayUpdateClickableObject(Global.getDlgTouchBtn(this.transform)));
 	}
 
     bool needData = true;

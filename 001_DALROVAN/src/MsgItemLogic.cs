@@ -64,8 +64,6 @@ public class MsgItemLogic : MonoBehaviour {
                 w.leftAnchor.target = below.transform;
                 w.leftAnchor.relative = 0;
                 w.leftAnchor.absolute = -(w.width + buttonMargin);
-
-                w.leftAnchor.absolute = -(w.height + buttonMargin);
             }
             else
             {

@@ -33,7 +33,7 @@ public class ProfileDlgLogic : MonoBehaviour {
 	List<TaskData> tasks;
 
     public bool isEnemyProfile;
-    string enemyUserID;
+    string enemyUserID = string.Empty;
 
     UserDataFetcher fetcher;
 
@@ -90,6 +90,7 @@ public class ProfileDlgLogic : MonoBehaviour {
         }
 
         this.enemyUserID = id;
+        this.needFace = true;
     }
 
     public string getEnemyUserID()

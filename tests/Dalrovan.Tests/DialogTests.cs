@@ -1,0 +1,167 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static LobbyTests;
+
+// the lobby dialogs against the web server stand-in (started by LobbyTests), the back button and quitting
+public class DialogTests : System.IDisposable
+{
+    readonly LobbyTests server = new LobbyTests();
+    readonly string dir = Directory.CreateTempSubdirectory("dalrovan").FullName;
+
+    public DialogTests()
+    {
+        URLs.faceBase = URLs.webBase + "/face/";
+    }
+
+    public void Dispose()
+    {
+        URLs.faceBase = null;
+        server.Dispose();
+    }
+
+    const string Misc = "UI Root/MiscUICtrl/";
+
+    static void Click(string path)
+    {
+        UICamera.Click(Scenes.FindPath(path));
+        Engine.RunFor(1);
+    }
+
+    static void Key(KeyCode key)
+    {
+        Engine.PressKey(key);
+        Engine.RunFor(0.5f);
+    }
+
+    static string Text(Transform t, string path)
+    {
+        return t.Find(path).GetComponent<UILabel>().text;
+    }
+
+    [Fact]
+    public void RankOpensByKeysShowsTheServersRowsAndFacesAndEscapeClosesItThenQuits()
+    {
+        StartGame(dir);
+        Key(KeyCode.DownArrow);
+        Key(KeyCode.RightArrow);
+        Key(KeyCode.Return);
+        Transform gain = Scenes.FindPath(Misc + "RankDlg/tab0 - Gain/Scroll View").transform;
+        Assert.Equal(2, gain.childCount);
+        Assert.Equal(new[] { "雀神", "52000", "1" }, new[] { Text(gain.GetChild(0), "Label - Primary"), Text(gain.GetChild(0), "Label - Value"), Text(gain.GetChild(0), "RankNum/Label - Num") });
+        Assert.EndsWith("/face/f1.png", gain.GetChild(0).Find("Avatar").GetComponent<UITexture>().mainTexture.name);
+        Assert.Equal("UI_Texture/default_face", gain.GetChild(1).Find("Avatar").GetComponent<UITexture>().mainTexture.name);
+        Assert.Equal("财主", Text(Scenes.FindPath(Misc + "RankDlg/tab1 - Wealth/Scroll View").transform.GetChild(0), "Label - Primary"));
+        Assert.Null(Scenes.FindPath(Misc + "RankDlg/Loading"));
+
+        Key(KeyCode.Escape);
+        Assert.Null(Scenes.FindPath(Misc + "RankDlg"));
+        Assert.False(Engine.QuitRequested);
+        Key(KeyCode.Escape);
+        Assert.True(Engine.QuitRequested);
+    }
+
+    [Fact]
+    public void MessagesAreMarkedReadAndAnEmbeddedButtonActsOnTheServersAnswer()
+    {
+        StartGame(dir);
+        Assert.Equal("1", LobbyTests.Label(Misc + "LobbyUI/button_msg/Indicator/Label"));
+        Click(Misc + "LobbyUI/button_msg");
+        Transform list = Scenes.FindPath(Misc + "MsgDlg/Scroll View").transform;
+        Assert.Equal(new[] { "公告", "欢迎" }, list.Cast<Transform>().Select(t => Text(t, "Label - Primary")).OrderBy(s => s));
+        Assert.Null(Scenes.FindPath(Misc + "LobbyUI/button_msg/Indicator"));
+
+        // a GET whose answer is a PROMPT with a numeric duration: the dialog closes, the notice shows
+        EmbeddedButtonLogic hello = list.GetComponentsInChildren<EmbeddedButtonLogic>(false).First(b => b.GetButtonAction().label == "问候");
+        Click(Misc + "MsgDlg/Scroll View/" + hello.transform.parent.name + "/button_embedded");
+        Assert.Null(Scenes.FindPath(Misc + "MsgDlg"));
+        // (the notice queue is static: notices of earlier starts may still be ahead)
+        for (int i = 0; i < 30 && LobbyTests.Label("UI Root/PaoMaDeng/gonggao/Label") != "你好"; i++)
+            Engine.RunFor(1);
+        Assert.Equal("你好", LobbyTests.Label("UI Root/PaoMaDeng/gonggao/Label"));
+    }
+
+    [Fact]
+    public void EventsAndHelpOpenByClickAndCloseByTheirButton()
+    {
+        StartGame(dir);
+        Click(Misc + "LobbyUI/BottomRightButtonGroup/button_event");
+        Assert.Equal("新手礼包", LobbyTests.Label(Misc + "EventDlg/Scroll View/EventItem(Clone)/Label - Primary"));
+        Click(Misc + "EventDlg/BGSprite/Close");
+        Assert.Null(Scenes.FindPath(Misc + "EventDlg"));
+        Click(Misc + "LobbyUI/button_help");
+        Assert.NotNull(Scenes.FindPath(Misc + "HelpDlg/Content"));
+        Click(Misc + "HelpDlg/BGSprite/Close");
+        Assert.Null(Scenes.FindPath(Misc + "HelpDlg"));
+        Assert.Equal(1f, Scenes.FindPath(Misc + "LobbyUI").GetComponent<UIWidget>().alpha);
+    }
+
+    [Fact]
+    public void OwnProfileShowsStatsAndTasksAndTheOpponentsShowsTheirs()
+    {
+        StartGame(Directory.CreateTempSubdirectory("dalrovan").FullName);
+        string other = MiscData.Instance().getUid();
+        StartGame(dir);
+        Click(Misc + "button_self_avator");
+        Assert.Equal(new[] { "20000", MiscData.Instance().Nickname, "0次", "0局" },
+            new[] { "Money", "Name", "ChampionCnt", "WinCnt" }.Select(s => LobbyTests.Label(Misc + "ProfileDlg/Stats/" + s + "/k/v")));
+        Assert.Equal("练习三局", LobbyTests.Label(Misc + "ProfileDlg/TaskSlot/taskItem_0/Label - Title"));
+        Assert.Equal("0 / 3", LobbyTests.Label(Misc + "ProfileDlg/TaskSlot/taskItem_0/Label - Progress"));
+        Click(Misc + "ProfileDlg/BGSprite/Close");
+
+        Messenger.Broadcast<string, int>("server_notify_enemy_table_info_2", other, 800);
+        Engine.RunFor(1);
+        Click(Misc + "enemyHead");
+        Assert.Equal("玩家" + other.Substring(1), LobbyTests.Label(Misc + "EnemyProfileDlg/Stats/Name/k/v"));
+        Assert.Equal("20000", LobbyTests.Label(Misc + "EnemyProfileDlg/Stats/Money/k/v"));
+    }
+
+    [Fact]
+    public void ANewNicknameShowsInTheLobbyAndAfterTheNextStart()
+    {
+        StartGame(dir);
+        MiscData.Instance().ReqSetName("雀友");
+        Engine.RunFor(1);
+        Assert.Equal("雀友", LobbyTests.Label(Misc + "MyBack/userName"));
+        StartGame(dir);
+        Assert.Equal("雀友", LobbyTests.Label(Misc + "MyBack/userName"));
+    }
+
+    [Fact]
+    public void MutingIsKeptWhenTheSettingsAreReopened()
+    {
+        StartGame(dir);
+        Click(Misc + "LobbyUI/BottomRightButtonGroup/button_setting");
+        Click(Misc + "SettingDlg/Control - Audio");
+        Assert.Equal(0f, AudioListener.volume);
+        Click(Misc + "SettingDlg/BGSprite/Close");
+        Click(Misc + "LobbyUI/BottomRightButtonGroup/button_setting");
+        Assert.True(Scenes.FindPath(Misc + "SettingDlg/Control - Audio").GetComponent<UIToggle>().value);
+        Assert.Equal(0f, AudioListener.volume);
+        Click(Misc + "SettingDlg/Control - Audio");
+        Assert.Equal(1f, AudioListener.volume);
+    }
+
+    [Fact]
+    public void TheBackButtonInAGameAsksAndNoStaysWhileYesLeavesForTheLobby()
+    {
+        StartGame(dir);
+        FingerGestures.Tap(Scenes.FindPath("Lobby/pizza_main/practice"));
+        Engine.RunFor(2);
+        GameController gc = Singleton.getInstance(ClassName.GAME_CONTROLLER) as GameController;
+        Click(Misc + "button_back_widget");
+        Assert.Equal("你确定要中途退出游戏吗？", LobbyTests.Label(Misc + "ModalDlg/ExitInfo"));
+        Click(Misc + "ModalDlg/button_no");
+        Assert.Null(Scenes.FindPath(Misc + "ModalDlg"));
+        Assert.Equal(GameCtrlState.Practice, gc.curState);
+
+        Click(Misc + "button_back_widget");
+        Click(Misc + "ModalDlg/button_yes");
+        Engine.RunFor(1);
+        Assert.Null(Scenes.FindPath(Misc + "ModalDlg"));
+        Assert.Equal(GameCtrlState.Lobby, gc.curState);
+        Assert.Equal("20000", LobbyTests.Label(Misc + "MyBack/Money"));
+        Assert.Equal(1f, Scenes.FindPath(Misc + "LobbyUI").GetComponent<UIWidget>().alpha);
+    }
+}
