@@ -95,7 +95,7 @@ public class GameModel : MonoBehaviour {
 		m_lastDiscardTile = null;
 		m_curPickTile = null;
 		m_curPickSeat = 0;
-		m_threadState = ThreadState.idle;
+		m_threadState = ThreadState.init;
 		lastStateBeforeDouble = ThreadState.idle;
 		selfID = 0;
 		m_discardCount[0]=0;

@@ -138,6 +138,7 @@ public class PlayerInfo : MonoBehaviour
         {
             Debug.LogError("Can't find Hand Tile of seat:" + this.seat);
             yield return this.StartCoroutine(this.WaitSecond(0.0f));
+            yield break;
         }
 
         //normal hands
@@ -669,7 +670,6 @@ public class PlayerInfo : MonoBehaviour
         {
             Debug.Log("extAction 1 =>from seat : " + fromSeat + ", gm.m_threadState : " + gm.m_threadState);
             obj = gm.m_curPickTile;
-            this.checkMessage(obj, message);
         }
         else
         {
@@ -1225,7 +1225,7 @@ public class PlayerInfo : MonoBehaviour
         if (message != null && message.Trim().Length > 0)
         {
             IDictionary actionsDic = MiniJSON.Json.Deserialize(message) as Dictionary<string, object>;
-            List<object> actionList = actionsDic["actions"] as List<object>;
+            List<object> actionList = actionsDic != null ? actionsDic["actions"] as List<object> : null;
 
             if ((actionsDic != null) && (actionList != null))
             {
@@ -1440,7 +1440,7 @@ public class PlayerInfo : MonoBehaviour
         else
         {
             Debug.LogWarning("-------20+-------");
-            Vector3 posOffset = new Vector3(1.0f * this.tileOffset * (count - 10), 0, -this.tileHeight * 2);
+            Vector3 posOffset = new Vector3(1.0f * this.tileOffset * (count - 20), 0, -this.tileHeight * 2);
             Vector3 newPos = this.tableFirst.transform.localPosition + posOffset;
             gm.setDiscardCount(count + 1, seat);
             return newPos;

@@ -115,6 +115,7 @@ public class TileAnimation : MonoBehaviour
 		{
 			Debug.Log("last shouldn't put in");
 			yield return StartCoroutine(waitSecond(0.0f));
+			yield break;
 		}
 		//put postion after sorting
 		Vector3 targetPos = new Vector3(firstPosition.x + pos * playerInfo.tileOffset, currentPickTile.transform.position.y, currentPickTile.transform.position.z);

@@ -1,0 +1,121 @@
+using System.Collections;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The practice game at the table: GameProxy -> TableView -> PlayerInfo -> MJMessageHelper -> GameServer -> LocalGame,
+// the player's inputs given as taps and clicks on the table's tiles and buttons.
+public class TableTests
+{
+    static GameModel gm;
+    static HandResult result;
+
+    // the table part of level 1 alone; MiscData (the lobby's data object) only as the table looks it up
+    static void Table()
+    {
+        Engine.Reset();
+        Messenger.Cleanup();
+        MessageDispatcher.Instance().Clear();
+        Engine.DataPath = Directory.CreateTempSubdirectory("dalrovan").FullName;
+        Engine.RegisterLevel(1, () =>
+        {
+            Scenes.Obj("UI Root", null, typeof(UIRoot), typeof(UICamera));
+            Scenes.Obj("MiscUICtrl", null, typeof(MiscData)).GetComponent<MiscData>().enabled = false;
+            TableScene.Build();
+        });
+        Engine.LoadLevel(1);
+        Engine.Frame();
+        gm = Singleton.getInstance("GameModel") as GameModel;
+        result = null;
+        Messenger.AddListener<HandResult>("show_hand_end_dlg", r => result = r);
+    }
+
+    static void Tap(GameObject go)
+    {
+        FingerGestures.Tap(go);
+        Engine.Frame();
+    }
+
+    // one input as a player would give it: hu, an offered action, a chi/kong choice, or a discard (a ting tile when ting was chosen)
+    static void Play()
+    {
+        ArrayList actions = GameObject.Find("Main Camera").GetComponent<UIView>().uiActions;
+        ArrayList choices = GameObject.Find("Table").GetComponent<TileChooseView>().uiChoose;
+        ArrayList hands = gm.getHands(0);
+        if (gm.m_threadState == ThreadState.winOrDouble)
+            UICamera.Click(Scenes.FindPath("UI Root/DoubleDlg/Win/Hu"));
+        else if (actions.Count > 0 && (actions[0] as GameObject).activeSelf)
+            Tap(actions[actions.Count - 1] as GameObject);
+        else if (choices.Count > 0)
+            Tap((choices[0] as GameObject).transform.GetChild(0).gameObject);
+        else if (hands.Count % 3 == 2)
+        {
+            GameObject tile = gm.m_curPickTile != null && hands.Contains(gm.m_curPickTile) ? gm.m_curPickTile : hands[hands.Count - 1] as GameObject;
+            if (gm.m_threadState == ThreadState.tingSelect)
+                foreach (GameObject t in hands)
+                    if (t.GetComponent<TileObj>().faceStatus == TileFaceStatus.Light) tile = t;
+            Tap(tile);
+            Tap(tile);
+        }
+    }
+
+    [Fact]
+    public void StartButtonDealsAHandThatIsPlayedByTouchToItsResultAndTheNextHandIsDealt()
+    {
+        Table();
+        UICamera.Click(Scenes.FindPath("UI Root/startGame"));
+        Engine.Frame();
+        Engine.Frame();
+        Assert.Equal(27, gm.getHands(0).Count + gm.getHands(1).Count);
+        Assert.InRange(gm.getHands(0).Count, 13, 14);
+        Assert.All(gm.getHands(1).Cast<GameObject>(), t => Assert.Equal("OtherTile", t.tag));
+        for (int i = 0; i < 400 && result == null; i++)
+        {
+            Engine.RunFor(0.5f);
+            Play();
+        }
+        Assert.NotNull(result);
+        if (result.result != 0)
+        {
+            Assert.NotEmpty(result.fanList);
+            Assert.True(result.totalChips > 0);
+        }
+        Assert.False(MiscData.Instance().refuseServerGameMsg);
+
+        // the result dialog's close: the table is cleaned and, with the thread state back at init, the next hand is dealt
+        Messenger.Broadcast("clean_table_view");
+        gm.clearData();
+        (Singleton.getInstance("GameController") as GameController).RestartGame();
+        Engine.RunFor(1);
+        Assert.Equal(27, gm.getHands(0).Count + gm.getHands(1).Count);
+    }
+
+    [Fact]
+    public void AnEmptyWallEndsTheHandInADraw()
+    {
+        Table();
+        Messenger.Broadcast("huang_zhuang");
+        Assert.Equal(0, result.result);
+        Assert.Empty(result.fanList);
+    }
+
+    [Fact]
+    public void TheRobotsPungTakesTwoTilesFromItsHandAndThePlayersDiscard()
+    {
+        Table();
+        Messenger.Broadcast("show_zhuang_icon_2", 1, new ArrayList(Enumerable.Range(0, 13).ToArray()));
+        Engine.RunFor(6);
+        GameObject discard = gm.getHands(0)[5] as GameObject;
+        gm.removeTile(discard, 0);
+        gm.m_lastDiscardTile = discard;
+        int robot = gm.getHands(1).Count;
+        Messenger.Broadcast("enemy_action_result_2", 1, "{\"seat\":\"1\",\"actions\":[{\"type\":\"peng\",\"tileIDs\":[5,5,5]}]}");
+        Engine.RunFor(3);
+        PlayerInfo enemy = GameObject.Find("enemyPlayer").GetComponent<PlayerInfo>();
+        GameObject meld = enemy.tableMeldTile[0] as GameObject;
+        Assert.Equal(3, meld.transform.childCount);
+        Assert.Equal(robot - 2, gm.getHands(1).Count);
+        Assert.Contains(discard.transform, meld.transform.Cast<Transform>());
+    }
+}
