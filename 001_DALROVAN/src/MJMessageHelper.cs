@@ -284,9 +284,9 @@ public class MJMessageHelper{
 
         AppGameData.getInstance().showOnTable(myThrowTiles, false, true);
 
-        if ((mySeatData["isTing"]) as string == "true")
+        if (Convert.ToBoolean(mySeatData["isTing"]))
         {
-            AppGameData.getInstance().Player[0].Ting = false;
+            AppGameData.getInstance().Player[0].Ting = true;
         }
         AppGameData.getInstance().Player[0].Double = parseInt32(mySeatData, "doubles");
         List<object> combineActions = mySeatData["cardsCombo"] as List<object>;
@@ -340,9 +340,9 @@ public class MJMessageHelper{
 
         AppGameData.getInstance().showOnTable(anotherSeatThrowTiles, false, true);
         
-        if ((mySeatData["isTing"]) as string == "true")
+        if (Convert.ToBoolean(anotherSeatData["isTing"]))
         {
-            AppGameData.getInstance().Player[1].Ting = false;
+            AppGameData.getInstance().Player[1].Ting = true;
         }
         AppGameData.getInstance().Player[1].Double = parseInt32(anotherSeatData, "doubles");
 

@@ -44,6 +44,13 @@ namespace DalrovanServer
 
         public void Stop() => listener.Close();
 
+        // the game part (GameHost): users by uid, the robot's user, a room's bet, the unfinished hand of a user
+        public JsonObject Verified(string uid, string skey) { lock (this) return usersByUid.TryGetValue(uid ?? "", out JsonObject u) && (string)u["skey"] == skey ? u : null; }
+        public JsonObject User(string uid) { lock (this) return usersByUid[uid]; }
+        public JsonObject Robot() { lock (this) return usersByUid[(string)Login("robot", "robot")["uid"]]; }
+        public int RoomBet(string room) => (int?)data["rooms"][room ?? ""]?["baseBet"] ?? 100;
+        public Func<string, string> Resume = uid => "";
+
         async Task Loop()
         {
             while (listener.IsListening)
@@ -108,7 +115,7 @@ namespace DalrovanServer
                     {
                         ["lobby"] = Seed("lobby"), ["rooms"] = Seed("rooms"), ["fields"] = Seed("fields"),
                         ["servers"] = new JsonArray(new JsonObject { ["host"] = "127.0.0.1", ["port"] = gamePort }),
-                        ["resume"] = new JsonObject { ["gameId"] = "" },
+                        ["resume"] = new JsonObject { ["gameId"] = Resume((string)user["uid"]) },
                     };
                 case "GET /user/self":
                     return Self(user);

@@ -1,18 +1,26 @@
-// An online match the player takes part in.
-using UnityEngine;
+// An online match the player takes part in: the table's ready and quit go to the game server.
+using DALROVAN.Network;
+using mj;
 
 namespace DALROVAN.Game
 {
 	public class Match
 	{
+		DeliverData deliver;
+
+		public Match(DeliverData deliver)
+		{
+			this.deliver = deliver;
+		}
+
 		public void readyPlay()
 		{
-			Debug.Log("online play not available yet");
+			deliver.sendRequest((int)GameMsgId.MSGID_REQ_PLAY_READY, null);
 		}
 
 		public void quitPlay()
 		{
-			Debug.Log("online play not available yet");
+			deliver.sendRequest((int)GameMsgId.MSGID_REQ_QUIT_PLAY, null);
 		}
 	}
 }

@@ -53,6 +53,7 @@ namespace DALROVAN.Network
         {
             if (_socket != null) {
                 callback (false);
+                return;
             }
 
             Dns.BeginGetHostAddresses (_url, (connectionAr) => {
@@ -93,13 +94,22 @@ namespace DALROVAN.Network
             _socket.BeginReceive (header, 0, 8, SocketFlags.None, out error,
                                  (ar) => {
                 var socket = ar.AsyncState as Socket;
-                int receivedBytes = socket.EndReceive (ar);
+                int receivedBytes = 0;
+                try {
+                    receivedBytes = socket.EndReceive (ar);
+                } catch (Exception) {
+                }
                 if (receivedBytes == 0) {
                     UnityEngine.Debug.Log("Remote connection end up.");
-                    Messenger.Broadcast<string,PromptType,float>("show_prompt_3","与服务器连接已断开，请等待重新连接！",PromptType.SystemBroadCast,-1f);
-                    connectBroken(this,null);
-                    _socket.Close();
+                    Dispatcher.main.dispatchAsync (() => {
+                        Messenger.Broadcast<string,int,float>("show_prompt_3","与服务器连接已断开，请等待重新连接！",(int)PromptType.SystemBroadCast,-1f);
+                    });
+                    if (connectBroken != null) {
+                        connectBroken(this,null);
+                    }
+                    socket.Close();
                     _socket = null;
+                    return;
                 }
 
                 //get body length
@@ -125,7 +135,12 @@ namespace DALROVAN.Network
                     _socket.BeginReceive (body, 0, bodyLength, SocketFlags.None, out error,
                                          (bodyAr) => {
                         socket = bodyAr.AsyncState as Socket;
-                        receivedBytes = socket.EndReceive (bodyAr);
+                        try {
+                            receivedBytes = socket.EndReceive (bodyAr);
+                        } catch (Exception) {
+                            readNextMessage ();
+                            return;
+                        }
                         UnityEngine.Debug.Log("package received, id = "+messageType+"., body len =" + bodyLength.ToString());
                         
                         Dispatcher.main.dispatchAsync (() => {

@@ -1,0 +1,386 @@
+// Stand-in for the TCP game server: frames of [int32 BE length][int32 BE GameMsgId][protobuf mj.Message{head, body}],
+// as DALROVAN.Network.Connection reads and writes them. It verifies uid/skey against the web part's users, seats the
+// player (seat 0) against the robot's user (seat 1, played by the rules library's robot), deals and judges with its own
+// copy of the rules library (libMahjongAuthServer.so, so its table is apart from a client's in the same process), sends
+// the events in the JSON MJMessageHelper reads, settles the chips in the users' data and keeps an unfinished hand for a
+// player who comes back. One table is in play at a time (the library holds one).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.Text.Json.Nodes;
+using System.Threading;
+using mj;
+using ProtoBuf.Meta;
+
+namespace DalrovanServer
+{
+    public class GameHost
+    {
+        const int CHI = 0, PENG = 1, MINGGANG = 2, ANGANG = 3, GRAB = 4, THROW = 5, TING = 6;
+        const int DISCARD = 1, CHOW = 2, PUNG = 3, KONG = 4, READY = 5, WIN = 6;
+        [DllImport("MahjongAuthServer")] static extern int g_initGame();
+        [DllImport("MahjongAuthServer")] static extern void setHandPai(int seat);
+        [DllImport("MahjongAuthServer")] static extern int g_getHandCards(int seat, int[] outCounts);
+        [DllImport("MahjongAuthServer")] static extern void g_addPai(int seat, int tile);
+        [DllImport("MahjongAuthServer")] static extern int g_playAction(int seat, int action, ref int tile, int start);
+        [DllImport("MahjongAuthServer")] static extern int g_doAIAction(int seat, int type, int tile, int[] outAction);
+        [DllImport("MahjongAuthServer")] static extern int g_checkHu(int seat, int tile);
+        [DllImport("MahjongAuthServer")] static extern void g_getHuInfo(int seat, int[] outFans);
+        [DllImport("MahjongAuthServer")] static extern int g_initRobot(int seat);
+
+        class Table
+        {
+            public string uid, instId, room;
+            public JsonObject[] users;
+            public int bet, dealer, turn, lastPos = -1, lastThrow = -1, lastWinner = -1;
+            public bool inHand;
+            public List<int>[] flowers, thrown;
+            public List<int[]>[] combos;
+            public bool[] ting;
+            public int[] doubles;
+            public JsonObject[] lastAction;
+            public Socket socket;
+        }
+
+        readonly WebServer web;
+        readonly Dictionary<string, Table> tables = new Dictionary<string, Table>();
+        TcpListener listener;
+        int sequence, instances;
+        public int Port { get; private set; }
+
+        public GameHost(WebServer web)
+        {
+            this.web = web;
+            web.Resume = uid => { lock (this) return tables.TryGetValue(uid, out Table t) && t.inHand ? t.instId : ""; };
+        }
+
+        public void Start(int port)
+        {
+            listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            new Thread(() => { try { while (true) { Socket s = listener.AcceptSocket(); new Thread(() => Serve(s)) { IsBackground = true }.Start(); } } catch (Exception) { } }) { IsBackground = true }.Start();
+        }
+
+        public void Stop() => listener.Stop();
+
+        static byte[] Bytes(object o) { var ms = new MemoryStream(); RuntimeTypeModel.Default.Serialize(ms, o); return ms.ToArray(); }
+        static T Read<T>(byte[] b) => (T)RuntimeTypeModel.Default.Deserialize(new MemoryStream(b ?? new byte[0]), null, typeof(T));
+
+        static bool ReadAll(Socket s, byte[] buf)
+        {
+            for (int n = 0, r; n < buf.Length; n += r)
+                if ((r = s.Receive(buf, n, buf.Length - n, SocketFlags.None)) == 0) return false;
+            return true;
+        }
+
+        void Send(Socket s, GameMsgId id, object body)
+        {
+            if (s == null) return;
+            byte[] msg = Bytes(new Message { head = new Head { version = 1, sequence = ++sequence }, body = body == null ? null : Bytes(body) });
+            byte[] frame = new byte[8 + msg.Length];
+            BitConverter.GetBytes(IPAddress.HostToNetworkOrder(msg.Length)).CopyTo(frame, 0);
+            BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int)id)).CopyTo(frame, 4);
+            msg.CopyTo(frame, 8);
+            try { s.Send(frame); } catch (Exception) { }
+        }
+
+        void Event(Table t, JsonObject e) => Send(t.socket, GameMsgId.MSGID_SSE_GAME_EVENT, new SseGameEvent { data = e.ToJsonString() });
+
+        void Serve(Socket s)
+        {
+            JsonObject user = null;
+            byte[] header = new byte[8];
+            try
+            {
+                while (ReadAll(s, header))
+                {
+                    byte[] body = new byte[IPAddress.NetworkToHostOrder(BitConverter.ToInt32(header, 0))];
+                    if (!ReadAll(s, body)) break;
+                    var id = (GameMsgId)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(header, 4));
+                    byte[] inner = Read<Message>(body).body;
+                    Console.WriteLine("game " + id);
+                    lock (this)
+                    {
+                        if (id == GameMsgId.MSGID_REQ_VERIFY)
+                        {
+                            ReqVerify v = Read<ReqVerify>(inner);
+                            user = web.Verified(v.uid, v.skey);
+                            Send(s, GameMsgId.MSGID_RES_VERIFY, new ResVerify { ret = user == null ? (int)GameRetCode.ERR_USER_STATE : 0 });
+                        }
+                        else if (id == GameMsgId.MSGID_REQ_PING) Send(s, GameMsgId.MSGID_RES_PING, null);
+                        else if (user != null) Handle(s, (string)user["uid"], id, inner);
+                    }
+                }
+            }
+            catch (Exception e) { Console.WriteLine(e); }
+            lock (this) foreach (Table t in tables.Values) if (t.socket == s) t.socket = null;
+            s.Close();
+        }
+
+        void Handle(Socket s, string uid, GameMsgId id, byte[] inner)
+        {
+            tables.TryGetValue(uid, out Table t);
+            switch (id)
+            {
+                case GameMsgId.MSGID_REQ_INIT_PLAY:
+                    bool resume = t != null && t.inHand;
+                    if (!resume)
+                    {
+                        string room = Read<ReqInitPlay>(inner).roomId;
+                        t = tables[uid] = new Table { uid = uid, instId = "G" + ++instances, room = room, users = new[] { web.User(uid), web.Robot() }, bet = web.RoomBet(room) };
+                    }
+                    t.socket = s;
+                    var info = new SseTableInfo { instId = t.instId, roomId = t.room };
+                    foreach (JsonObject u in t.users) info.players.Add(new Player { userId = (string)u["uid"], chips = (int)u["chips"] });
+                    Send(s, GameMsgId.MSGID_SSE_TABLE_INFO, info);
+                    Send(s, GameMsgId.MSGID_RES_INIT_PLAY, new ResInitPlay { instId = t.instId, data = resume ? Snapshot(t).ToJsonString() : "" });
+                    if (!resume) Deal(t);
+                    break;
+                case GameMsgId.MSGID_REQ_PLAY_READY:
+                    Send(s, GameMsgId.MSGID_RES_PLAY_READY, null);
+                    if (t != null && !t.inHand) Deal(t);
+                    break;
+                case GameMsgId.MSGID_REQ_QUIT_PLAY:
+                    if (t != null && !t.inHand) tables.Remove(uid);
+                    Send(s, GameMsgId.MSGID_RES_QUIT_PLAY, null);
+                    break;
+                case GameMsgId.MSGID_REQ_PLAY_ACTION:
+                    if (t == null || !t.inHand) { Send(s, GameMsgId.MSGID_RES_PLAY_ACTION, new ResPlayAction { ret = (int)GameRetCode.ERR_NOT_FOUND }); break; }
+                    JsonObject a = JsonNode.Parse(Read<ReqPlayAction>(inner).data).AsObject();
+                    Player0(t, (string)a["type"], a["value"].AsArray().Select(v => (int)v).ToList());
+                    break;
+            }
+        }
+
+        static int[] Hand(int seat) { int[] c = new int[18]; g_getHandCards(seat, c); return c; }
+
+        // draws for a seat until a tile that is not a flower: the flowers, then that tile; null when the wall is empty
+        List<int> Draw(Table t, int seat)
+        {
+            var tiles = new List<int>();
+            int tile = 0;
+            do
+            {
+                if (g_playAction(seat, GRAB, ref tile, 0) == 0) { Result(t, -1, -1); return null; }
+                tiles.Add(tile);
+                if (tile >= 16) t.flowers[seat].Add(tile);
+            } while (tile >= 16);
+            g_addPai(seat, tile);
+            t.turn = t.lastPos = seat;
+            t.lastAction[seat] = Act("grab", tile);
+            return tiles;
+        }
+
+        static JsonObject Act(string type, params int[] v) => new JsonObject { ["type"] = type, ["value"] = new JsonArray(v.Select(x => (JsonNode)x).ToArray()) };
+        static JsonArray Arr(IEnumerable<int> v) => new JsonArray(v.Select(x => (JsonNode)x).ToArray());
+
+        void Deal(Table t)
+        {
+            t.inHand = true;
+            t.flowers = new[] { new List<int>(), new List<int>() };
+            t.thrown = new[] { new List<int>(), new List<int>() };
+            t.combos = new[] { new List<int[]>(), new List<int[]>() };
+            t.ting = new bool[2];
+            t.doubles = new int[2];
+            t.lastAction = new[] { Act("", new int[0]), Act("", new int[0]) };
+            t.lastThrow = t.lastPos = -1;
+            t.dealer = t.lastWinner >= 0 ? t.lastWinner : Random.Shared.Next(2);
+            g_initGame();
+            setHandPai(0);
+            setHandPai(1);
+            int[] drawn = new int[2];
+            for (int seat = 0; seat < 2; seat++)
+                for (int f = 16; f < 18; f++)
+                    if (Hand(seat)[f] > 0)
+                    {
+                        int x = f;
+                        g_playAction(seat, THROW, ref x, 0);
+                        t.flowers[seat].Add(f);
+                        if (Draw(t, seat) == null) return;
+                    }
+            List<int> dealerTiles = Draw(t, t.dealer);
+            if (dealerTiles == null) return;
+            t.lastPos = -1;
+            t.lastAction[t.dealer] = Act("", new int[0]);
+            var seats = new JsonArray();
+            for (int seat = 0; seat < 2; seat++)
+                seats.Add(new JsonObject { ["cardsInHand"] = seat == 0 ? Arr(Hand(0).Take(16)) : Arr(new[] { Hand(1).Sum() }), ["cardsFlower"] = Arr(t.flowers[seat]) });
+            Event(t, new JsonObject { ["type"] = "deal", ["value"] = seats });
+            g_initRobot(1);
+            if (t.dealer == 1) Robot(t, GRAB, dealerTiles.Last());
+        }
+
+        // the player's action (ReqPlayAction data: type, value)
+        void Player0(Table t, string type, List<int> v)
+        {
+            int tile = t.lastThrow;
+            switch (type)
+            {
+                case "grab":
+                    List<int> tiles = Draw(t, 0);
+                    if (tiles != null) Send(t.socket, GameMsgId.MSGID_RES_PLAY_ACTION, new ResPlayAction { data = Arr(tiles).ToJsonString() });
+                    return;
+                case "throw":
+                case "ting":
+                    tile = v[0];
+                    if (g_playAction(0, THROW, ref tile, 0) == 0) break;
+                    if (type == "ting") { g_playAction(0, TING, ref tile, 0); t.ting[0] = true; }
+                    t.thrown[0].Add(tile);
+                    t.lastThrow = tile;
+                    t.turn = 1;
+                    t.lastPos = 0;
+                    t.lastAction[0] = Act(type, tile);
+                    Send(t.socket, GameMsgId.MSGID_RES_PLAY_ACTION, new ResPlayAction());
+                    Robot(t, THROW, tile);
+                    return;
+                case "chi":
+                    int start = Math.Min(v.Min(), tile);
+                    if (g_playAction(0, CHI, ref tile, start) == 0) break;
+                    Claimed(t, 0, "chi", new[] { start, start + 1, start + 2 });
+                    Send(t.socket, GameMsgId.MSGID_RES_PLAY_ACTION, new ResPlayAction());
+                    return;
+                case "peng":
+                    if (g_playAction(0, PENG, ref tile, 0) == 0) break;
+                    Claimed(t, 0, "peng", new[] { tile, tile, tile });
+                    Send(t.socket, GameMsgId.MSGID_RES_PLAY_ACTION, new ResPlayAction());
+                    return;
+                case "gang":
+                    tile = v.Count == 3 ? tile : v[0];
+                    if (g_playAction(0, v.Count == 4 ? ANGANG : MINGGANG, ref tile, 0) == 0) break;
+                    if (v.Count == 3) t.thrown[1].RemoveAt(t.thrown[1].Count - 1);
+                    t.combos[0].RemoveAll(c => c.Length == 3 && c[0] == tile && c[1] == tile);
+                    t.combos[0].Add(v.Count == 4 ? new[] { -tile, -tile, -tile, -tile } : new[] { tile, tile, tile, tile });
+                    t.lastAction[0] = Act("gang", tile);
+                    Send(t.socket, GameMsgId.MSGID_RES_PLAY_ACTION, new ResPlayAction());
+                    return;
+                case "double":
+                    t.doubles[0]++;
+                    Send(t.socket, GameMsgId.MSGID_RES_PLAY_ACTION, new ResPlayAction());
+                    return;
+                case "hu":
+                    int huTile = Hand(0).Sum() % 3 == 1 ? tile : -1;
+                    if (g_checkHu(0, huTile) == 0) break;
+                    Send(t.socket, GameMsgId.MSGID_RES_PLAY_ACTION, new ResPlayAction());
+                    Result(t, 0, huTile >= 0 ? huTile : t.lastAction[0]["value"][0].GetValue<int>());
+                    return;
+            }
+            Send(t.socket, GameMsgId.MSGID_RES_PLAY_ACTION, new ResPlayAction { ret = (int)GameRetCode.ERR_PLAY_ACTION });
+        }
+
+        // a seat claimed the other's last discard
+        void Claimed(Table t, int seat, string type, int[] meld)
+        {
+            t.thrown[1 - seat].RemoveAt(t.thrown[1 - seat].Count - 1);
+            t.combos[seat].Add(meld);
+            t.turn = t.lastPos = seat;
+            t.lastAction[seat] = Act(type, meld[0]);
+        }
+
+        void RobotThrow(Table t, int tile, bool ready)
+        {
+            g_playAction(1, THROW, ref tile, 0);
+            if (ready) { g_playAction(1, TING, ref tile, 0); t.ting[1] = true; }
+            t.thrown[1].Add(tile);
+            t.lastThrow = tile;
+            t.turn = 0;
+            t.lastPos = 1;
+            t.lastAction[1] = Act(ready ? "ting" : "throw", tile);
+            Event(t, ready ? new JsonObject { ["type"] = "action", ["data"] = Act("ting", tile) } : Act("throw", tile));
+        }
+
+        // the robot answers: GRAB (it drew tile) or THROW (the player discarded tile)
+        void Robot(Table t, int type, int tile)
+        {
+            int[] o = new int[5];
+            g_doAIAction(1, type, tile, o);
+            switch (o[0])
+            {
+                case WIN:
+                    if (g_checkHu(1, type == THROW ? tile : -1) != 0) { Result(t, 1, tile); return; }
+                    break;
+                case DISCARD:
+                case READY:
+                    RobotThrow(t, o[1], o[0] == READY);
+                    return;
+                case KONG:
+                    int k = o[1];
+                    bool concealed = Hand(1)[k] == 4;
+                    g_playAction(1, concealed ? ANGANG : MINGGANG, ref k, 0);
+                    t.combos[1].RemoveAll(c => c.Length == 3 && c[0] == k && c[1] == k);
+                    t.combos[1].Add(concealed ? new[] { -k, -k, -k, -k } : new[] { k, k, k, k });
+                    Event(t, new JsonObject { ["type"] = "action", ["data"] = concealed ? Act("gang", 0, 0, 0, 0) : Act("gang", k) });
+                    RobotDraw(t);
+                    return;
+                case PUNG:
+                case CHOW:
+                    int start = o[0] == PUNG ? tile : Math.Min(tile, Math.Min(o[1], o[2]));
+                    if (g_playAction(1, o[0] == PUNG ? PENG : CHI, ref tile, start) == 0) break;
+                    Claimed(t, 1, o[0] == PUNG ? "peng" : "chi", o[0] == PUNG ? new[] { tile, tile, tile } : new[] { start, start + 1, start + 2 });
+                    Event(t, new JsonObject { ["type"] = "action", ["data"] = o[0] == PUNG ? Act("peng", tile, tile) : Act("chi", o[1], o[2]) });
+                    RobotThrow(t, o[4], o[3] == READY);
+                    return;
+            }
+            if (type == THROW) RobotDraw(t);
+        }
+
+        void RobotDraw(Table t)
+        {
+            List<int> tiles = Draw(t, 1);
+            if (tiles == null) return;
+            Event(t, new JsonObject { ["type"] = "action", ["data"] = Act("grab", tiles.SkipLast(1).ToArray()) });
+            Robot(t, GRAB, tiles.Last());
+        }
+
+        // the hand's end: winner seat (-1 drawn hand); chips from the library's fans, the room's bet and the doubles, settled in the users' data
+        void Result(Table t, int winner, int huTile)
+        {
+            t.inHand = false;
+            var value = new JsonObject { ["winner"] = winner };
+            if (winner >= 0)
+            {
+                int[] fans = new int[129];
+                g_getHuInfo(winner, fans);
+                int fan = fans[0] + (t.ting[winner] ? 1 : 0);
+                JsonObject loser = t.users[1 - winner];
+                int chips = Math.Min(t.bet * fan * (1 << t.doubles[winner]), (int)loser["chips"]);
+                lock (web)
+                {
+                    loser["chips"] = (int)loser["chips"] - chips;
+                    t.users[winner]["chips"] = (int)t.users[winner]["chips"] + chips;
+                }
+                int[] hand = Hand(winner);
+                if (t.lastPos == winner && huTile >= 0) hand[huTile]--;
+                value["chips"] = chips;
+                value["doubles"] = t.doubles[winner];
+                value["fannum"] = fan;
+                value["huCardId"] = huTile;
+                value["handType"] = Arr(Enumerable.Range(0, 128).Where(i => fans[i + 1] > 0));
+                value["comboCards"] = new JsonArray();
+                value["handCards"] = Arr(hand.Take(16));
+                t.lastWinner = winner;
+            }
+            Event(t, new JsonObject { ["type"] = "result", ["value"] = value });
+            Send(t.socket, GameMsgId.MSGID_SSE_STATUS_UPDATE, new SseNotify { data = "[{\"type\":2}]" });
+        }
+
+        // the hand as MJMessageHelper.onActionDisconnectGoBack reads it (seats in server order; the other's hand only counted)
+        static JsonObject Snapshot(Table t)
+        {
+            var seats = new JsonArray();
+            for (int seat = 0; seat < 2; seat++)
+                seats.Add(new JsonObject
+                {
+                    ["cardsInHand"] = seat == 0 ? Arr(Hand(0)) : Arr(new[] { Hand(1).Sum() }),
+                    ["cardsFlower"] = Arr(t.flowers[seat]), ["cardsThrown"] = Arr(t.thrown[seat]), ["isTing"] = t.ting[seat],
+                    ["doubles"] = t.doubles[seat], ["cardsCombo"] = new JsonArray(t.combos[seat].Select(c => (JsonNode)Arr(c)).ToArray()),
+                    ["lastAction"] = t.lastAction[seat].DeepClone(),
+                });
+            return new JsonObject { ["seats"] = seats, ["dealer"] = t.dealer, ["turn"] = t.turn, ["lastActionPos"] = t.lastPos };
+        }
+    }
+}

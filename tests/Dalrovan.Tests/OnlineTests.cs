@@ -1,0 +1,219 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using DALROVAN.Network;
+using DalrovanServer;
+using UnityEngine;
+using Xunit;
+
+// Online play: Connection's framing over loopback, and hands through GameServer against the server stand-in's game part.
+public class OnlineTests : IDisposable
+{
+    static WebServer web;
+    static GameHost host;
+
+    public OnlineTests()
+    {
+        Environment.SetEnvironmentVariable("MAHJONG_SEED", "20261212");
+        if (web == null)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int gamePort = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            web = new WebServer(gamePort);
+            web.Start(0);
+            host = new GameHost(web);
+            host.Start(gamePort);
+        }
+        URLs.webBase = "http://127.0.0.1:" + web.Port;
+    }
+
+    public void Dispose()
+    {
+        URLs.webBase = null;
+    }
+
+    static void RunUntil(Func<bool> done, float seconds = 20)
+    {
+        for (int i = 0; i < seconds * 30 && !done(); i++)
+        {
+            Engine.Frame();
+            System.Threading.Thread.Sleep(1);
+        }
+        Assert.True(done());
+    }
+
+    static byte[] ReadAll(Socket s, int n)
+    {
+        byte[] b = new byte[n];
+        for (int got = 0; got < n; got += s.Receive(b, got, n - got, SocketFlags.None)) { }
+        return b;
+    }
+
+    [Fact]
+    public void ARequestAndAReplyGoThroughConnectionWithItsFraming()
+    {
+        Engine.Reset();
+        Messenger.Cleanup();
+        new GameObject("Dispatcher").AddComponent<Dispatcher>();
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var connection = new Connection("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+        bool? connected = null, broken = false;
+        connection.connectBroken += (s, e) => broken = true;
+        connection.connect(ok => connected = ok);
+        Socket server = listener.AcceptSocket();
+        RunUntil(() => connected == true);
+        DeliverData deliver = connection.fork();
+        var arrived = new List<DataArrivedEventArgs>();
+        deliver.dataArrived += (s, e) => arrived.Add(e);
+        int prompt = -1;
+        Messenger.AddListener<string, int, float>("show_prompt_3", (text, type, delay) => prompt = type);
+
+        Assert.True(deliver.sendRequest(13, new mj.ReqPlayAction { instId = "G1", data = "{\"type\":\"grab\",\"value\":[]}" }));
+        byte[] header = ReadAll(server, 8);
+        Assert.Equal(13, IPAddress.NetworkToHostOrder(BitConverter.ToInt32(header, 4)));
+        mj.Message request = NetworkHelper.readMessage<mj.Message>(ReadAll(server, IPAddress.NetworkToHostOrder(BitConverter.ToInt32(header, 0))));
+        Assert.Equal(1, request.head.version);
+        Assert.Equal("G1", NetworkHelper.readMessage<mj.ReqPlayAction>(request.body).instId);
+        RunUntil(() => AppGameData.getInstance()._listForRespone.Contains(request.head.sequence));
+
+        // an event with a body, then a bare frame (length 0), then the server closes
+        var ms = new MemoryStream();
+        new com.dalrovan.ProtobufSerializer().Serialize(ms, new mj.Message { head = new mj.Head { version = 1 }, body = new byte[] { 10, 2, 123, 125 } });
+        byte[] body = ms.ToArray();
+        server.Send(BitConverter.GetBytes(IPAddress.HostToNetworkOrder(body.Length)).Concat(BitConverter.GetBytes(IPAddress.HostToNetworkOrder(201))).Concat(body)
+            .Concat(new byte[] { 0, 0, 0, 0, 0, 0, 3, 143 }).ToArray());
+        RunUntil(() => arrived.Count == 2);
+        Assert.Equal(201u, arrived[0].messageType);
+        Assert.Equal("{}", NetworkHelper.readMessage<mj.SseGameEvent>(NetworkHelper.readMessage<mj.Message>(arrived[0].message).body).data);
+        Assert.Equal(911u, arrived[1].messageType);
+        Assert.Null(arrived[1].message);
+        server.Close();
+        RunUntil(() => broken == true && prompt == (int)PromptType.SystemBroadCast);
+        Engine.RunFor(1);
+        Assert.Equal(2, arrived.Count);	// nothing more after the close
+        Assert.False(connection.isConnected);
+        listener.Stop();
+    }
+
+    // the player as the table would play: the drawn tile goes out again, a win offered is taken
+    class Player
+    {
+        public int dealer = -1;
+        public string robotHu;
+        public bool drawGame, iWon;
+        public Action next;
+
+        public Player()
+        {
+            Messenger.AddListener<int, ArrayList>("show_zhuang_icon_2", (seat, ids) => { dealer = seat; if (seat == 0) next = () => Answer("", -1); });
+            Messenger.AddListener<int, string>("ext_check_action_2", (seat, json) => next = () => Answer(json, -1));
+            Messenger.AddListener<int, ArrayList, string>("pick_tile_res_3", (seat, ids, json) => { if (seat == 0) next = () => Answer(json, (int)ids[ids.Count - 1]); });
+            Messenger.AddListener<int, int, string>("on_discard_tile_req_3", (seat, tile, json) => { if (json.Contains("\"hu\"")) next = () => Hu(); else if (json.Contains("\"actions\"")) next = () => MJMessageHelper.sendPassToServer(LocalGameAgent.PASS); });
+            Messenger.AddListener<int, string>("enemy_action_result_2", (seat, json) => { if (json.Contains("\"hu\"")) robotHu = json; });
+            Messenger.AddListener("huang_zhuang", () => drawGame = true);
+        }
+
+        public bool Ended => robotHu != null || drawGame || iWon;
+
+        void Hu()
+        {
+            iWon = true;
+            MJMessageHelper.sendActionToServer(LocalGameAgent.HU, new ArrayList());
+        }
+
+        void Answer(string json, int drawn)
+        {
+            if (json.Contains("\"hu\"")) { Hu(); return; }
+            if (drawn < 0) drawn = LocalGameAgent.main.getHandCards(0).Cast<int>().ToList().FindIndex(n => n > 0);
+            Throw(drawn);
+        }
+
+        static void Throw(int tile) => MJMessageHelper.sendActionToServer(LocalGameAgent.THROW, new ArrayList { tile });
+
+        public void Play(int turns)
+        {
+            for (int i = 0; i < turns * 60 && !Ended; i++)
+            {
+                Action a = next;
+                next = null;
+                a?.Invoke();
+                Engine.Frame();
+                System.Threading.Thread.Sleep(1);
+            }
+        }
+    }
+
+    // sign in, choose the online room by keys: the search screen asks the game server for a table
+    static Player Enter(string dir)
+    {
+        LobbyTests.StartGame(dir);
+        RunUntil(() => DALROVAN.Game.Game.current != null);
+        Engine.PressKey(KeyCode.RightArrow);
+        Engine.Frame();
+        Engine.PressKey(KeyCode.Return);
+        Engine.Frame();
+        Player p = new Player();
+        RunUntil(() => p.dealer >= 0);
+        return p;
+    }
+
+    [Fact]
+    public void AnOnlineHandIsPlayedAgainstTheRobotAndTheChipsAreTheServers()
+    {
+        Player p = Enter(Directory.CreateTempSubdirectory("dalrovan").FullName);
+        string uid = MiscData.Instance().getUid();
+        Assert.Equal((string)web.Robot()["name"], LobbyTests.Label("UI Root/MiscUICtrl/enemyBack/userName"));
+        Assert.Equal(13 + (p.dealer == 0 ? 1 : 0), LocalGameAgent.main.getHandCards(0).Cast<int>().Sum());
+        Assert.NotEqual("", web.Resume(uid));	// the hand is kept for the player
+        p.Play(40);
+        Assert.True(p.Ended);
+        Engine.RunFor(3);
+        Assert.Equal("", web.Resume(uid));
+        int chips = (int)web.User(uid)["chips"];
+        Assert.Equal(40000, chips + (int)web.Robot()["chips"]);
+        Assert.Equal(p.drawGame, chips == 20000);
+        Assert.Equal(chips, MiscData.Instance().Chips);	// the status update fetched the settled chips
+        if (p.iWon) Assert.Equal(chips - 20000, AppGameData.getInstance().HuData.Chips);
+
+        // back from a pause the lobby pings the game server; the answer keeps it from reloading
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        typeof(MiscData).GetMethod("OnApplicationPause", flags).Invoke(MiscData.Instance(), new object[] { false });
+        RunUntil(() => !(bool)typeof(MiscData).GetField("needPingRes", flags).GetValue(MiscData.Instance()), 2);
+    }
+
+    [Fact]
+    public void StartingAgainMidHandRestoresTheTableFromTheServersSnapshot()
+    {
+        string dir = Directory.CreateTempSubdirectory("dalrovan").FullName;
+        Player p = Enter(dir);
+        p.Play(3);
+        Assert.False(p.Ended);
+        Engine.RunFor(2);
+        int[] hand = LocalGameAgent.main.getHandCards(0).Cast<int>().ToArray();
+        int flowers = AppGameData.getInstance().Player[0].FlowerTiles.Count;
+        int[] robotFlowers = AppGameData.getInstance().Player[1].FlowerTiles.ToArray();
+
+        ReConnData mine = null, other = null;
+        Engine.Reset();
+        Messenger.Cleanup();
+        Engine.DataPath = dir;
+        Scenes.Register();
+        Engine.LoadLevel(0);
+        RunUntil(() => Scenes.FindPath("UI Root/MiscUICtrl") != null);
+        Messenger.AddListener<ReConnData, ReConnData>("reset_table_state_2", (a, b) => { mine = a; other = b; });
+        RunUntil(() => mine != null);
+        Assert.Equal(hand.Take(16), LocalGameAgent.main.getHandCards(0).Cast<int>().Take(16));
+        Assert.Equal(hand.Take(16).Sum(), mine.hands.Count);
+        Assert.Equal(flowers, mine.flower.Count);
+        Assert.Equal(robotFlowers, other.flower.Cast<int>());
+        Assert.InRange(other.hands.Count + 3 * other.meld.Count, 13, 14);
+        Assert.NotEmpty(mine.tableTile.Cast<int>().Concat(other.tableTile.Cast<int>()));
+    }
+}
