@@ -26,6 +26,7 @@ public static class LobbyScene
             Obj(d.Item1, m, d.Item2).SetActive(false);
         TableScene.BuildWinningDlg(m);
         DialogScene.Build(m);
+        MatchScene.Build(m);
         ShopScene.Build(m);
 
         GameObject lobby = Obj("LobbyUI", m, typeof(UIWidget), typeof(TweenAlpha));

@@ -133,7 +133,7 @@ public class GameServer
 			SseTableInfo table = read<SseTableInfo>(e.message);
 			AppGameData.getInstance()._instId = table.instId;
 			GameController gc = Singleton.getInstance("GameController") as GameController;
-			if (gc.roomData == null) {	// back to a hand after a restart
+			if (gc.roomData == null && gc.matchType != (int)MATCH_TYPE.ThreeMatch) {	// back to a hand after a restart
 				gc.instanceId = table.roomId;
 				gc.roomData = MiscData.Instance().getRoomData(table.roomId);
 				gc.matchType = 0;
@@ -167,6 +167,12 @@ public class GameServer
 			break;
 		case GameMsgId.MSGID_SSE_GAME_EVENT:
 			MJMessageHelper.SseGameEvent2ClientJson(read<SseGameEvent>(e.message));
+			break;
+		case GameMsgId.MSGID_SSE_MATCH_INFO:
+			Messenger.Broadcast<SseMatchInfo>("match_info_update", read<SseMatchInfo>(e.message));
+			break;
+		case GameMsgId.MSGID_SSE_MATCH_RESULT:
+			Messenger.Broadcast<SseMatchResult>("match_result_update", read<SseMatchResult>(e.message));
 			break;
 		case GameMsgId.MSGID_SSE_STATUS_UPDATE:
 			Messenger.Broadcast<string>("server_notify_status_update", read<SseNotify>(e.message).data);

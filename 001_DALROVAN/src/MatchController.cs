@@ -211,7 +211,8 @@ public class MatchController : MonoBehaviour {
                         }, 0.1f));
                         
                         
-                        gc.switchGameState(GameCtrlState.Practice);
+                        gc.curState = GameCtrlState.Practice;
+                        Messenger.Broadcast("change_global_ui_1", GlobalUIState.GameUI);
                     
                
             }, 0.5f));
@@ -431,6 +432,7 @@ public class MatchController : MonoBehaviour {
             StartCoroutine(waitAmomentExit(7f, () =>
             {
 
+                MiscData.Instance().Chips = _beforeMatchChips;
                 Messenger.Broadcast("set_back_button_visible", true);
                 Messenger.Broadcast<bool>("back_button_pressed_1", true);
 
@@ -460,7 +462,7 @@ public class MatchController : MonoBehaviour {
         }
 
         for (int i = 0; i < _listStagePlayer[(int)_stage].Count; i++) {
-            if (_listStagePlayer[(int)_stage][i]._id.Contains(winner))
+            if (winner != string.Empty && _listStagePlayer[(int)_stage][i]._id == winner)
             {
                 Debug.Log("i:" + i);
 
@@ -472,7 +474,7 @@ public class MatchController : MonoBehaviour {
                         Messenger.Broadcast<int, int, string>("match_info_add_player" , p , s , winner);
                 }, 0.5f));
             }
-            else if (_listStagePlayer[(int)_stage][i]._id.Contains(loser))
+            else if (loser != string.Empty && _listStagePlayer[(int)_stage][i]._id == loser)
             {
                 Messenger.Broadcast<int, int, bool>("match_stage_win" , i , (int)_stage ,false);
             }

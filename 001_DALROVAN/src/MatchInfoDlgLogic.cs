@@ -144,6 +144,10 @@ public class MatchInfoDlgLogic : MonoBehaviour
     void onInitMatch()
     {
         resetData();
+        if (gc.FieldType < 0)
+        {
+            return;
+        }
         _name.GetComponent<UILabel>().enabled = true;
         Utilities.SetUILableText(_name, gc.Name);
         _trophyInfo.GetComponent<UILabel>().enabled = true;
@@ -320,13 +324,13 @@ public class MatchInfoDlgLogic : MonoBehaviour
         {
             pos--;
         }
-        player = getPlayerItem(pos,stage);
-        if (player != null)
+        MatchPlayerItem other = getPlayerItem(pos,stage);
+        if (other != null)
         {
             MatchPairItem mp = getPairItem(pos, stage);
             if (mp != null)
             {
-                if (player.hasName)
+                if (other.hasName)
                 {
                     Utilities.SetUILableText(mp._infoText, _infoList[6]);
                 }

@@ -3,7 +3,9 @@
 // player (seat 0) against the robot's user (seat 1, played by the rules library's robot), deals and judges with its own
 // copy of the rules library (libMahjongAuthServer.so, so its table is apart from a client's in the same process), sends
 // the events in the JSON MJMessageHelper reads, settles the chips in the users' data and keeps an unfinished hand for a
-// player who comes back. One table is in play at a time (the library holds one).
+// player who comes back. One table is in play at a time (the library holds one). A match field's id joins a match of
+// eight places: the entry is taken, robots fill the other places, each of the player's rounds is one won hand against a
+// robot (a drawn hand is dealt again), the robots' pairs are decided at random, and the final's winner is paid the prize.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -44,7 +46,21 @@ namespace DalrovanServer
             public int[] doubles;
             public JsonObject[] lastAction;
             public Socket socket;
+            public Match match;
         }
+
+        class Match
+        {
+            public string id, uid, field;
+            public string[][] slots = { new string[8], new string[4], new string[2] };
+            public int stage;
+            public bool won;
+            public Socket socket;
+        }
+
+        const int MatchChips = 10000;
+        readonly Dictionary<string, Match> matches = new Dictionary<string, Match>();
+        public int MatchPause = 300;	// ms between a robot's arrival, the start of a round and its deal
 
         readonly WebServer web;
         readonly Dictionary<string, Table> tables = new Dictionary<string, Table>();
@@ -129,6 +145,7 @@ namespace DalrovanServer
             {
                 case GameMsgId.MSGID_REQ_INIT_PLAY:
                     bool resume = t != null && t.inHand;
+                    if (!resume && web.Field(Read<ReqInitPlay>(inner).roomId) != null) { JoinMatch(s, uid, Read<ReqInitPlay>(inner).roomId); break; }
                     if (!resume)
                     {
                         string room = Read<ReqInitPlay>(inner).roomId;
@@ -143,6 +160,7 @@ namespace DalrovanServer
                     break;
                 case GameMsgId.MSGID_REQ_PLAY_READY:
                     Send(s, GameMsgId.MSGID_RES_PLAY_READY, null);
+                    if (matches.TryGetValue(uid, out Match m) && m.won) { NextRound(m); break; }
                     if (t != null && !t.inHand) Deal(t);
                     break;
                 case GameMsgId.MSGID_REQ_QUIT_PLAY:
@@ -365,6 +383,7 @@ namespace DalrovanServer
                 t.lastWinner = winner;
             }
             Event(t, new JsonObject { ["type"] = "result", ["value"] = value });
+            if (t.match != null && winner >= 0) RoundOver(t, winner);
             Send(t.socket, GameMsgId.MSGID_SSE_STATUS_UPDATE, new SseNotify { data = "[{\"type\":2}]" });
         }
 
@@ -381,6 +400,86 @@ namespace DalrovanServer
                     ["lastAction"] = t.lastAction[seat].DeepClone(),
                 });
             return new JsonObject { ["seats"] = seats, ["dealer"] = t.dealer, ["turn"] = t.turn, ["lastActionPos"] = t.lastPos };
+        }
+
+        void Later(Action a) => new Thread(() => { Thread.Sleep(MatchPause); lock (this) a(); }) { IsBackground = true }.Start();
+
+        void Info(Match m, MatchState state)
+        {
+            var info = new SseMatchInfo { matchId = m.id, stage = m.stage, state = (int)state };
+            foreach (string id in m.slots[m.stage]) info.players.Add(new Player { userId = id ?? "", chips = id == null ? 0 : MatchChips });
+            Send(m.socket, GameMsgId.MSGID_SSE_MATCH_INFO, info);
+        }
+
+        // the player takes place 0 for the field's entry; robots come one by one, then the quarter-finals start
+        void JoinMatch(Socket s, string uid, string field)
+        {
+            JsonObject user = web.User(uid);
+            int entry = (int)web.Field(field)["entry"];
+            if ((int)user["chips"] < entry) { Send(s, GameMsgId.MSGID_RES_INIT_PLAY, new ResInitPlay { ret = (int)GameRetCode.ERR_NO_CHIPS }); return; }
+            lock (web) user["chips"] = (int)user["chips"] - entry;
+            tables.Remove(uid);
+            Match m = matches[uid] = new Match { id = "M" + ++instances, uid = uid, field = field, socket = s };
+            m.slots[0][0] = uid;
+            Send(s, GameMsgId.MSGID_RES_INIT_PLAY, new ResInitPlay { instId = m.id });
+            Info(m, MatchState.WAITING);
+            Action arrive = null;
+            arrive = () =>
+            {
+                int free = Array.IndexOf(m.slots[0], null);
+                if (free < 0) { Round(m); return; }
+                m.slots[0][free] = (string)web.Robot("robot" + free)["uid"];
+                Info(m, MatchState.WAITING);
+                Later(arrive);
+            };
+            Later(arrive);
+        }
+
+        // the player's round: a table against the robot of the next place, with the match's chips
+        void Round(Match m)
+        {
+            Info(m, MatchState.PLAYING);
+            string other = m.slots[m.stage][1];
+            Table t = tables[m.uid] = new Table { uid = m.uid, instId = "G" + ++instances, room = m.field, bet = (int)web.Field(m.field)["baseBet"], socket = m.socket, match = m,
+                users = new[] { new JsonObject { ["uid"] = m.uid, ["chips"] = MatchChips }, new JsonObject { ["uid"] = other, ["chips"] = MatchChips } } };
+            var info = new SseTableInfo { instId = t.instId, roomId = t.room };
+            foreach (JsonObject u in t.users) info.players.Add(new Player { userId = (string)u["uid"], chips = MatchChips });
+            Send(m.socket, GameMsgId.MSGID_SSE_TABLE_INFO, info);
+            Later(() => { if (tables.TryGetValue(m.uid, out Table now) && now == t) Deal(t); });
+        }
+
+        // the hand decided the player's pair; the robots' pairs are drawn; the winners go on, the final's is paid
+        void RoundOver(Table t, int winner)
+        {
+            Match m = t.match;
+            string[] ids = m.slots[m.stage];
+            for (int pair = 2; pair < ids.Length; pair += 2) Decide(m, pair + Random.Shared.Next(2), MatchChips * 2);
+            Decide(m, winner, (int)t.users[winner]["chips"]);
+            tables.Remove(m.uid);
+            m.won = winner == 0;
+            if (m.won && m.stage < 2) return;
+            matches.Remove(m.uid);
+            JsonObject user = web.User(m.uid);
+            if (m.won) lock (web) user["chips"] = (int)user["chips"] + (int)web.Field(m.field)["prizes"][0];
+        }
+
+        void Decide(Match m, int w, int chips)
+        {
+            string[] ids = m.slots[m.stage];
+            var r = new SseMatchResult { matchId = m.id, stage = m.stage };
+            r.players.Add(new Player { userId = ids[w], chips = chips });
+            r.players.Add(new Player { userId = ids[w ^ 1], chips = 0 });
+            Send(m.socket, GameMsgId.MSGID_SSE_MATCH_RESULT, r);
+            if (m.stage < 2) m.slots[m.stage + 1][w / 2] = ids[w];
+        }
+
+        // the player is ready after a won round: the next stage's bracket, then its round
+        void NextRound(Match m)
+        {
+            m.won = false;
+            m.stage++;
+            Info(m, MatchState.WAITING);
+            Later(() => Round(m));
         }
     }
 }

@@ -47,7 +47,8 @@ namespace DalrovanServer
         // the game part (GameHost): users by uid, the robot's user, a room's bet, the unfinished hand of a user
         public JsonObject Verified(string uid, string skey) { lock (this) return usersByUid.TryGetValue(uid ?? "", out JsonObject u) && (string)u["skey"] == skey ? u : null; }
         public JsonObject User(string uid) { lock (this) return usersByUid[uid]; }
-        public JsonObject Robot() { lock (this) return usersByUid[(string)Login("robot", "robot")["uid"]]; }
+        public JsonObject Robot(string aid = "robot") { lock (this) return usersByUid[(string)Login(aid, "robot")["uid"]]; }
+        public JsonNode Field(string field) => data["fields"][field ?? ""];
         public int RoomBet(string room) => (int?)data["rooms"][room ?? ""]?["baseBet"] ?? 100;
         public Func<string, string> Resume = uid => "";
 

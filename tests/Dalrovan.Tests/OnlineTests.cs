@@ -103,7 +103,7 @@ public class OnlineTests : IDisposable
     }
 
     // the player as the table would play: the drawn tile goes out again, a win offered is taken
-    class Player
+    internal class Player
     {
         public int dealer = -1;
         public string robotHu;
@@ -215,5 +215,18 @@ public class OnlineTests : IDisposable
         Assert.Equal(robotFlowers, other.flower.Cast<int>());
         Assert.InRange(other.hands.Count + 3 * other.meld.Count, 13, 14);
         Assert.NotEmpty(mine.tableTile.Cast<int>().Concat(other.tableTile.Cast<int>()));
+
+        // the table draws the snapshot: the player's hand face up, the robot's backs, flowers, discards and melds laid out
+        Engine.RunFor(2);
+        GameModel gm = Singleton.getInstance("GameModel") as GameModel;
+        Assert.Equal(mine.hands.Cast<int>(), gm.getHands(0).Cast<GameObject>().Select(t => t.GetComponent<TileObj>().tileFace));
+        Assert.Equal(other.hands.Count, gm.getHands(1).Count);
+        int Laid(ReConnData d) => d.hands.Count + d.flower.Count + d.tableTile.Cast<int>().Count(t => t >= 0) + d.meld.Cast<ArrayList>().Sum(m => m.Count == 3 ? 3 : 4);
+        Assert.Equal(Laid(mine) + Laid(other), gm.m_totalContainer.Cast<GameObject>().Count(t => t != null && t.activeInHierarchy));
+        // on the player's turn the keys are on the last tile and OK discards it; else they wait for the robot
+        bool myTurn = mine.hands.Count == 14;
+        Assert.Equal(myTurn ? ThreadState.pick : ThreadState.discard, gm.m_threadState);
+        Engine.PressKey(KeyCode.Return);
+        RunUntil(() => gm.getHands(0).Count == 13 || !myTurn, 5);
     }
 }

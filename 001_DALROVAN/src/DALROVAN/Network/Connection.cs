@@ -36,7 +36,9 @@ namespace DALROVAN.Network
         public void Dispose ()
         {
             if (_socket != null) {
-                _socket.Close ();
+                Socket socket = _socket;
+                _socket = null;
+                socket.Close ();
                 if (_receiveThread != null) {
                     _receiveThread.Join ();
                 }
@@ -100,6 +102,9 @@ namespace DALROVAN.Network
                 } catch (Exception) {
                 }
                 if (receivedBytes == 0) {
+                    if (_socket == null) {
+                        return;
+                    }
                     UnityEngine.Debug.Log("Remote connection end up.");
                     Dispatcher.main.dispatchAsync (() => {
                         Messenger.Broadcast<string,int,float>("show_prompt_3","与服务器连接已断开，请等待重新连接！",(int)PromptType.SystemBroadCast,-1f);

@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using DalrovanServer;
+using mj;
+using UnityEngine;
+using Xunit;
+
+// Matches: joined from the lobby's match item against the server stand-in's match of eight; the win and lose dialogs.
+public class MatchTests : IDisposable
+{
+    static WebServer web;
+    static GameHost host;
+    const string Misc = "UI Root/MiscUICtrl/";
+
+    public MatchTests()
+    {
+        if (web == null)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int gamePort = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            web = new WebServer(gamePort);
+            web.Start(0);
+            host = new GameHost(web) { MatchPause = 100 };
+            host.Start(gamePort);
+        }
+        URLs.webBase = "http://127.0.0.1:" + web.Port;
+    }
+
+    public void Dispose()
+    {
+        URLs.webBase = null;
+    }
+
+    static void RunUntil(Func<bool> done, float seconds = 60)
+    {
+        for (int i = 0; i < seconds * 30 && !done(); i++)
+        {
+            Engine.Frame();
+            System.Threading.Thread.Sleep(1);
+        }
+        Assert.True(done());
+    }
+
+    static List<MatchPairItem> Bracket() => Scenes.FindPath(Misc + "MatchInfoDlg") == null ? null : UnityEngine.Object.FindObjectOfType<MatchInfoDlgLogic>()._matchPairList;
+    static string Name(string uid) => (string)web.User(uid)["name"];
+    static GameController Gc() => Singleton.getInstance("GameController") as GameController;
+
+    static void Yes(string dlg)
+    {
+        RunUntil(() => Scenes.FindPath(Misc + dlg + "/btnYes") != null, 20);
+        UICamera.Click(Scenes.FindPath(Misc + dlg + "/btnYes"));
+        Engine.RunFor(3);
+        Assert.Null(Scenes.FindPath(Misc + dlg));
+    }
+
+    [Fact]
+    public void TheMatchItemJoinsFillsTheBracketAndTheFirstRoundsResultsMoveIt()
+    {
+        Environment.SetEnvironmentVariable("MAHJONG_SEED", "20261212");
+        LobbyTests.StartGame(Directory.CreateTempSubdirectory("dalrovan").FullName);
+        RunUntil(() => DALROVAN.Game.Game.current != null);
+        string uid = MiscData.Instance().getUid();
+        var results = new List<SseMatchResult>();
+        Messenger.AddListener<SseMatchResult>("match_result_update", r => results.Add(r));
+        foreach (KeyCode k in new[] { KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.Return })
+        {
+            Engine.PressKey(k);
+            Engine.Frame();
+        }
+        RunUntil(() => Bracket()?.Take(4).Sum(p => p._players.Count(x => x.hasName)) == 8);
+        List<MatchPairItem> bracket = Bracket();
+        Assert.Equal(Name(uid), bracket[0]._players[0].nickName);
+        Assert.Equal("初级赛", LobbyTests.Label(Misc + "MatchInfoDlg/name"));
+        Assert.Equal("s_chu", Scenes.FindPath(Misc + "MatchInfoDlg/awardCup").GetComponent<UISprite>().spriteName);
+        Assert.Equal(19500, (int)web.User(uid)["chips"]);	// the entry is taken
+
+        // hands against the robot of place 1 until one is won (a drawn hand is dealt again)
+        while (results.Count < 4)
+        {
+            var p = new OnlineTests.Player();
+            RunUntil(() => p.dealer >= 0 || results.Count == 4);
+            p.Play(60);
+            Engine.RunFor(2);
+            if (p.drawGame) Messenger.Broadcast("close_hand_end_dlg_1", true);
+        }
+        Engine.RunFor(2);
+        foreach (SseMatchResult r in results)
+        {
+            int w = Array.IndexOf(MatchIds(), r.players[0].userId);
+            if (w == 1) continue;	// the player lost: the lose dialog instead
+            Assert.True(bracket[w / 2]._players[w % 2]._victorIcon.GetComponent<UISprite>().enabled);
+            if (w > 1) RunUntil(() => bracket[4 + w / 4]._players[w / 2 % 2].nickName == Name(r.players[0].userId), 5);
+        }
+        if (results.Last().players[0].userId == uid)
+        {
+            // the next round: the semi-final is dealt against the winner of places 2 and 3
+            var p = new OnlineTests.Player();
+            RunUntil(() => p.dealer >= 0);
+            Assert.Equal(Name(uid), bracket[4]._players[0].nickName);
+            Assert.False(Gc().m_isOffLine);
+        }
+        else
+        {
+            Yes("MatchLoseDlg");
+            RunUntil(() => Gc().curState == GameCtrlState.Lobby, 20);
+            Assert.Equal(19500, MiscData.Instance().Chips);
+        }
+    }
+
+    // the round's result as the server sends it: the final won ends with the prize, a round lost with the lobby
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void TheLastResultEndsAsItsDialogSays(bool won)
+    {
+        LobbyTests.StartGame(Directory.CreateTempSubdirectory("dalrovan").FullName);
+        RunUntil(() => DALROVAN.Game.Game.current != null);
+        Gc().fieldData = MiscData.Instance().getFieldData("M01");
+        Gc().matchType = (int)MATCH_TYPE.ThreeMatch;
+        string uid = MiscData.Instance().getUid(), robot = (string)web.Robot("robot1")["uid"];
+        var info = new SseMatchInfo { matchId = "T", stage = 2, state = (int)MatchState.PLAYING };
+        info.players.AddRange(new[] { new Player { userId = uid, chips = 10000 }, new Player { userId = robot, chips = 10000 } });
+        Messenger.Broadcast("match_info_update", info);
+        Engine.RunFor(2);
+        var result = new SseMatchResult { matchId = "T", stage = 2 };
+        result.players.AddRange(new[] { new Player { userId = uid, chips = won ? 20000 : 0 }, new Player { userId = robot, chips = won ? 0 : 20000 } });
+        Messenger.Broadcast("match_result_update", result);
+        string dlg = won ? "MatchWinDlg" : "MatchLoseDlg";
+        RunUntil(() => Scenes.FindPath(Misc + dlg) != null, 15);
+        Assert.Equal(won ? "冠军奖金：8000" : "初级赛奖金：8000", LobbyTests.Label(Misc + dlg + "/awardInfo"));
+        Yes(dlg);
+        Engine.RunFor(2);
+        Assert.Equal(GameCtrlState.Lobby, Gc().curState);
+        Assert.Equal(won ? "27500" : "19500", LobbyTests.Label(Misc + "MyBack/Money"));
+    }
+
+    static string[] MatchIds() => Enumerable.Range(0, 8).Select(i => i == 0 ? MiscData.Instance().getUid() : (string)web.Robot("robot" + i)["uid"]).ToArray();
+}
