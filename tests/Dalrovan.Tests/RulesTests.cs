@@ -88,7 +88,7 @@ public class RulesTests
                 GameServer.Instance().initGame(true);
             hand = LocalGameAgent.main.getHandCards(1).Cast<int>().ToArray();
             Assert.NotEmpty(data.Player[1].FlowerTiles);
-            Assert.True(hand[16] + hand[17] == 0 && hand.Sum() == 13);	// the robot has discarded if it dealt
+            Assert.True(hand[16] + hand[17] == 0 && hand.Sum() % 3 == 1);	// 3n+1: the robot has discarded if it dealt (after a kong too)
         } finally {
             ConfigForDebug.m_debugFlag = false;
             ConfigForDebug.initHands = saved;
