@@ -467,6 +467,7 @@ public class PlayerInfo : MonoBehaviour
         TileObj tarInfo = obj.GetComponent<TileObj>();
         tarInfo.tileFace = theID;
         tarInfo.tileID = id;
+        (Singleton.getInstance("GameModel") as GameModel).m_totalContainer.Add(obj);
 
         tarInfo.updateFaceMtl(theID, true);
         return obj;
@@ -1005,9 +1006,9 @@ public class PlayerInfo : MonoBehaviour
         Debug.Log("-----------IEnumerator moveChiPeng :> 6");
 
 
-        Messenger.Broadcast("unlock_tile_touch");
         if (this.seat == 0)
         {
+            Messenger.Broadcast("unlock_tile_touch");
             Messenger.Broadcast("notify_select_last_tile");
         }
 

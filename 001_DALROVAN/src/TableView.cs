@@ -29,6 +29,7 @@ public class TableView : MonoBehaviour
 		Messenger.AddListener<GameObject, int, string>("discard_tile_req_3", discardTile);
 		Messenger.AddListener<int, GameObject>("do_action_request_2", doAction);
 		Messenger.AddListener<int, int>("self_ting_action_2", selfTing);
+		Messenger.AddListener<ReConnData, ReConnData>("reset_table_state_2", resumeHand);
 	}
 
 	GameModel model()
@@ -75,6 +76,46 @@ public class TableView : MonoBehaviour
 		self.runInitTile();
 		other.runInitTile(false);
 		Messenger.Broadcast("init_tile_result_2", dealerSeat, tileIDs);
+	}
+
+	// a hand resumed after a reconnect: both seats laid out as the server keeps them; the player's keys
+	// start as after a deal, on the last tile when it is the player's turn to discard
+	void resumeHand(ReConnData mine, ReConnData enemy)
+	{
+		GameModel gm = model();
+		ReConnData[] seats = { mine, enemy };
+		for (int seat = 0; seat < 2; seat++) {
+			ArrayList thrown = new ArrayList();
+			foreach (int face in seats[seat].tableTile) {
+				if (face >= 0) {
+					thrown.Add(face);
+				}
+			}
+			player(seat).reConnHands(seats[seat].hands);
+			player(seat).reConnFlower(seats[seat].flower);
+			player(seat).reConnTableTile(thrown);
+			player(seat).reConnMeld(seats[seat].meld);
+			if (thrown.Count > 0) {
+				gm.m_lastDiscardTile = gm.m_totalContainer[gm.m_totalContainer.Count - 1] as GameObject;
+			}
+		}
+		AppGameData data = AppGameData.getInstance();
+		gm.m_isZhuang = data.DealerSeat == data.mySeat;
+		gm.m_selfTing = data.Player[0].Ting;
+		gm.m_otherTing = data.Player[1].Ting;
+		self.tingObj.SetActive(gm.m_selfTing);
+		other.tingObj.SetActive(gm.m_otherTing);
+		MiscData.Instance().refuseServerGameMsg = false;
+		Messenger.Broadcast("init_tile_result_2", gm.m_isZhuang ? 0 : 1, mine.hands);
+		if (mine.hands.Count % 3 == 2) {
+			gm.m_threadState = ThreadState.pick;
+			gm.m_curPickTile = gm.getHands(0)[mine.hands.Count - 1] as GameObject;
+			Messenger.Broadcast("unlock_tile_touch");
+			Messenger.Broadcast("notify_select_last_tile");
+		} else {
+			gm.m_threadState = ThreadState.discard;
+			Messenger.Broadcast("lock_tile_touch");
+		}
 	}
 
 	void createHand(PlayerInfo p, ArrayList ids)
@@ -280,7 +321,7 @@ public class TableView : MonoBehaviour
 			break;
 		case "ting":
 			gm.m_threadState = ThreadState.tingSelect;
-			Messenger.Broadcast("unlock_tile_touch");
+			Messenger.Broadcast("lock_tile_touch");
 			Messenger.Broadcast<ArrayList>("ting_button_clicked_1", ext);
 			break;
 		case "hu":

@@ -117,5 +117,10 @@ public class TableTests
         Assert.Equal(3, meld.transform.childCount);
         Assert.Equal(robot - 2, gm.getHands(1).Count);
         Assert.Contains(discard.transform, meld.transform.Cast<Transform>());
+        // the robot's meld leaves the player's touch locked: the robot discards next
+        GameObject mine = gm.getHands(0)[0] as GameObject;
+        Tap(mine);
+        Tap(mine);
+        Assert.Contains(mine, gm.getHands(0).Cast<GameObject>());
     }
 }
