@@ -37,15 +37,7 @@ public class MatchTests : IDisposable
         URLs.webBase = null;
     }
 
-    static void RunUntil(Func<bool> done, float seconds = 60)
-    {
-        for (int i = 0; i < seconds * 30 && !done(); i++)
-        {
-            Engine.Frame();
-            System.Threading.Thread.Sleep(1);
-        }
-        Assert.True(done());
-    }
+    static void RunUntil(Func<bool> done, float seconds = 60) => OnlineTests.RunUntil(done, seconds);
 
     static List<MatchPairItem> Bracket() => Scenes.FindPath(Misc + "MatchInfoDlg") == null ? null : UnityEngine.Object.FindObjectOfType<MatchInfoDlgLogic>()._matchPairList;
     static string Name(string uid) => (string)web.User(uid)["name"];

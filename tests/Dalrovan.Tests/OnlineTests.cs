@@ -38,9 +38,10 @@ public class OnlineTests : IDisposable
         URLs.webBase = null;
     }
 
-    static void RunUntil(Func<bool> done, float seconds = 20)
+    internal static void RunUntil(Func<bool> done, float seconds = 20)
     {
-        for (int i = 0; i < seconds * 30 && !done(); i++)
+        var clock = System.Diagnostics.Stopwatch.StartNew();	// the servers answer in real time: wait at least 5 s of it
+        for (int i = 0; (i < seconds * 30 || clock.ElapsedMilliseconds < 5000) && !done(); i++)
         {
             Engine.Frame();
             System.Threading.Thread.Sleep(1);
@@ -139,7 +140,8 @@ public class OnlineTests : IDisposable
 
         public void Play(int turns)
         {
-            for (int i = 0; i < turns * 60 && !Ended; i++)
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0; (i < turns * 60 || clock.ElapsedMilliseconds < turns * 250) && !Ended; i++)
             {
                 Action a = next;
                 next = null;
