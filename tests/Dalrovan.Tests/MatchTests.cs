@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using DalrovanServer;
 using mj;
 using UnityEngine;
@@ -13,23 +11,11 @@ using Xunit;
 public class MatchTests : IDisposable
 {
     static WebServer web;
-    static GameHost host;
     const string Misc = "UI Root/MiscUICtrl/";
 
     public MatchTests()
     {
-        if (web == null)
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int gamePort = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            web = new WebServer(gamePort);
-            web.Start(0);
-            host = new GameHost(web) { MatchPause = 100 };
-            host.Start(gamePort);
-        }
-        URLs.webBase = "http://127.0.0.1:" + web.Port;
+        web = OnlineTests.Servers();
     }
 
     public void Dispose()

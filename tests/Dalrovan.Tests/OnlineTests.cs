@@ -19,6 +19,12 @@ public class OnlineTests : IDisposable
     public OnlineTests()
     {
         Environment.SetEnvironmentVariable("MAHJONG_SEED", "20261212");
+        Servers();
+    }
+
+    // the web and game servers, started once on free ports, and the game pointed at them
+    internal static WebServer Servers()
+    {
         if (web == null)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -27,10 +33,11 @@ public class OnlineTests : IDisposable
             probe.Stop();
             web = new WebServer(gamePort);
             web.Start(0);
-            host = new GameHost(web);
+            host = new GameHost(web) { MatchPause = 100 };
             host.Start(gamePort);
         }
         URLs.webBase = "http://127.0.0.1:" + web.Port;
+        return web;
     }
 
     public void Dispose()
