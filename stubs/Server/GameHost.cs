@@ -127,6 +127,7 @@ namespace DalrovanServer
                             ReqVerify v = Read<ReqVerify>(inner);
                             user = web.Verified(v.uid, v.skey);
                             Send(s, GameMsgId.MSGID_RES_VERIFY, new ResVerify { ret = user == null ? (int)GameRetCode.ERR_USER_STATE : 0 });
+                            if (user != null) Send(s, GameMsgId.MSGID_SSE_BCAST, new SseNotify { data = web.Notice() });
                         }
                         else if (id == GameMsgId.MSGID_REQ_PING) Send(s, GameMsgId.MSGID_RES_PING, null);
                         else if (user != null) Handle(s, (string)user["uid"], id, inner);

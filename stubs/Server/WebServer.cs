@@ -49,6 +49,7 @@ namespace DalrovanServer
         public JsonObject User(string uid) { lock (this) return usersByUid[uid]; }
         public JsonObject Robot(string aid = "robot") { lock (this) return usersByUid[(string)Login(aid, "robot")["uid"]]; }
         public JsonNode Field(string field) => data["fields"][field ?? ""];
+        public string Notice() => data["notice"].ToJsonString(new System.Text.Json.JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
         public int RoomBet(string room) => (int?)data["rooms"][room ?? ""]?["baseBet"] ?? 100;
         public Func<string, string> Resume = uid => "";
 

@@ -164,6 +164,7 @@ public class OnlineTests : IDisposable
     {
         LobbyTests.StartGame(dir);
         RunUntil(() => DALROVAN.Game.Game.current != null);
+        RunUntil(() => Scenes.FindPath("UI Root/PaoMaDeng/gonggao/Label")?.GetComponent<UILabel>().text == "欢迎来到达罗万麻将，祝您好运！", 5);	// the server's notice
         Engine.PressKey(KeyCode.RightArrow);
         Engine.Frame();
         Engine.PressKey(KeyCode.Return);
@@ -233,8 +234,8 @@ public class OnlineTests : IDisposable
         int Laid(ReConnData d) => d.hands.Count + d.flower.Count + d.tableTile.Cast<int>().Count(t => t >= 0) + d.meld.Cast<ArrayList>().Sum(m => m.Count == 3 ? 3 : 4);
         Assert.Equal(Laid(mine) + Laid(other), gm.m_totalContainer.Cast<GameObject>().Count(t => t != null && t.activeInHierarchy));
         // on the player's turn the keys are on the last tile and OK discards it; else they wait for the robot
-        bool myTurn = mine.hands.Count == 14;
-        Assert.Equal(myTurn ? ThreadState.pick : ThreadState.discard, gm.m_threadState);
+        bool myTurn = false;	// the robot may still act in real time: wait for the state that the hand in front of the player calls for
+        RunUntil(() => gm.m_threadState == ((myTurn = gm.getHands(0).Count == 14) ? ThreadState.pick : ThreadState.discard), 5);
         Engine.PressKey(KeyCode.Return);
         RunUntil(() => gm.getHands(0).Count == 13 || !myTurn, 5);
     }
