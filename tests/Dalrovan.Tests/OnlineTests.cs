@@ -110,12 +110,12 @@ public class OnlineTests : IDisposable
         listener.Stop();
     }
 
-    // the player as the table would play: the drawn tile goes out again, a win offered is taken
+    // the player as the table would play: the drawn tile goes out again (through the table, once it frees the tiles), a win offered is taken
     internal class Player
     {
         public int dealer = -1;
         public string robotHu;
-        public bool drawGame, iWon;
+        public bool drawGame, iWon, free;
         public Action next;
 
         public Player()
@@ -126,6 +126,8 @@ public class OnlineTests : IDisposable
             Messenger.AddListener<int, int, string>("on_discard_tile_req_3", (seat, tile, json) => { if (json.Contains("\"hu\"")) next = () => Hu(); else if (json.Contains("\"actions\"")) next = () => MJMessageHelper.sendPassToServer(LocalGameAgent.PASS); });
             Messenger.AddListener<int, string>("enemy_action_result_2", (seat, json) => { if (json.Contains("\"hu\"")) robotHu = json; });
             Messenger.AddListener("huang_zhuang", () => drawGame = true);
+            Messenger.AddListener("unlock_tile_touch", () => free = true);
+            Messenger.AddListener("lock_tile_touch", () => free = false);
         }
 
         public bool Ended => robotHu != null || drawGame || iWon;
@@ -143,7 +145,13 @@ public class OnlineTests : IDisposable
             Throw(drawn);
         }
 
-        static void Throw(int tile) => MJMessageHelper.sendActionToServer(LocalGameAgent.THROW, new ArrayList { tile });
+        void Throw(int tile)
+        {
+            GameObject obj = (Singleton.getInstance("GameModel") as GameModel).getHands(0).Cast<GameObject>().LastOrDefault(t => t.GetComponent<TileObj>().tileFace == tile);
+            if (!free || obj == null) { next = () => Throw(tile); return; }
+            free = false;
+            Messenger.Broadcast("discard_tile_req_3", obj, 0, string.Empty);
+        }
 
         public void Play(int turns)
         {
@@ -233,10 +241,7 @@ public class OnlineTests : IDisposable
         Assert.Equal(other.hands.Count, gm.getHands(1).Count);
         int Laid(ReConnData d) => d.hands.Count + d.flower.Count + d.tableTile.Cast<int>().Count(t => t >= 0) + d.meld.Cast<ArrayList>().Sum(m => m.Count == 3 ? 3 : 4);
         Assert.Equal(Laid(mine) + Laid(other), gm.m_totalContainer.Cast<GameObject>().Count(t => t != null && t.activeInHierarchy));
-        // on the player's turn the keys are on the last tile and OK discards it; else they wait for the robot
-        bool myTurn = false;	// the robot may still act in real time: wait for the state that the hand in front of the player calls for
-        RunUntil(() => gm.m_threadState == ((myTurn = gm.getHands(0).Count == 14) ? ThreadState.pick : ThreadState.discard), 5);
-        Engine.PressKey(KeyCode.Return);
-        RunUntil(() => gm.getHands(0).Count == 13 || !myTurn, 5);
+        // on the player's turn (3n+2 tiles in hand) the keys pick, else they wait for the robot; the robot may still act in real time
+        RunUntil(() => gm.m_threadState == (gm.getHands(0).Count % 3 == 2 ? ThreadState.pick : ThreadState.discard), 5);
     }
 }
