@@ -60,6 +60,7 @@ public static class LobbyScene
         GameObject back = Obj("button_back_widget", m, typeof(UISprite), typeof(BoxCollider), typeof(UIButton), typeof(secondDecide), typeof(TweenAlpha));
         back.GetComponent<UISprite>().spriteName = "button_back_widget";
         Tween(back.GetComponent<TweenAlpha>(), 0, 1);
+        back.GetComponent<UIWidget>().alpha = 0;	// shown by set_back_button_visible
         back.transform.localPosition = new Vector3(-500, 300, 0);
 
         // the heads moved between lobby, search and table
