@@ -6,6 +6,7 @@
 // player who comes back. One table is in play at a time (the library holds one). A match field's id joins a match of
 // eight places: the entry is taken, robots fill the other places, each of the player's rounds is one won hand against a
 // robot (a drawn hand is dealt again), the robots' pairs are decided at random, and the final's winner is paid the prize.
+// A match is given up when its player's connection closes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -135,7 +136,11 @@ namespace DalrovanServer
                 }
             }
             catch (Exception e) { Console.WriteLine(e); }
-            lock (this) foreach (Table t in tables.Values) if (t.socket == s) t.socket = null;
+            lock (this)
+            {
+                foreach (Table t in tables.Values) if (t.socket == s) t.socket = null;
+                foreach (Match m in matches.Values.Where(m => m.socket == s).ToList()) { matches.Remove(m.uid); tables.Remove(m.uid); }
+            }
             s.Close();
         }
 
@@ -405,6 +410,8 @@ namespace DalrovanServer
 
         void Later(Action a) => new Thread(() => { Thread.Sleep(MatchPause); lock (this) a(); }) { IsBackground = true }.Start();
 
+        bool Live(Match m) => matches.TryGetValue(m.uid, out Match now) && now == m;
+
         void Info(Match m, MatchState state)
         {
             var info = new SseMatchInfo { matchId = m.id, stage = m.stage, state = (int)state };
@@ -427,6 +434,7 @@ namespace DalrovanServer
             Action arrive = null;
             arrive = () =>
             {
+                if (!Live(m)) return;
                 int free = Array.IndexOf(m.slots[0], null);
                 if (free < 0) { Round(m); return; }
                 m.slots[0][free] = (string)web.Robot("robot" + free)["uid"];
@@ -439,6 +447,7 @@ namespace DalrovanServer
         // the player's round: a table against the robot of the next place, with the match's chips
         void Round(Match m)
         {
+            if (!Live(m)) return;
             Info(m, MatchState.PLAYING);
             string other = m.slots[m.stage][1];
             Table t = tables[m.uid] = new Table { uid = m.uid, instId = "G" + ++instances, room = m.field, bet = (int)web.Field(m.field)["baseBet"], socket = m.socket, match = m,

@@ -38,7 +38,7 @@ public class MatchTests : IDisposable
     }
 
     [Fact]
-    public void TheMatchItemJoinsFillsTheBracketAndTheFirstRoundsResultsMoveIt()
+    public void TheMatchItemJoinsFillsTheBracketAndIsPlayedToItsEnd()
     {
         Environment.SetEnvironmentVariable("MAHJONG_SEED", "20261212");
         LobbyTests.StartGame(Directory.CreateTempSubdirectory("dalrovan").FullName);
@@ -58,37 +58,33 @@ public class MatchTests : IDisposable
         Assert.Equal("s_chu", Scenes.FindPath(Misc + "MatchInfoDlg/awardCup").GetComponent<UISprite>().spriteName);
         Assert.Equal(19500, (int)web.User(uid)["chips"]);	// the entry is taken
 
-        // hands against the robot of place 1 until one is won (a drawn hand is dealt again)
-        while (results.Count < 4)
+        // rounds until the match ends: hands against the robot of the next place (a drawn hand is dealt again)
+        string Over() => new[] { "MatchWinDlg", "MatchLoseDlg" }.FirstOrDefault(d => Scenes.FindPath(Misc + d) != null);
+        while (Over() == null)
         {
             var p = new OnlineTests.Player();
-            RunUntil(() => p.dealer >= 0 || results.Count == 4);
+            RunUntil(() => p.dealer >= 0 || Over() != null);
+            if (results.Count == 4 && p.dealer >= 0) Assert.Equal(Name(uid), bracket[4]._players[0].nickName);	// the semi-final, won through
+            Assert.False(Gc().m_isOffLine);
             p.Play(60);
             Engine.RunFor(2);
             if (p.drawGame) Messenger.Broadcast("close_hand_end_dlg_1", true);
+            if (results.Count != 4 || p.drawGame) continue;
+            foreach (SseMatchResult r in results)	// the quarter-finals' results move the bracket
+            {
+                int w = Array.IndexOf(MatchIds(), r.players[0].userId);
+                if (w == 1) continue;	// the player lost: the lose dialog instead
+                Assert.True(bracket[w / 2]._players[w % 2]._victorIcon.GetComponent<UISprite>().enabled);
+                if (w > 1) RunUntil(() => bracket[4 + w / 4]._players[w / 2 % 2].nickName == Name(r.players[0].userId), 5);
+            }
         }
+        bool won = Over() == "MatchWinDlg";
+        Assert.Equal(won, results.Last().stage == 2 && results.Last().players[0].userId == uid);
+        Yes(Over());
+        RunUntil(() => Gc().curState == GameCtrlState.Lobby, 20);
         Engine.RunFor(2);
-        foreach (SseMatchResult r in results)
-        {
-            int w = Array.IndexOf(MatchIds(), r.players[0].userId);
-            if (w == 1) continue;	// the player lost: the lose dialog instead
-            Assert.True(bracket[w / 2]._players[w % 2]._victorIcon.GetComponent<UISprite>().enabled);
-            if (w > 1) RunUntil(() => bracket[4 + w / 4]._players[w / 2 % 2].nickName == Name(r.players[0].userId), 5);
-        }
-        if (results.Last().players[0].userId == uid)
-        {
-            // the next round: the semi-final is dealt against the winner of places 2 and 3
-            var p = new OnlineTests.Player();
-            RunUntil(() => p.dealer >= 0);
-            Assert.Equal(Name(uid), bracket[4]._players[0].nickName);
-            Assert.False(Gc().m_isOffLine);
-        }
-        else
-        {
-            Yes("MatchLoseDlg");
-            RunUntil(() => Gc().curState == GameCtrlState.Lobby, 20);
-            Assert.Equal(19500, MiscData.Instance().Chips);
-        }
+        Assert.Equal(won ? 27500 : 19500, (int)web.User(uid)["chips"]);	// the prize, paid by the server
+        Assert.Equal(won ? 27500 : 19500, MiscData.Instance().Chips);
     }
 
     // the round's result as the server sends it: the final won ends with the prize, a round lost with the lobby

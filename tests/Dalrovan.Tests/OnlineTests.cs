@@ -110,7 +110,7 @@ public class OnlineTests : IDisposable
         listener.Stop();
     }
 
-    // the player as the table would play: the drawn tile goes out again (through the table, once it frees the tiles), a win offered is taken
+    // the player as the table would play: the robot's choice of tile goes out (through the table, once it frees the tiles), a win offered is taken
     internal class Player
     {
         public int dealer = -1;
@@ -141,8 +141,9 @@ public class OnlineTests : IDisposable
         void Answer(string json, int drawn)
         {
             if (json.Contains("\"hu\"")) { Hu(); return; }
-            if (drawn < 0) drawn = LocalGameAgent.main.getHandCards(0).Cast<int>().ToList().FindIndex(n => n > 0);
-            Throw(drawn);
+            var ai = new AIACTION();	// the tile the library's robot would let go
+            LocalGameAgent.main.doAIAction(0, PLAERACTIONTYPE.GRAB, drawn, ref ai);
+            Throw(ai.type == AI_ACTION_TYPE.DISCARD || ai.type == AI_ACTION_TYPE.READY ? ai.tile1 : LocalGameAgent.main.getHandCards(0).Cast<int>().ToList().FindIndex(n => n > 0));
         }
 
         void Throw(int tile)
