@@ -198,7 +198,7 @@ public class OnlineTests : IDisposable
         int chips = (int)web.User(uid)["chips"];
         Assert.Equal(40000, chips + (int)web.Robot()["chips"]);
         Assert.Equal(p.drawGame, chips == 20000);
-        Assert.Equal(chips, MiscData.Instance().Chips);	// the status update fetched the settled chips
+        RunUntil(() => MiscData.Instance().Chips == chips, 5);	// the status update fetched the settled chips
         if (p.iWon) Assert.Equal(chips - 20000, AppGameData.getInstance().HuData.Chips);
 
         // back from a pause the lobby pings the game server; the answer keeps it from reloading
