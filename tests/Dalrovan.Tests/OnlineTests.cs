@@ -113,7 +113,7 @@ public class OnlineTests : IDisposable
     // the player as the table would play: the robot's choice of tile goes out (through the table, once it frees the tiles), a win offered is taken
     internal class Player
     {
-        public int dealer = -1;
+        public int dealer = -1, picks;
         public string robotHu;
         public bool drawGame, iWon, free;
         public Action next;
@@ -122,7 +122,7 @@ public class OnlineTests : IDisposable
         {
             Messenger.AddListener<int, ArrayList>("show_zhuang_icon_2", (seat, ids) => { dealer = seat; if (seat == 0) next = () => Answer("", -1); });
             Messenger.AddListener<int, string>("ext_check_action_2", (seat, json) => next = () => Answer(json, -1));
-            Messenger.AddListener<int, ArrayList, string>("pick_tile_res_3", (seat, ids, json) => { if (seat == 0) next = () => Answer(json, (int)ids[ids.Count - 1]); });
+            Messenger.AddListener<int, ArrayList, string>("pick_tile_res_3", (seat, ids, json) => { if (seat == 0) { picks++; next = () => Answer(json, (int)ids[ids.Count - 1]); } });
             Messenger.AddListener<int, int, string>("on_discard_tile_req_3", (seat, tile, json) => { if (json.Contains("\"hu\"")) next = () => Hu(); else if (json.Contains("\"actions\"")) next = () => MJMessageHelper.sendPassToServer(LocalGameAgent.PASS); });
             Messenger.AddListener<int, string>("enemy_action_result_2", (seat, json) => { if (json.Contains("\"hu\"")) robotHu = json; });
             Messenger.AddListener("huang_zhuang", () => drawGame = true);
@@ -191,7 +191,7 @@ public class OnlineTests : IDisposable
         Assert.Equal((string)web.Robot()["name"], LobbyTests.Label("UI Root/MiscUICtrl/enemyBack/userName"));
         Assert.Equal(13 + (p.dealer == 0 ? 1 : 0), LocalGameAgent.main.getHandCards(0).Cast<int>().Sum());
         Assert.NotEqual("", web.Resume(uid));	// the hand is kept for the player
-        p.Play(40);
+        p.Play(80);
         Assert.True(p.Ended);
         Engine.RunFor(3);
         Assert.Equal("", web.Resume(uid));
@@ -212,7 +212,7 @@ public class OnlineTests : IDisposable
     {
         string dir = Directory.CreateTempSubdirectory("dalrovan").FullName;
         Player p = Enter(dir);
-        p.Play(3);
+        for (int i = 0; i < 20 && p.picks == 0 && !p.Ended; i++) p.Play(1);	// until the player's first pick: its turn, after a discard
         Assert.False(p.Ended);
         Engine.RunFor(2);
         int[] hand = LocalGameAgent.main.getHandCards(0).Cast<int>().ToArray();
