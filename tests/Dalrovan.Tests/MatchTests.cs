@@ -65,7 +65,7 @@ public class MatchTests : IDisposable
             var p = new OnlineTests.Player();
             RunUntil(() => p.dealer >= 0 || Over() != null);
             if (Over() != null) break;
-            if (results.Count == 4 && p.dealer >= 0) Assert.Equal(Name(uid), bracket[4]._players[0].nickName);	// the semi-final, won through
+            if (results.Count == 4) Assert.Equal(Name(uid), bracket[4]._players[0].nickName);	// the semi-final, won through
             Assert.False(Gc().m_isOffLine);
             p.Play(60);
             Engine.RunFor(2);
