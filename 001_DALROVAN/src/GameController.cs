@@ -214,6 +214,7 @@ public class GameController : MonoBehaviour {
 			break;
 		case(GameCtrlState.BackPlay):
 			Messenger.Broadcast ("change_global_ui_1", GlobalUIState.ReConnUI);
+			curState = GameCtrlState.BackPlay;
 			break;
 		}
 	}

@@ -133,7 +133,8 @@ public class GameServer
 			SseTableInfo table = read<SseTableInfo>(e.message);
 			AppGameData.getInstance()._instId = table.instId;
 			GameController gc = Singleton.getInstance("GameController") as GameController;
-			if (gc.roomData == null && gc.matchType != (int)MATCH_TYPE.ThreeMatch) {	// back to a hand after a restart
+			if (gc.curState == GameCtrlState.BackPlay) {	// back to a hand after a restart
+				gc.curState = GameCtrlState.VsPlayer;
 				gc.instanceId = table.roomId;
 				gc.roomData = MiscData.Instance().getRoomData(table.roomId);
 				gc.matchType = 0;

@@ -49,6 +49,8 @@ public class LobbyCtrl : MonoBehaviour
     {
         yield return null;
         GameController gc = Singleton.getInstance("GameController") as GameController;
+        if (gc.curState == GameCtrlState.BackPlay)	// the player goes back to a hand
+            yield break;
         gc.curState = GameCtrlState.Lobby;
         Messenger.Broadcast<string, int>("notify_switch_pizza_2", curPizza, centerIdx);
     }

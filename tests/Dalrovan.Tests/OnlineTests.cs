@@ -135,7 +135,7 @@ public class OnlineTests : IDisposable
         void Hu()
         {
             iWon = true;
-            MJMessageHelper.sendActionToServer(LocalGameAgent.HU, new ArrayList());
+            new GameObject("hu").AddComponent<HuAction>().gameObject.SendMessage("OnClick");	// the table's hu button
         }
 
         void Answer(string json, int drawn)
@@ -154,10 +154,10 @@ public class OnlineTests : IDisposable
             Messenger.Broadcast("discard_tile_req_3", obj, 0, string.Empty);
         }
 
-        public void Play(int turns)
+        public void Play(int turns, Func<bool> until = null)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
-            for (int i = 0; (i < turns * 60 || clock.ElapsedMilliseconds < turns * 250) && !Ended; i++)
+            for (int i = 0; (i < turns * 60 || clock.ElapsedMilliseconds < turns * 250) && !Ended && until?.Invoke() != true; i++)
             {
                 Action a = next;
                 next = null;
@@ -191,15 +191,18 @@ public class OnlineTests : IDisposable
         Assert.Equal((string)web.Robot()["name"], LobbyTests.Label("UI Root/MiscUICtrl/enemyBack/userName"));
         Assert.Equal(13 + (p.dealer == 0 ? 1 : 0), LocalGameAgent.main.getHandCards(0).Cast<int>().Sum());
         Assert.NotEqual("", web.Resume(uid));	// the hand is kept for the player
+        int robotChips = (int)web.Robot()["chips"];
         p.Play(80);
         Assert.True(p.Ended);
         Engine.RunFor(3);
         Assert.Equal("", web.Resume(uid));
         int chips = (int)web.User(uid)["chips"];
-        Assert.Equal(40000, chips + (int)web.Robot()["chips"]);
+        Assert.Equal(20000 + robotChips, chips + (int)web.Robot()["chips"]);
         Assert.Equal(p.drawGame, chips == 20000);
-        RunUntil(() => MiscData.Instance().Chips == chips, 5);	// the status update fetched the settled chips
+        RunUntil(() => MiscData.Instance().Chips == chips, 5);	// the game moved its chips by the result
         if (p.iWon) Assert.Equal(chips - 20000, AppGameData.getInstance().HuData.Chips);
+        if (!p.drawGame)	// the result's fans are the ones the chips were settled on, at the room's 100 a fan
+            RunUntil(() => Scenes.FindPath("UI Root/MiscUICtrl/WinningDlg/Middle/MoneyCalc/Label - TotalFanDoubled")?.GetComponent<UILabel>().text == "总计: " + Math.Abs(chips - 20000) / 100 + "番", 5);
 
         // back from a pause the lobby pings the game server; the answer keeps it from reloading
         var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
@@ -212,7 +215,7 @@ public class OnlineTests : IDisposable
     {
         string dir = Directory.CreateTempSubdirectory("dalrovan").FullName;
         Player p = Enter(dir);
-        for (int i = 0; i < 20 && p.picks == 0 && !p.Ended; i++) p.Play(1);	// until the player's first pick: its turn, after a discard
+        p.Play(20, () => p.picks > 0);	// until the player's first pick: its turn, after a discard
         Assert.False(p.Ended);
         Engine.RunFor(2);
         int[] hand = LocalGameAgent.main.getHandCards(0).Cast<int>().ToArray();
@@ -244,5 +247,22 @@ public class OnlineTests : IDisposable
         Assert.Equal(Laid(mine) + Laid(other), gm.m_totalContainer.Cast<GameObject>().Count(t => t != null && t.activeInHierarchy));
         // on the player's turn (3n+2 tiles in hand) the keys pick, else they wait for the robot; the robot may still act in real time
         RunUntil(() => gm.m_threadState == (gm.getHands(0).Count % 3 == 2 ? ThreadState.pick : ThreadState.discard), 5);
+
+        // the keys play the resumed hand as an online hand: its result and the lobby after it show the server's chips
+        Player q = new Player();
+        int held = gm.getHands(0).Count;
+        Engine.PressKey(KeyCode.LeftArrow);
+        Engine.Frame();
+        Engine.PressKey(KeyCode.Return);
+        RunUntil(() => gm.getHands(0).Count != held || q.Ended, 5);
+        q.Play(80);
+        Assert.True(q.Ended);
+        string uid = MiscData.Instance().getUid();
+        Assert.Equal((string)web.Robot()["name"], LobbyTests.Label("UI Root/MiscUICtrl/enemyBack/userName"));
+        RunUntil(() => q.drawGame || Scenes.FindPath("UI Root/MiscUICtrl/WinningDlg")?.activeInHierarchy == true, 10);
+        Engine.PressKey(KeyCode.Escape);
+        Engine.RunFor(1);
+        Engine.PressKey(KeyCode.Return);
+        RunUntil(() => Scenes.FindPath("UI Root/MiscUICtrl/LobbyUI").activeInHierarchy && LobbyTests.Label("UI Root/MiscUICtrl/MyBack/Money") == web.User(uid)["chips"].ToString(), 5);
     }
 }
