@@ -284,7 +284,7 @@ public class MJMessageHelper{
 
         AppGameData.getInstance().showOnTable(myThrowTiles, false, true);
 
-        if (Convert.ToBoolean(mySeatData["isTing"]))
+        if ((mySeatData["isTing"]) as string == "true")
         {
             AppGameData.getInstance().Player[0].Ting = true;
         }
@@ -340,7 +340,7 @@ public class MJMessageHelper{
 
         AppGameData.getInstance().showOnTable(anotherSeatThrowTiles, false, true);
         
-        if (Convert.ToBoolean(anotherSeatData["isTing"]))
+        if ((anotherSeatData["isTing"]) as string == "true")
         {
             AppGameData.getInstance().Player[1].Ting = true;
         }

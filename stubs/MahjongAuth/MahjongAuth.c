@@ -85,7 +85,7 @@ static int fans(int s, int *c, int *pts)
         else if (chows && dec(c, 1, 1)) pts[1] = 1;
     }
     if (!open) pts[6] = 1;
-    pts[7] = g.flow[s];
+    pts[7] = g.flow[s] > 0;	/* one point, as FanLogic counts it */
     for (i = 1; i < 8; i++) tot += pts[i];
     return tot;
 }

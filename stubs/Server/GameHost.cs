@@ -43,7 +43,7 @@ namespace DalrovanServer
             public bool inHand;
             public List<int>[] flowers, thrown;
             public List<int[]>[] combos;
-            public bool[] ting;
+            public bool[] ting, tianTing;
             public int[] doubles;
             public JsonObject[] lastAction;
             public Socket socket;
@@ -210,6 +210,7 @@ namespace DalrovanServer
             t.thrown = new[] { new List<int>(), new List<int>() };
             t.combos = new[] { new List<int[]>(), new List<int[]>() };
             t.ting = new bool[2];
+            t.tianTing = new bool[2];
             t.doubles = new int[2];
             t.lastAction = new[] { Act("", new int[0]), Act("", new int[0]) };
             t.lastThrow = t.lastPos = -1;
@@ -253,7 +254,7 @@ namespace DalrovanServer
                 case "ting":
                     tile = v[0];
                     if (g_playAction(0, THROW, ref tile, 0) == 0) break;
-                    if (type == "ting") { g_playAction(0, TING, ref tile, 0); t.ting[0] = true; }
+                    if (type == "ting") { g_playAction(0, TING, ref tile, 0); t.ting[0] = true; t.tianTing[0] = OnTable(t) == (t.dealer == 0 ? 0 : 1); }
                     t.thrown[0].Add(tile);
                     t.lastThrow = tile;
                     t.turn = 1;
@@ -308,7 +309,7 @@ namespace DalrovanServer
         void RobotThrow(Table t, int tile, bool ready)
         {
             g_playAction(1, THROW, ref tile, 0);
-            if (ready) { g_playAction(1, TING, ref tile, 0); t.ting[1] = true; }
+            if (ready) { g_playAction(1, TING, ref tile, 0); t.ting[1] = true; t.tianTing[1] = OnTable(t) == (t.dealer == 1 ? 0 : 1); }
             t.thrown[1].Add(tile);
             t.lastThrow = tile;
             t.turn = 0;
@@ -356,11 +357,15 @@ namespace DalrovanServer
         {
             List<int> tiles = Draw(t, 1);
             if (tiles == null) return;
-            Event(t, new JsonObject { ["type"] = "action", ["data"] = Act("grab", tiles.SkipLast(1).ToArray()) });
+            Event(t, new JsonObject { ["type"] = "action", ["data"] = Act("grab", tiles.Count > 1 ? tiles.SkipLast(1).Append(-1).ToArray() : new int[0]) });	// the flowers, then the hidden tile
             Robot(t, GRAB, tiles.Last());
         }
 
-        // the hand's end: winner seat (-1 drawn hand); chips from the library's fans, the room's bet and the doubles, settled in the users' data
+        // tiles put on the table (discards and melds), as AppGameData counts them for tian ting and tian/di/ren hu
+        static int OnTable(Table t) => t.thrown.Sum(x => x.Count) + t.combos.Sum(x => x.Count);
+
+        // the hand's end: winner seat (-1 drawn hand); the fans as the game's practice side counts them (the library's, ting,
+        // self-draw, tian/di/ren hu, 5 for flower 16, a double for flower 17), the room's bet and the doubles, settled in the users' data
         void Result(Table t, int winner, int huTile)
         {
             t.inHand = false;
@@ -369,9 +374,16 @@ namespace DalrovanServer
             {
                 int[] fans = new int[129];
                 g_getHuInfo(winner, fans);
-                int fan = fans[0] + (t.ting[winner] ? 1 : 0);
+                var extra = new List<int>();
+                bool selfDraw = t.lastPos == winner;
+                int table = OnTable(t);
+                if (t.ting[winner]) extra.Add(t.tianTing[winner] ? FanEnum.TIAN_TING : FanEnum.TING);
+                if (selfDraw) extra.Add(FanEnum.SELF_DRAW);
+                if (table == 0 && selfDraw || table == 1) extra.Add(table == 0 ? 8 : selfDraw ? 9 : 10);
+                int fan = fans[0] + extra.Sum(FanLogic.getNum) + (t.flowers[winner].Contains(16) ? 5 : 0);
+                int doubles = t.doubles[winner] + (t.flowers[winner].Contains(17) ? 1 : 0);
                 JsonObject loser = t.users[1 - winner];
-                int chips = Math.Min(t.bet * fan * (1 << t.doubles[winner]), (int)loser["chips"]);
+                int chips = Math.Min(t.bet * fan * (1 << doubles), (int)loser["chips"]);
                 lock (web)
                 {
                     loser["chips"] = (int)loser["chips"] - chips;
@@ -383,13 +395,14 @@ namespace DalrovanServer
                 value["doubles"] = t.doubles[winner];
                 value["fannum"] = fan;
                 value["huCardId"] = huTile;
-                value["handType"] = Arr(Enumerable.Range(0, 128).Where(i => fans[i + 1] > 0));
-                value["comboCards"] = new JsonArray();
+                value["handType"] = Arr(Enumerable.Range(0, 128).Where(i => fans[i + 1] > 0).Concat(extra));
+                value["comboCards"] = new JsonArray(t.combos[winner].Select(c => (JsonNode)new JsonObject { ["type"] = c.Length == 3 ? (c[0] == c[1] ? 1 : 0) : c[0] > 0 || c[1] > 0 ? 2 : 3, ["id"] = Math.Abs(c[0]) }).ToArray());
                 value["handCards"] = Arr(hand.Take(16));
                 t.lastWinner = winner;
             }
             Event(t, new JsonObject { ["type"] = "result", ["value"] = value });
-            if (t.match != null && winner >= 0) RoundOver(t, winner);
+            if (t.match == null) return;	// a room's hand: the game moves its own chips by the result (PlayerInfo)
+            if (winner >= 0) RoundOver(t, winner);
             Send(t.socket, GameMsgId.MSGID_SSE_STATUS_UPDATE, new SseNotify { data = "[{\"type\":2}]" });
         }
 
@@ -401,7 +414,7 @@ namespace DalrovanServer
                 seats.Add(new JsonObject
                 {
                     ["cardsInHand"] = seat == 0 ? Arr(Hand(0)) : Arr(new[] { Hand(1).Sum() }),
-                    ["cardsFlower"] = Arr(t.flowers[seat]), ["cardsThrown"] = Arr(t.thrown[seat]), ["isTing"] = t.ting[seat],
+                    ["cardsFlower"] = Arr(t.flowers[seat]), ["cardsThrown"] = Arr(t.thrown[seat]), ["isTing"] = t.ting[seat] ? "true" : "false",
                     ["doubles"] = t.doubles[seat], ["cardsCombo"] = new JsonArray(t.combos[seat].Select(c => (JsonNode)Arr(c)).ToArray()),
                     ["lastAction"] = t.lastAction[seat].DeepClone(),
                 });
