@@ -42,11 +42,11 @@ public static class LobbyScene
         GameObject setting = Button("button_setting", group.transform);
         float x = -300;
         foreach (Transform b in group.transform) { b.localPosition = new Vector3(x, -300, 0); x += 120; }
-        mail.transform.localPosition = new Vector3(500, -300, 0);
+        mail.transform.localPosition = new Vector3(300, -300, 0);	// the row: group, myHead right of setting, mail
         help.transform.localPosition = new Vector3(500, 300, 0);
 
         GameObject myHead = Button("button_self_avator", m, typeof(UITexture));
-        myHead.transform.localPosition = new Vector3(-500, -300, 0);
+        myHead.transform.localPosition = new Vector3(180, -300, 0);
         Obj("HeadIcon", myHead.transform, typeof(UITexture));
         GameObject myBack = Obj("MyBack", m, typeof(UIWidget));
         Obj("Money", myBack.transform, typeof(UILabel));

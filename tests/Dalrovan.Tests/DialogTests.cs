@@ -67,7 +67,11 @@ public class DialogTests : System.IDisposable
     {
         StartGame(dir);
         Assert.Equal("1", LobbyTests.Label(Misc + "LobbyUI/button_msg/Indicator/Label"));
-        Click(Misc + "LobbyUI/button_msg");
+        // by keys: down to the lobby's row of buttons, right along it to the message button at its end
+        Key(KeyCode.DownArrow);
+        for (int i = 0; i < 5; i++)
+            Key(KeyCode.RightArrow);
+        Key(KeyCode.Return);
         Transform list = Scenes.FindPath(Misc + "MsgDlg/Scroll View").transform;
         Assert.Equal(new[] { "公告", "欢迎" }, list.Cast<Transform>().Select(t => Text(t, "Label - Primary")).OrderBy(s => s));
         Assert.Null(Scenes.FindPath(Misc + "LobbyUI/button_msg/Indicator"));
