@@ -29,8 +29,8 @@ public abstract class UIRect : MonoBehaviour
         public int absolute;
     }
 
-    public AnchorPoint leftAnchor = new AnchorPoint(), rightAnchor = new AnchorPoint(),
-        bottomAnchor = new AnchorPoint(), topAnchor = new AnchorPoint();
+    public AnchorPoint leftAnchor = new AnchorPoint(), rightAnchor = new AnchorPoint { relative = 1 },
+        bottomAnchor = new AnchorPoint(), topAnchor = new AnchorPoint { relative = 1 };
     public abstract float alpha { get; set; }
 }
 
@@ -40,6 +40,28 @@ public class UIWidget : UIRect
     public int depth, width = 100, height = 100;
     public override float alpha { get => color.a; set => color.a = value; }
     public void SetDimensions(int w, int h) { width = w; height = h; }
+
+    // anchors, every frame: a side is its target widget's side (relative from its left/bottom to its right/top),
+    // or a plain target's place, plus absolute; the widget takes its place and size from its sides
+    void LateUpdate()
+    {
+        if (!leftAnchor.target && !rightAnchor.target && !bottomAnchor.target && !topAnchor.target) return;
+        Vector3 p = transform.position;
+        float l = Side(leftAnchor, p.x - width / 2f, true), r = Side(rightAnchor, p.x + width / 2f, true);
+        float b = Side(bottomAnchor, p.y - height / 2f, false), t = Side(topAnchor, p.y + height / 2f, false);
+        transform.position = new Vector3((l + r) / 2, (b + t) / 2, p.z);
+        width = (int)Math.Round(r - l);
+        height = (int)Math.Round(t - b);
+    }
+
+    static float Side(AnchorPoint a, float own, bool x)
+    {
+        if (!a.target) return own;
+        Vector3 c = a.target.position;
+        UIWidget w = a.target.GetComponent<UIWidget>();
+        float size = w == null ? 0 : x ? w.width : w.height;
+        return (x ? c.x : c.y) + size * (a.relative - 0.5f) + a.absolute;
+    }
 }
 
 public abstract class UIBasicSprite : UIWidget
