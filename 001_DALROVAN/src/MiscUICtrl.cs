@@ -717,6 +717,10 @@ public class MiscUICtrl : MonoBehaviour
 			modalDlgLogic.InvokeAction(true);
 			closeDlg(modalDlgLogic.gameObject);
 		}
+		else if (target.name == "button_no")
+		{
+			Messenger.Broadcast<GameObject>("ui_close_dlg", modalDlgLogic.gameObject);
+		}
 		else
 		{
 			if (target.name == "btnYes")
@@ -752,7 +756,7 @@ public class MiscUICtrl : MonoBehaviour
 							{
 								target.GetComponent<GUIEffect>().closeHighLight();
 							}
-							closeDlg(curUIDlg);
+							Messenger.Broadcast<GameObject>("ui_close_dlg", curUIDlg);
 						}
 						EmbeddedButtonLogic component = target.GetComponent<EmbeddedButtonLogic>();
 						PerformAction(component.GetButtonAction());

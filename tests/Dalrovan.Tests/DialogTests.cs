@@ -29,10 +29,10 @@ public class DialogTests : System.IDisposable
         Engine.RunFor(1);
     }
 
-    static void Key(KeyCode key)
+    static void Key(KeyCode key, float seconds = 0.5f)
     {
         Engine.PressKey(key);
-        Engine.RunFor(0.5f);
+        Engine.RunFor(seconds);
     }
 
     static string Text(Transform t, string path)
@@ -76,10 +76,14 @@ public class DialogTests : System.IDisposable
         Assert.Equal(new[] { "公告", "欢迎" }, list.Cast<Transform>().Select(t => Text(t, "Label - Primary")).OrderBy(s => s));
         Assert.Null(Scenes.FindPath(Misc + "LobbyUI/button_msg/Indicator"));
 
-        // a GET whose answer is a PROMPT with a numeric duration: the dialog closes, the notice shows
-        EmbeddedButtonLogic hello = list.GetComponentsInChildren<EmbeddedButtonLogic>(false).First(b => b.GetButtonAction().label == "问候");
-        Click(Misc + "MsgDlg/Scroll View/" + hello.transform.parent.name + "/button_embedded");
+        // a GET whose answer is a PROMPT with a numeric duration, down from the close button: the dialog closes, the
+        // notice shows, and the lobby's keys answer again
+        Key(KeyCode.DownArrow);
+        Assert.Equal("问候", UICamera.selectedObject.GetComponent<EmbeddedButtonLogic>().GetButtonAction().label);
+        Key(KeyCode.Return);
         Assert.Null(Scenes.FindPath(Misc + "MsgDlg"));
+        Key(KeyCode.LeftArrow);
+        Assert.Equal("button_self_avator", UICamera.selectedObject.name);
         // (the notice queue is static: notices of earlier starts may still be ahead)
         for (int i = 0; i < 30 && LobbyTests.Label("UI Root/PaoMaDeng/gonggao/Label") != "你好"; i++)
             Engine.RunFor(1);
@@ -148,19 +152,23 @@ public class DialogTests : System.IDisposable
     }
 
     [Fact]
-    public void TheBackButtonInAGameAsksAndNoStaysWhileYesLeavesForTheLobby()
+    public void EscapeInAGameAsksAndNoStaysWhileYesLeavesForTheLobby()
     {
         StartGame(dir);
         FingerGestures.Tap(Scenes.FindPath("Lobby/pizza_main/practice"));
-        Engine.RunFor(2);
         GameController gc = Singleton.getInstance(ClassName.GAME_CONTROLLER) as GameController;
-        Click(Misc + "button_back_widget");
+        // by keys as soon as the deal is done (before the robot's first discard can offer an action)
+        for (int i = 0; i < 600 && !MiscData.Instance().BackButtonClickable; i++)
+            Engine.Frame();
+        Key(KeyCode.Escape, 0.1f);
         Assert.Equal("你确定要中途退出游戏吗？", LobbyTests.Label(Misc + "ModalDlg/ExitInfo"));
-        Click(Misc + "ModalDlg/button_no");
+        Key(KeyCode.RightArrow, 0.1f);
+        Key(KeyCode.Return, 0.1f);
         Assert.Null(Scenes.FindPath(Misc + "ModalDlg"));
         Assert.Equal(GameCtrlState.Practice, gc.curState);
 
-        Click(Misc + "button_back_widget");
+        // the table's keys answer again: Escape asks once more
+        Key(KeyCode.Escape, 0.1f);
         Click(Misc + "ModalDlg/button_yes");
         Engine.RunFor(1);
         Assert.Null(Scenes.FindPath(Misc + "ModalDlg"));
