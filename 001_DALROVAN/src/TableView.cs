@@ -254,10 +254,12 @@ public class TableView : MonoBehaviour
 		}
 	}
 
-	// the player discards with a ting: the server gets the ting (it discards the tile too)
+	// the player discards with a ting: the server gets the ting (it discards the tile too); the tiles drawn after it
+	// go by auto play
 	void selfTing(int face, int seat)
 	{
 		GameModel gm = model();
+		Global.autoPlay(true, 0);
 		foreach (LocalGameAgent.CallData data in gm.m_tingInfo) {
 			if (data.tileId == face) {
 				gm.m_huData = data;

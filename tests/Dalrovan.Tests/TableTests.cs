@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // The practice game at the table: GameProxy -> TableView -> PlayerInfo -> MJMessageHelper -> GameServer -> LocalGame,
-// the player's inputs given as taps and clicks on the table's tiles and buttons.
+// the player's inputs given as taps and clicks on the table's tiles and buttons, or as the TV keys.
 public class TableTests
 {
     static GameModel gm;
@@ -37,19 +37,38 @@ public class TableTests
         Engine.Frame();
     }
 
-    // one input as a player would give it: hu, an offered action, a chi/kong choice, or a discard (a ting tile when ting was chosen)
-    static void Play()
+    static void Key(KeyCode key)
+    {
+        Engine.PressKey(key);
+        Engine.Frame();
+        Engine.Frame();
+    }
+
+    // one input as a player would give it: hu, an offered action, a chi/kong choice, or a discard (a ting tile when ting
+    // was chosen); with keys, hu and a ting offered alone go by the TV keys, and after ting the drawn tiles are left to auto play
+    static void Play(bool keys = false)
     {
         ArrayList actions = GameObject.Find("Main Camera").GetComponent<UIView>().uiActions;
         ArrayList choices = GameObject.Find("Table").GetComponent<TileChooseView>().uiChoose;
         ArrayList hands = gm.getHands(0);
-        if (gm.m_threadState == ThreadState.winOrDouble)
+        if (gm.m_threadState == ThreadState.winOrDouble && keys)
+        {
+            Key(KeyCode.RightArrow);	// from double to hu
+            Key(KeyCode.Return);
+        }
+        else if (gm.m_threadState == ThreadState.winOrDouble)
             UICamera.Click(Scenes.FindPath("UI Root/DoubleDlg/Win/Hu"));
+        else if (keys && actions.Count == 2 && (actions[1] as GameObject).activeSelf && (actions[1] as GameObject).GetComponent<ActionInfo>().actionType == "ting")
+        {
+            Key(KeyCode.LeftArrow);	// from pass to ting, then its tile
+            Key(KeyCode.Return);
+            Key(KeyCode.Return);
+        }
         else if (actions.Count > 0 && (actions[0] as GameObject).activeSelf)
             Tap(actions[actions.Count - 1] as GameObject);
         else if (choices.Count > 0)
             Tap((choices[0] as GameObject).transform.GetChild(0).gameObject);
-        else if (hands.Count % 3 == 2)
+        else if (hands.Count % 3 == 2 && !(keys && gm.m_selfTing))
         {
             GameObject tile = gm.m_curPickTile != null && hands.Contains(gm.m_curPickTile) ? gm.m_curPickTile : hands[hands.Count - 1] as GameObject;
             if (gm.m_threadState == ThreadState.tingSelect)
@@ -89,6 +108,38 @@ public class TableTests
         (Singleton.getInstance("GameController") as GameController).RestartGame();
         Engine.RunFor(1);
         Assert.Equal(27, gm.getHands(0).Count + gm.getHands(1).Count);
+    }
+
+    // the whole start offline, practice chosen by keys: hands until one where the player drew a tile that does not win
+    // after a ting; such tiles go by auto play at once (not after the time-out and hosting, 托管), a winning one offers hu,
+    // and each hand ends in its result at the table
+    [Fact]
+    public void AfterATingByKeysDrawnTilesGoByAutoPlayAndTheHandEndsAtTheTable()
+    {
+        URLs.webBase = "http://127.0.0.1:1";
+        LobbyTests.StartGame(Directory.CreateTempSubdirectory("dalrovan").FullName);
+        URLs.webBase = null;
+        gm = Singleton.getInstance("GameModel") as GameModel;
+        GameController gc = Singleton.getInstance("GameController") as GameController;
+        int tingDraws = 0, held = 0;
+        Messenger.AddListener<HandResult>("show_hand_end_dlg", r => result = r);
+        Messenger.AddListener<int, ArrayList, string>("pick_tile_res_3", (seat, ids, json) => { if (seat == 0 && gm.m_selfTing && !json.Contains("\"hu\"")) tingDraws++; });
+        Key(KeyCode.Return);
+        for (int hand = 0; hand < 20 && tingDraws == 0; hand++)
+        {
+            result = null;
+            for (int i = 0; i < 400 && result == null; i++)
+            {
+                Engine.RunFor(0.5f);
+                held = gm.m_selfTing && gm.m_threadState == ThreadState.pick && gm.getHands(0).Count % 3 == 2 ? held + 1 : 0;
+                Assert.True(held < 6);
+                Play(true);
+            }
+            Assert.NotNull(result);
+            Engine.RunFor(12);	// the result counts down to the next hand
+            Assert.Equal(GameCtrlState.Practice, gc.curState);
+        }
+        Assert.True(tingDraws > 0);
     }
 
     [Fact]
