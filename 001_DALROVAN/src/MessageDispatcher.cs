@@ -1,4 +1,5 @@
-// Queue of server-side game messages for the table; GameProxy ticks it and one message is handed to its named listener per tick, none while paused.
+// Queue of server-side game messages for the table; GameProxy ticks it and one message is handed to its named listener per tick,
+// none while paused or while a move TableView started has not yet ended with its continueMsg.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -10,6 +11,7 @@ public class MessageDispatcher
 	Queue<MessageBase> queue = new Queue<MessageBase>();
 	Dictionary<string, Action<MessageBase>> listeners = new Dictionary<string, Action<MessageBase>>();
 	bool paused;
+	int moves;
 
 	public static MessageDispatcher Instance()
 	{
@@ -31,7 +33,7 @@ public class MessageDispatcher
 
 	public void OnTick()
 	{
-		if (paused || queue.Count == 0) {
+		if (paused || moves > 0 || queue.Count == 0) {
 			return;
 		}
 		MessageBase mb = queue.Dequeue();
@@ -48,15 +50,26 @@ public class MessageDispatcher
 		paused = true;
 	}
 
+	// a move that ends with continueMsg starts (TableView: a message's or the player's answer's); two moves at once
+	// (the player's peng while the robot's discard still moves) hold the messages until both have ended
+	public void startMove()
+	{
+		moves++;
+	}
+
 	public void continueMsg()
 	{
 		paused = false;
+		if (moves > 0) {
+			moves--;
+		}
 	}
 
 	public void Clear()
 	{
 		queue.Clear();
 		paused = false;
+		moves = 0;
 	}
 
 	public void printMessageList()

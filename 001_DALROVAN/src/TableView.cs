@@ -45,7 +45,7 @@ public class TableView : MonoBehaviour
 	// the animations that follow end with PlayerInfo.pauseFinsh, which lets the next message through
 	void pause()
 	{
-		MessageDispatcher.Instance().pauseMsg();
+		MessageDispatcher.Instance().startMove();
 	}
 
 	void cleanTable()
