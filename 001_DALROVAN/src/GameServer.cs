@@ -154,6 +154,10 @@ public class GameServer
 			break;
 		case GameMsgId.MSGID_RES_INIT_PLAY:
 			ResInitPlay init = read<ResInitPlay>(e.message);
+			if (init.ret == (int)GameRetCode.ERR_NO_CHIPS) {	// entry refused: told on the notice bar, back to the lobby
+				Messenger.Broadcast<string, float>("show_prompt", Strings.getString(StringEnum.NO_CHIPS), 5f);
+				Messenger.Broadcast<bool>("back_button_pressed_1", true);
+			}
 			if (init.ret == (int)GameRetCode.SUCCESS && init.data != "") {
 				MJMessageHelper.onActionDisconnectGoBack(MiniJSON.Json.Deserialize(init.data) as IDictionary);
 				AppGameData.getInstance()._gameState = GAME_STATE.GAMING;

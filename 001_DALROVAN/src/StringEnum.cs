@@ -11,5 +11,6 @@ public enum StringEnum
     NOT_OPEN,
     FINDING_OPPONENT,
     EXCHANGE_SUCC,
-    EXCHANGE_FAILED
+    EXCHANGE_FAILED,
+    NO_CHIPS
 }

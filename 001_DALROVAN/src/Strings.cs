@@ -16,6 +16,7 @@ public class Strings
             case StringEnum.FINDING_OPPONENT: return "正在寻找对手";
             case StringEnum.EXCHANGE_SUCC: return "兑换成功";
             case StringEnum.EXCHANGE_FAILED: return "兑换失败";
+            case StringEnum.NO_CHIPS: return "筹码不足，无法进入";
         }
         return string.Empty;
     }

@@ -6,7 +6,8 @@
 // player who comes back. One table is in play at a time (the library holds one). A match field's id joins a match of
 // eight places: the entry is taken, robots fill the other places, each of the player's rounds is one won hand against a
 // robot (a drawn hand is dealt again), the robots' pairs are decided at random, and the final's winner is paid the prize.
-// A match is given up when its player's connection closes.
+// A match is given up when its player's connection closes. A room's or a field's entry that the user's chips do not
+// cover is refused (ERR_NO_CHIPS).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -155,6 +156,7 @@ namespace DalrovanServer
                     if (!resume)
                     {
                         string room = Read<ReqInitPlay>(inner).roomId;
+                        if ((int)web.User(uid)["chips"] < web.RoomEntry(room)) { Send(s, GameMsgId.MSGID_RES_INIT_PLAY, new ResInitPlay { ret = (int)GameRetCode.ERR_NO_CHIPS }); break; }
                         t = tables[uid] = new Table { uid = uid, instId = "G" + ++instances, room = room, users = new[] { web.User(uid), web.Robot() }, bet = web.RoomBet(room) };
                     }
                     t.socket = s;

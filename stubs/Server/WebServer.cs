@@ -44,13 +44,14 @@ namespace DalrovanServer
 
         public void Stop() => listener.Close();
 
-        // the game part (GameHost): users by uid, the robot's user, a room's bet, the unfinished hand of a user
+        // the game part (GameHost): users by uid, the robot's user, a room's bet and entry, the unfinished hand of a user
         public JsonObject Verified(string uid, string skey) { lock (this) return usersByUid.TryGetValue(uid ?? "", out JsonObject u) && (string)u["skey"] == skey ? u : null; }
         public JsonObject User(string uid) { lock (this) return usersByUid[uid]; }
         public JsonObject Robot(string aid = "robot") { lock (this) return usersByUid[(string)Login(aid, "robot")["uid"]]; }
         public JsonNode Field(string field) => data["fields"][field ?? ""];
         public string Notice() => data["notice"].ToJsonString(new System.Text.Json.JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
         public int RoomBet(string room) => (int?)data["rooms"][room ?? ""]?["baseBet"] ?? 100;
+        public int RoomEntry(string room) => (int?)data["rooms"][room ?? ""]?["entry"] ?? 0;
         public Func<string, string> Resume = uid => "";
 
         async Task Loop()

@@ -46,11 +46,21 @@ public class MatchTests : IDisposable
         string uid = MiscData.Instance().getUid();
         var results = new List<SseMatchResult>();
         Messenger.AddListener<SseMatchResult>("match_result_update", r => results.Add(r));
-        foreach (KeyCode k in new[] { KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.Return })
+        void Join()
         {
-            Engine.PressKey(k);
-            Engine.Frame();
+            foreach (KeyCode k in new[] { KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.Return })
+            {
+                Engine.PressKey(k);
+                Engine.Frame();
+            }
         }
+
+        // fewer chips than the entry: refused, told on the notice bar, the lobby back with its keys
+        web.User(uid)["chips"] = 400;
+        Join();
+        RunUntil(() => LobbyTests.Label("UI Root/PaoMaDeng/gonggao/Label") == Strings.getString(StringEnum.NO_CHIPS) && Gc().curState == GameCtrlState.Lobby);
+        web.User(uid)["chips"] = 20000;
+        Join();
         RunUntil(() => Bracket()?.Take(4).Sum(p => p._players.Count(x => x.hasName)) == 8);
         List<MatchPairItem> bracket = Bracket();
         Assert.Equal(Name(uid), bracket[0]._players[0].nickName);
