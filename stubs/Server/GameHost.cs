@@ -465,8 +465,8 @@ namespace DalrovanServer
         {
             Match m = t.match;
             string[] ids = m.slots[m.stage];
-            for (int pair = 2; pair < ids.Length; pair += 2) Decide(m, pair + Random.Shared.Next(2), MatchChips * 2);
-            Decide(m, winner, (int)t.users[winner]["chips"]);
+            for (int pair = 2; pair < ids.Length; pair += 2) Decide(m, pair + Random.Shared.Next(2));
+            Decide(m, winner);
             tables.Remove(m.uid);
             m.won = winner == 0;
             if (m.won && m.stage < 2) return;
@@ -475,11 +475,13 @@ namespace DalrovanServer
             if (m.won) lock (web) user["chips"] = (int)user["chips"] + (int)web.Field(m.field)["prizes"][0];
         }
 
-        void Decide(Match m, int w, int chips)
+        // a pair's result: the winner with the table chips it held as the deciding hand began (MatchController moves the
+        // table's chips to them; the hand's own chips come with its result), the loser with none
+        void Decide(Match m, int w)
         {
             string[] ids = m.slots[m.stage];
             var r = new SseMatchResult { matchId = m.id, stage = m.stage };
-            r.players.Add(new Player { userId = ids[w], chips = chips });
+            r.players.Add(new Player { userId = ids[w], chips = MatchChips });
             r.players.Add(new Player { userId = ids[w ^ 1], chips = 0 });
             Send(m.socket, GameMsgId.MSGID_SSE_MATCH_RESULT, r);
             if (m.stage < 2) m.slots[m.stage + 1][w / 2] = ids[w];
