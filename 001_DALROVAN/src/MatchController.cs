@@ -67,6 +67,7 @@ public class MatchController : MonoBehaviour {
         Messenger.AddListener<GameObject>("ui_close_dlg", onCloseDlg);
         Messenger.AddListener("match_stage_init_card", onMatchInitCard);
         Messenger.AddListener<bool>("set_match_info_visible", onMatchInfoVisible);
+        Messenger.AddListener("direct_goto", () => { MiscData.Instance().Chips = OriginChips; Messenger.Broadcast("update_my_money"); });	// the lose dialog's yes
         _listStagePlayer = new List<List<MatchPlayer>>();
     }
 
@@ -432,7 +433,6 @@ public class MatchController : MonoBehaviour {
             StartCoroutine(waitAmomentExit(7f, () =>
             {
 
-                MiscData.Instance().Chips = _beforeMatchChips;
                 Messenger.Broadcast("set_back_button_visible", true);
                 Messenger.Broadcast<bool>("back_button_pressed_1", true);
 

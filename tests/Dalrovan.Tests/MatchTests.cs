@@ -95,7 +95,7 @@ public class MatchTests : IDisposable
         RunUntil(() => Gc().curState == GameCtrlState.Lobby, 20);
         Engine.RunFor(2);
         Assert.Equal(won ? 27500 : 19500, (int)web.User(uid)["chips"]);	// the prize, paid by the server
-        Assert.Equal(won ? 27500 : 19500, MiscData.Instance().Chips);
+        Assert.Equal(won ? "27500" : "19500", LobbyTests.Label(Misc + "MyBack/Money"));
     }
 
     // the round's result as the server sends it: the final won ends with the prize, a round lost with the lobby
