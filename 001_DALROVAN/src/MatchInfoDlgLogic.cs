@@ -144,10 +144,6 @@ public class MatchInfoDlgLogic : MonoBehaviour
     void onInitMatch()
     {
         resetData();
-        if (gc.FieldType < 0)
-        {
-            return;
-        }
         _name.GetComponent<UILabel>().enabled = true;
         Utilities.SetUILableText(_name, gc.Name);
         _trophyInfo.GetComponent<UILabel>().enabled = true;

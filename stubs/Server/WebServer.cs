@@ -153,9 +153,9 @@ namespace DalrovanServer
             if (!usersByAid.TryGetValue(key, out JsonObject user))
             {
                 user = Seed("newUser").AsObject();
-                string uid = "u" + (usersByUid.Count + 1);
+                string uid = "u" + (usersByUid.Count + 1).ToString("D3");	// fixed width: no id contains another
                 user["uid"] = uid;
-                user["name"] = (string)user["name"] + (usersByUid.Count + 1);
+                user["name"] = (string)user["name"] + uid.Substring(1);
                 user["progress"] = new JsonObject();
                 usersByAid[key] = usersByUid[uid] = user;
             }
