@@ -58,7 +58,7 @@ public class MatchTests : IDisposable
         // fewer chips than the entry: refused, told on the notice bar, the lobby back with its keys
         web.User(uid)["chips"] = 400;
         Join();
-        RunUntil(() => LobbyTests.Label("UI Root/PaoMaDeng/gonggao/Label") == Strings.getString(StringEnum.NO_CHIPS) && Gc().curState == GameCtrlState.Lobby);
+        RunUntil(() => Scenes.FindPath("UI Root/PaoMaDeng/gonggao/Label")?.GetComponent<UILabel>().text == Strings.getString(StringEnum.NO_CHIPS) && Gc().curState == GameCtrlState.Lobby);
         web.User(uid)["chips"] = 20000;
         Join();
         RunUntil(() => Bracket()?.Take(4).Sum(p => p._players.Count(x => x.hasName)) == 8);
