@@ -6,7 +6,8 @@
 // player who comes back. One table is in play at a time (the library holds one). A match field's id joins a match of
 // eight places: the entry is taken, robots fill the other places, each of the player's rounds is one won hand against a
 // robot (a drawn hand is dealt again), the robots' pairs are decided at random, and the final's winner is paid the prize.
-// A match is given up when its player's connection closes.
+// A match is given up when its player's connection closes. A room's or a field's entry that the user's chips do not
+// cover is refused (ERR_NO_CHIPS).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -155,6 +156,7 @@ namespace DalrovanServer
                     if (!resume)
                     {
                         string room = Read<ReqInitPlay>(inner).roomId;
+                        if ((int)web.User(uid)["chips"] < web.RoomEntry(room)) { Send(s, GameMsgId.MSGID_RES_INIT_PLAY, new ResInitPlay { ret = (int)GameRetCode.ERR_NO_CHIPS }); break; }
                         t = tables[uid] = new Table { uid = uid, instId = "G" + ++instances, room = room, users = new[] { web.User(uid), web.Robot() }, bet = web.RoomBet(room) };
                     }
                     t.socket = s;
@@ -476,8 +478,8 @@ namespace DalrovanServer
         {
             Match m = t.match;
             string[] ids = m.slots[m.stage];
-            for (int pair = 2; pair < ids.Length; pair += 2) Decide(m, pair + Random.Shared.Next(2), MatchChips * 2);
-            Decide(m, winner, (int)t.users[winner]["chips"]);
+            for (int pair = 2; pair < ids.Length; pair += 2) Decide(m, pair + Random.Shared.Next(2));
+            Decide(m, winner);
             tables.Remove(m.uid);
             m.won = winner == 0;
             if (m.won && m.stage < 2) return;
@@ -486,11 +488,13 @@ namespace DalrovanServer
             if (m.won) lock (web) user["chips"] = (int)user["chips"] + (int)web.Field(m.field)["prizes"][0];
         }
 
-        void Decide(Match m, int w, int chips)
+        // a pair's result: the winner with the table chips it held as the deciding hand began (MatchController moves the
+        // table's chips to them; the hand's own chips come with its result), the loser with none
+        void Decide(Match m, int w)
         {
             string[] ids = m.slots[m.stage];
             var r = new SseMatchResult { matchId = m.id, stage = m.stage };
-            r.players.Add(new Player { userId = ids[w], chips = chips });
+            r.players.Add(new Player { userId = ids[w], chips = MatchChips });
             r.players.Add(new Player { userId = ids[w ^ 1], chips = 0 });
             Send(m.socket, GameMsgId.MSGID_SSE_MATCH_RESULT, r);
             if (m.stage < 2) m.slots[m.stage + 1][w / 2] = ids[w];

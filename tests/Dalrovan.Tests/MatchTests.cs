@@ -46,11 +46,21 @@ public class MatchTests : IDisposable
         string uid = MiscData.Instance().getUid();
         var results = new List<SseMatchResult>();
         Messenger.AddListener<SseMatchResult>("match_result_update", r => results.Add(r));
-        foreach (KeyCode k in new[] { KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.Return })
+        void Join()
         {
-            Engine.PressKey(k);
-            Engine.Frame();
+            foreach (KeyCode k in new[] { KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.Return })
+            {
+                Engine.PressKey(k);
+                Engine.Frame();
+            }
         }
+
+        // fewer chips than the entry: refused, told on the notice bar, the lobby back with its keys
+        web.User(uid)["chips"] = 400;
+        Join();
+        RunUntil(() => Scenes.FindPath("UI Root/PaoMaDeng/gonggao/Label")?.GetComponent<UILabel>().text == Strings.getString(StringEnum.NO_CHIPS) && Gc().curState == GameCtrlState.Lobby);
+        web.User(uid)["chips"] = 20000;
+        Join();
         RunUntil(() => Bracket()?.Take(4).Sum(p => p._players.Count(x => x.hasName)) == 8);
         List<MatchPairItem> bracket = Bracket();
         Assert.Equal(Name(uid), bracket[0]._players[0].nickName);
@@ -85,7 +95,7 @@ public class MatchTests : IDisposable
         RunUntil(() => Gc().curState == GameCtrlState.Lobby, 20);
         Engine.RunFor(2);
         Assert.Equal(won ? 27500 : 19500, (int)web.User(uid)["chips"]);	// the prize, paid by the server
-        Assert.Equal(won ? 27500 : 19500, MiscData.Instance().Chips);
+        Assert.Equal(won ? "27500" : "19500", LobbyTests.Label(Misc + "MyBack/Money"));
     }
 
     // the round's result as the server sends it: the final won ends with the prize, a round lost with the lobby
