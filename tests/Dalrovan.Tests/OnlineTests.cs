@@ -245,16 +245,20 @@ public class OnlineTests : IDisposable
         Assert.Equal(other.hands.Count, gm.getHands(1).Count);
         int Laid(ReConnData d) => d.hands.Count + d.flower.Count + d.tableTile.Cast<int>().Count(t => t >= 0) + d.meld.Cast<ArrayList>().Sum(m => m.Count == 3 ? 3 : 4);
         Assert.Equal(Laid(mine) + Laid(other), gm.m_totalContainer.Cast<GameObject>().Count(t => t != null && t.activeInHierarchy));
-        // on the player's turn (3n+2 tiles in hand) the keys pick, else they wait for the robot; the robot may still act in real time
-        RunUntil(() => gm.m_threadState == (gm.getHands(0).Count % 3 == 2 ? ThreadState.pick : ThreadState.discard), 5);
+        // on the player's turn (3n+2 tiles in hand) the keys pick (or take an offered ting), else they wait for the robot; the robot may still act in real time
+        RunUntil(() => gm.getHands(0).Count % 3 == 2 ? gm.m_threadState == ThreadState.pick || gm.m_threadState == ThreadState.preTingSelect : gm.m_threadState == ThreadState.discard, 5);
 
         // the keys play the resumed hand as an online hand: its result and the lobby after it show the server's chips
         Player q = new Player();
         int held = gm.getHands(0).Count;
         Engine.PressKey(KeyCode.LeftArrow);
-        Engine.Frame();
-        Engine.PressKey(KeyCode.Return);
-        RunUntil(() => gm.getHands(0).Count != held || q.Ended, 5);
+        for (int i = 0; i < 3 && gm.getHands(0).Count == held && !q.Ended; i++)	// an offered ting is taken, then its tile goes
+        {
+            Engine.Frame();
+            Engine.PressKey(KeyCode.Return);
+            Engine.RunFor(1);
+        }
+        Assert.True(gm.getHands(0).Count != held || q.Ended);
         q.Play(80);
         Assert.True(q.Ended);
         string uid = MiscData.Instance().getUid();
