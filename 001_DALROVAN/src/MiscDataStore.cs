@@ -94,6 +94,8 @@ public class MiscDataStore : MonoBehaviour
         if (ok)
             yield return StartCoroutine(FetchSelf((bool b) => { ok = b; }));
         if (ok)
+            yield return StartCoroutine(FetchEventData());
+        if (ok)
         {
             Debug.Log("login done uid " + uid);
             lobbyDataReady = true;

@@ -86,7 +86,9 @@ public class DialogTests : System.IDisposable
     public void EventsAndHelpOpenByClickAndCloseByTheirButton()
     {
         StartGame(dir);
+        Assert.Equal("1", LobbyTests.Label(Misc + "LobbyUI/BottomRightButtonGroup/button_event/Indicator/Label"));
         Click(Misc + "LobbyUI/BottomRightButtonGroup/button_event");
+        Assert.Null(Scenes.FindPath(Misc + "LobbyUI/BottomRightButtonGroup/button_event/Indicator"));
         Assert.Equal("新手礼包", LobbyTests.Label(Misc + "EventDlg/Scroll View/EventItem(Clone)/Label - Primary"));
         Click(Misc + "EventDlg/BGSprite/Close");
         Assert.Null(Scenes.FindPath(Misc + "EventDlg"));
