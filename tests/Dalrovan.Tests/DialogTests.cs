@@ -74,7 +74,8 @@ public class DialogTests : System.IDisposable
 
         // a GET whose answer is a PROMPT with a numeric duration: the dialog closes, the notice shows
         EmbeddedButtonLogic hello = list.GetComponentsInChildren<EmbeddedButtonLogic>(false).First(b => b.GetButtonAction().label == "问候");
-        Click(Misc + "MsgDlg/Scroll View/" + hello.transform.parent.name + "/button_embedded");
+        UICamera.Click(hello.gameObject);
+        Engine.RunFor(1);
         Assert.Null(Scenes.FindPath(Misc + "MsgDlg"));
         // (the notice queue is static: notices of earlier starts may still be ahead)
         for (int i = 0; i < 30 && LobbyTests.Label("UI Root/PaoMaDeng/gonggao/Label") != "你好"; i++)

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static LobbyTests;
@@ -58,7 +59,8 @@ public class ShopTests : System.IDisposable
     [Fact]
     public void DirectPurchaseOffersTheFirstSkuAndEndsUnpaid()
     {
-        Messenger.Broadcast("ui_switch_dlg", new System.Collections.Generic.Dictionary<string, string> { { "dlg", "direct_purchase" } });
+        Click(Misc + "LobbyUI/button_msg");
+        UICamera.Click(Scenes.FindPath(Misc + "MsgDlg").GetComponentsInChildren<EmbeddedButtonLogic>(false).First(b => b.GetButtonAction().label == "特惠").gameObject);
         Engine.RunFor(1);
         Assert.Equal("一万金币 6.5元", Label(Misc + "DirectPurchaseDlg/Label - Desc"));
         Click(Misc + "DirectPurchaseDlg/btnOK");
