@@ -377,6 +377,12 @@ namespace DalrovanServer
                     loser["chips"] = (int)loser["chips"] - chips;
                     t.users[winner]["chips"] = (int)t.users[winner]["chips"] + chips;
                 }
+                // an online hand won: the win metric (1002) as the web side counts the game's metrics, and the won hands
+                if (t.match == null) lock (web)
+                {
+                    t.users[winner]["metrics"]["duelWinCnt"] = (int)t.users[winner]["metrics"]["duelWinCnt"] + 1;
+                    if (winner == 0) Send(t.socket, GameMsgId.MSGID_SSE_STATUS_UPDATE, new SseNotify { data = web.UpdateMetrics(t.users[0], new JsonObject { ["1002"] = 1 }).ToJsonString() });
+                }
                 int[] hand = Hand(winner);
                 if (t.lastPos == winner && huTile >= 0) hand[huTile]--;
                 value["chips"] = chips;

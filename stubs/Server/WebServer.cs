@@ -182,7 +182,7 @@ namespace DalrovanServer
         }
 
         // each metric counts up; the answer is the status update of the tasks that follow it
-        JsonArray UpdateMetrics(JsonObject user, JsonObject args)
+        public JsonArray UpdateMetrics(JsonObject user, JsonObject args)
         {
             JsonObject changed = new JsonObject();
             foreach (var kv in args)

@@ -196,10 +196,11 @@ public class OnlineTests : IDisposable
         Engine.RunFor(3);
         Assert.Equal("", web.Resume(uid));
         int chips = (int)web.User(uid)["chips"];
-        Assert.Equal(40000, chips + (int)web.Robot()["chips"]);
+        Assert.Equal(p.iWon ? 42000 : 40000, chips + (int)web.Robot()["chips"]);	// task 102's reward
         Assert.Equal(p.drawGame, chips == 20000);
         RunUntil(() => MiscData.Instance().Chips == chips, 5);	// the status update fetched the settled chips
-        if (p.iWon) Assert.Equal(chips - 20000, AppGameData.getInstance().HuData.Chips);
+        if (p.iWon) Assert.Equal(chips - 22000, AppGameData.getInstance().HuData.Chips);
+        Assert.Equal(p.iWon, !MiscData.Instance().hasTask("102"));	// the win metric moved task 102 to complete
 
         // back from a pause the lobby pings the game server; the answer keeps it from reloading
         var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
