@@ -27,7 +27,6 @@ public static class LobbyScene
         TableScene.BuildWinningDlg(m);
         DialogScene.Build(m);
         MatchScene.Build(m);
-        ShopScene.Build(m);
 
         GameObject lobby = Obj("LobbyUI", m, typeof(UIWidget), typeof(TweenAlpha));
         Tween(lobby.GetComponent<TweenAlpha>(), 1, 0);
@@ -92,6 +91,7 @@ public static class LobbyScene
         tv.mailObject = mail;
         tv.myHead = myHead;
         tv.btnSetting = setting;
+        ShopScene.Build(m);	// after TVLobby: its Return guard sees the task cards before TaskCardGroupCtrl hides them
 
         // notices (marquee) and the wait overlay
         PaoMaDengCtrl paoMa = Obj("PaoMaDeng", ui, typeof(PaoMaDengCtrl)).GetComponent<PaoMaDengCtrl>();

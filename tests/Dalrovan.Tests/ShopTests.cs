@@ -142,6 +142,7 @@ public class ShopTests : System.IDisposable
         Engine.PressKey(KeyCode.Return);
         Engine.RunFor(1);
         Assert.True(TaskCardGroupCtrl.Instance().Dismissed);
+        Assert.Equal(GameCtrlState.Lobby, (Singleton.getInstance(ClassName.GAME_CONTROLLER) as GameController).curState);	// no hand dealt
         Assert.Null(Scenes.FindPath("UI Root/TaskCardGroup"));
     }
 }
