@@ -122,7 +122,14 @@ namespace DalrovanServer
                 case "GET /user/self":
                     return Self(user);
                 case "GET /rank":
-                    return Seed("rank");
+                    JsonObject rank = new JsonObject();
+                    foreach (var kv in data["rank"].AsObject())
+                    {
+                        Func<JsonObject, int> by = u => (int)(u[(string)kv.Value] ?? u["metrics"][(string)kv.Value]);	// chips or a metric
+                        rank[kv.Key] = new JsonArray(usersByUid.Values.OrderByDescending(by).Select(u => (JsonNode)new JsonObject
+                            { ["name"] = u["name"].DeepClone(), ["value"] = by(u).ToString(), ["face"] = u["face"].DeepClone() }).ToArray());
+                    }
+                    return rank;
                 case "GET /events":
                     return new JsonObject { ["events"] = Seed("events") };
                 case "GET /shop":

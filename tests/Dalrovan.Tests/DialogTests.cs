@@ -41,18 +41,22 @@ public class DialogTests : System.IDisposable
     }
 
     [Fact]
-    public void RankOpensByKeysShowsTheServersRowsAndFacesAndEscapeClosesItThenQuits()
+    public void RankOpensByKeysListsTheServersUsersByWinsAndChipsAndEscapeClosesItThenQuits()
     {
         StartGame(dir);
         Key(KeyCode.DownArrow);
         Key(KeyCode.RightArrow);
         Key(KeyCode.Return);
-        Transform gain = Scenes.FindPath(Misc + "RankDlg/tab0 - Gain/Scroll View").transform;
-        Assert.Equal(2, gain.childCount);
-        Assert.Equal(new[] { "雀神", "52000", "1" }, new[] { Text(gain.GetChild(0), "Label - Primary"), Text(gain.GetChild(0), "Label - Value"), Text(gain.GetChild(0), "RankNum/Label - Num") });
-        Assert.EndsWith("/face/f1.png", gain.GetChild(0).Find("Avatar").GetComponent<UITexture>().mainTexture.name);
-        Assert.Equal("UI_Texture/default_face", gain.GetChild(1).Find("Avatar").GetComponent<UITexture>().mainTexture.name);
-        Assert.Equal("财主", Text(Scenes.FindPath(Misc + "RankDlg/tab1 - Wealth/Scroll View").transform.GetChild(0), "Label - Primary"));
+        // each list is the server's users by chips or wins, the new user among them
+        foreach (string tab in new[] { "tab0 - Gain", "tab1 - Wealth" })
+        {
+            Transform list = Scenes.FindPath(Misc + "RankDlg/" + tab + "/Scroll View").transform;
+            var rows = list.Cast<Transform>().Select(r => (Text(r, "Label - Primary"), int.Parse(Text(r, "Label - Value")))).ToList();
+            Assert.Contains((MiscData.Instance().Nickname, tab.EndsWith("Wealth") ? 20000 : 0), rows);
+            Assert.Equal(rows.OrderByDescending(r => r.Item2), rows);
+            Assert.Equal("1", Text(list.GetChild(0), "RankNum/Label - Num"));
+            Assert.Equal("UI_Texture/default_face", list.GetChild(0).Find("Avatar").GetComponent<UITexture>().mainTexture.name);
+        }
         Assert.Null(Scenes.FindPath(Misc + "RankDlg/Loading"));
 
         Key(KeyCode.Escape);
