@@ -194,15 +194,16 @@ public class OnlineTests : IDisposable
         int robotChips = (int)web.Robot()["chips"];
         p.Play(80);
         Assert.True(p.Ended);
-        Engine.RunFor(3);
-        Assert.Equal("", web.Resume(uid));
+        RunUntil(() => web.Resume(uid) == "", 3);
         int chips = (int)web.User(uid)["chips"];
-        Assert.Equal(20000 + robotChips, chips + (int)web.Robot()["chips"]);
+        int reward = p.iWon ? 2000 : 0;	// task 102's, paid by the server; the game adds it when it is claimed
+        Assert.Equal(20000 + robotChips + reward, chips + (int)web.Robot()["chips"]);
         Assert.Equal(p.drawGame, chips == 20000);
-        RunUntil(() => MiscData.Instance().Chips == chips, 5);	// the game moved its chips by the result
-        if (p.iWon) Assert.Equal(chips - 20000, AppGameData.getInstance().HuData.Chips);
+        RunUntil(() => MiscData.Instance().Chips == chips - reward, 5);	// the game moved its chips by the result
+        if (p.iWon) Assert.Equal(chips - reward - 20000, AppGameData.getInstance().HuData.Chips);
+        Assert.Equal(p.iWon, !MiscData.Instance().hasTask("102"));	// the win metric moved task 102 to complete
         if (!p.drawGame)	// the result's fans are the ones the chips were settled on, at the room's 100 a fan
-            RunUntil(() => Scenes.FindPath("UI Root/MiscUICtrl/WinningDlg/Middle/MoneyCalc/Label - TotalFanDoubled")?.GetComponent<UILabel>().text == "总计: " + Math.Abs(chips - 20000) / 100 + "番", 5);
+            RunUntil(() => Scenes.FindPath("UI Root/MiscUICtrl/WinningDlg/Middle/MoneyCalc/Label - TotalFanDoubled")?.GetComponent<UILabel>().text == "总计: " + Math.Abs(chips - reward - 20000) / 100 + "番", 5);
 
         // back from a pause the lobby pings the game server; the answer keeps it from reloading
         var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
