@@ -155,6 +155,18 @@ public class AppGameData
 		}
 		LocalGameAgent.main.initGame();
 		LocalGameAgent.main.initHands(0, counts);
+		for (int tile = 16; tile < dealTiles.Count; tile++) {
+			if ((int)dealTiles[tile] > 0) {
+				layFlower(tile);
+			}
+		}
+	}
+
+	// a flower seat 0 was dealt or drew online: counted by the rules library, not held
+	public void layFlower(int tile)
+	{
+		LocalGameAgent.main.addPai(0, tile);
+		LocalGameAgent.main.playAction(0, PLAERACTIONTYPE.THROW, ref tile, 0);
 	}
 
 	// reconnect: seat 0's hand and melds (type, tile pairs) for the rules library

@@ -200,6 +200,7 @@ public class GameServer
 			data.NoDealTileIndexs[tile]--;
 			if (tile >= 16) {
 				data.Player[0].FlowerTiles.Add(tile);
+				data.layFlower(tile);
 			}
 		}
 		int kept = tiles[tiles.Count - 1];

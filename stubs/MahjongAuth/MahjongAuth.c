@@ -11,7 +11,7 @@
      4 清一色 suit tiles only                       4
      5 字一色 honours only                          8
      6 门前清 no exposed meld (concealed kong ok)   1
-     7 花牌   1 per flower the seat drew            1 each
+     7 花牌   the seat drew a flower                1
    The C# adds 8/9/10 (tian/di/ren-hu), 79 self-draw, 88 tian-ting and 101 ting itself.
    The wall is shuffled with a xorshift PRNG seeded once from MAHJONG_SEED (if set) or the clock. */
 #include <stdlib.h>
@@ -208,6 +208,7 @@ void g_addPai(int seat, int tile)
     seat &= 1;
     g.huOk[seat] = 0;
     if (tile >= 0 && tile < NT) g.hand[seat][tile]++;
+    if (tile >= 16 && tile < NT) g.flow[seat]++;
 }
 
 int g_checkCanGrab(int seat)
