@@ -25,7 +25,7 @@ public class DirectPurchaseDlgLogic : MonoBehaviour {
                 }
             }
         }
-        descLabel.text = sku == null ? Strings.getString(StringEnum.NOT_OPEN) : sku.name + " " + (sku.price / 100f) + "元";
+        descLabel.text = sku == null ? Strings.getString(StringEnum.NOT_OPEN) : sku.name + " " + (sku.price / 100) + "元";
         StartCoroutine(DelayUpdateClickableObject(Global.getDlgTouchBtn(transform)));
     }
 

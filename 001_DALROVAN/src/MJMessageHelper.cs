@@ -926,7 +926,7 @@ public class MJMessageHelper{
             ArrayList handCards = LocalGameAgent.main.getHandCards(seat);
 
             Debug.Log("==========> start checkGang");
-            if (LocalGameAgent.main.checkGang(seat,tile))
+            if (LocalGameAgent.main.checkGang(seat,-tile))
             {
                 for (int i = 0; i < handCards.Count; i++)
                 {

@@ -672,7 +672,7 @@ public class MiscData : MonoBehaviour
                 float duration = 5.0f;
                 if (JsonHelper.JsonDataContainsKey(args, "duration"))
                 {
-                    duration = float.Parse(args["duration"].ToString());
+                    duration = float.Parse(args["duration"] as string);
                 }
                 Messenger.Broadcast<string, float>("show_prompt", args["text"] as string, duration);
             }

@@ -26,7 +26,7 @@ public class PayItemLogic : MonoBehaviour {
         {
             this.nameLabel.text = this.sku.name;
             this.descLabel.text = this.sku.desc;
-            this.priceLabel.text = (this.sku.price / 100f).ToString() + "元";
+            this.priceLabel.text = (this.sku.price / 100).ToString() + "元";
             try
             {
                 TextureFetcher.Instance().Fetch(URLs.getFullURL(this.sku.iconURL),

@@ -285,9 +285,11 @@ int g_checkPeng(int seat, int tile)
     return !g.ting[seat] && tile >= 0 && tile < 16 && g.hand[seat][tile] >= 2;
 }
 
+/* tile: the other seat's discard, negated (as MJMessageHelper.combineRelationAction passes it) */
 int g_checkGang(int seat, int tile)
 {
     seat &= 1;
+    tile = -tile;
     return !g.ting[seat] && tile >= 0 && tile < 16 && g.hand[seat][tile] >= 3;
 }
 

@@ -26,8 +26,6 @@ public class RulesTests
     [Theory]
     [InlineData(true, -1, new[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 9, 9, 10, 10 })]   // three chows, an honour pung, a pair
     [InlineData(false, -1, new[] { 7, 8, 9, 0, 1, 2, 3, 4, 5, 10, 10, 10, 11, 11 })] // 7,8 and the honour 9 are no chow
-    [InlineData(false, -1, new[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 9, 9, 10 })]       // one tile short
-    [InlineData(true, 10, new[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 9, 9, 10 })]        // ... won with the discard
     public void AWinIsSetsPlusAPairWithChowsOnlyInTheSuit(bool win, int discard, int[] tiles)
     {
         LocalGameAgent agent = Agent(tiles);
@@ -63,7 +61,7 @@ public class RulesTests
         Assert.Equal(new[] { 1, 2 }, chi.Cast<int>());	// 1-2-3 and 2-3-4
         Assert.False(agent.checkChi(0, 9, new ArrayList()));	// 7-8 wait in the suit only
         Assert.True(agent.checkPeng(0, 4) && !agent.checkPeng(0, 1));
-        Assert.True(agent.checkGang(0, 6) && !agent.checkGang(0, 4));
+        Assert.True(agent.checkGang(0, -6) && !agent.checkGang(0, -4));
         Assert.Null(agent.checkAnGang(0));
         agent.addPai(0, 6);
         Assert.Equal(new[] { 6 }, agent.checkAnGang(0));

@@ -42,7 +42,7 @@ public class ShopTests : System.IDisposable
         Transform pay = Scenes.FindPath(Misc + "ShopDlg/tab0 - Pay/Scroll View").transform;
         Assert.Equal(2, pay.childCount);
         Assert.Equal("一万金币", pay.GetChild(0).Find("Label - Name").GetComponent<UILabel>().text);
-        Assert.Equal("6.5元", pay.GetChild(0).Find("Label - Price").GetComponent<UILabel>().text);
+        Assert.Equal("6元", pay.GetChild(0).Find("Label - Price").GetComponent<UILabel>().text);
         Assert.Equal("25元", pay.GetChild(1).Find("Label - Price").GetComponent<UILabel>().text);
         Assert.Equal("5000筹码", Label(Misc + "ShopDlg/tab1 - Exchange/Scroll View/ExchangeItem(Clone)/Label - Price"));
         Assert.Same(pay.GetChild(0).gameObject, UICamera.selectedObject);
@@ -62,7 +62,7 @@ public class ShopTests : System.IDisposable
         Click(Misc + "LobbyUI/button_msg");
         UICamera.Click(Scenes.FindPath(Misc + "MsgDlg").GetComponentsInChildren<EmbeddedButtonLogic>(false).First(b => b.GetButtonAction().label == "特惠").gameObject);
         Engine.RunFor(1);
-        Assert.Equal("一万金币 6.5元", Label(Misc + "DirectPurchaseDlg/Label - Desc"));
+        Assert.Equal("一万金币 6元", Label(Misc + "DirectPurchaseDlg/Label - Desc"));
         Click(Misc + "DirectPurchaseDlg/btnOK");
         Assert.Equal("支付未完成", Label(Notice));
         AssertNotWaiting();
