@@ -198,7 +198,6 @@ public class GameController : MonoBehaviour {
 		switch(state){
 		case(GameCtrlState.Practice):
 			m_isOffLine = true;
-			matchType = (int)MATCH_TYPE.Practice;
 			Messenger.Broadcast ("change_global_ui_1", GlobalUIState.GameUI);
 			curState = GameCtrlState.Practice;
 			break;

@@ -376,14 +376,6 @@ public class LocalGame
                         if (AppGameData.getInstance().Player[ROBOT_SEAT].hasFan())
                             AppGameData.getInstance().HuData.Hu.nFan += 5;
 
-                        if (actionType == PLAERACTIONTYPE.GRAB)
-                        {
-                            AppGameData.getInstance().checkTDRHu(true);
-                        }
-                        else
-                        {
-                            AppGameData.getInstance().checkTDRHu(false);
-                        }
                         AppGameData.getInstance().HuData.Double = 0;
                         int chips = AppGameData.getInstance().HuData.Hu.nFan * BASE_CHIPS_PERFAN;
                         if (AppGameData.getInstance().Player[ROBOT_SEAT].hasDouble())
@@ -395,6 +387,14 @@ public class LocalGame
                         {
                             AppGameData.getInstance().HuData.Chips = AppGameData.getInstance().Player[0].LocalChips;
                             chips = AppGameData.getInstance().HuData.Chips;
+                        }
+                        if (actionType == PLAERACTIONTYPE.GRAB)
+                        {
+                            AppGameData.getInstance().checkTDRHu(true);
+                        }
+                        else
+                        {
+                            AppGameData.getInstance().checkTDRHu(false);
                         }
                         robotHands = LocalGameAgent.main.getAIHandCards(ROBOT_SEAT);
                         robotHands = LocalGameAgent.main.getHandCards(ROBOT_SEAT);
@@ -487,7 +487,7 @@ public class LocalGame
         {
             Debug.Log("last grad tile : " + _latestGrabTile);
             AppGameData.getInstance().NoDealCount--;
-            NotifyRobot(PLAERACTIONTYPE.GRAB, -1);
+            NotifyRobot(PLAERACTIONTYPE.GRAB, _latestGrabTile);
         }else
         {
             MJMessageHelper.checkAndSendAction(PLAYER_SEAT, -1, true, true);

@@ -64,7 +64,7 @@ public class PaoMaDengCtrl : MonoBehaviour
         {
             pm.message = message;
             pm.type = 1;
-            pm.delay = delay;
+            pm.delay = 5f;
 
             lock (this)
             {

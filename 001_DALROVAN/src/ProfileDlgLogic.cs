@@ -33,7 +33,7 @@ public class ProfileDlgLogic : MonoBehaviour {
 	List<TaskData> tasks;
 
     public bool isEnemyProfile;
-    string enemyUserID = string.Empty;
+    string enemyUserID;
 
     UserDataFetcher fetcher;
 
@@ -90,7 +90,6 @@ public class ProfileDlgLogic : MonoBehaviour {
         }
 
         this.enemyUserID = id;
-        this.needFace = true;
     }
 
     public string getEnemyUserID()
