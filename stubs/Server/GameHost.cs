@@ -84,8 +84,6 @@ namespace DalrovanServer
             new Thread(() => { try { while (true) { Socket s = listener.AcceptSocket(); new Thread(() => Serve(s)) { IsBackground = true }.Start(); } } catch (Exception) { } }) { IsBackground = true }.Start();
         }
 
-        public void Stop() => listener.Stop();
-
         static byte[] Bytes(object o) { var ms = new MemoryStream(); RuntimeTypeModel.Default.Serialize(ms, o); return ms.ToArray(); }
         static T Read<T>(byte[] b) => (T)RuntimeTypeModel.Default.Deserialize(new MemoryStream(b ?? new byte[0]), null, typeof(T));
 

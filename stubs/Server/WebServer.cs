@@ -42,8 +42,6 @@ namespace DalrovanServer
             Task.Run(Loop);
         }
 
-        public void Stop() => listener.Close();
-
         // the game part (GameHost): users by uid, the robot's user, a room's bet and entry, the unfinished hand of a user
         public JsonObject Verified(string uid, string skey) { lock (this) return usersByUid.TryGetValue(uid ?? "", out JsonObject u) && (string)u["skey"] == skey ? u : null; }
         public JsonObject User(string uid) { lock (this) return usersByUid[uid]; }

@@ -22,7 +22,6 @@ namespace UnityEngine
             Engine.loads.Add(op);
             return op;
         }
-        public static void Quit() => Engine.QuitRequested = true;
     }
 
     public class AsyncOperation : YieldInstruction
@@ -57,14 +56,12 @@ namespace UnityEngine
     public sealed class Input
     {
         internal static readonly List<KeyCode> pending = new List<KeyCode>();
-        static HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        static HashSet<KeyCode> down = new HashSet<KeyCode>();
 
-        internal static void Edge() { up = down; down = new HashSet<KeyCode>(pending); pending.Clear(); }
-        internal static void Clear() { pending.Clear(); down.Clear(); up.Clear(); }
+        internal static void Edge() { down = new HashSet<KeyCode>(pending); pending.Clear(); }
+        internal static void Clear() { pending.Clear(); down.Clear(); }
 
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKey(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool anyKeyDown => down.Count > 0;
         public static bool anyKey => down.Count > 0;
         public static bool GetMouseButtonDown(int button) => false;
@@ -102,13 +99,10 @@ namespace UnityEngine
         static void Set(string key, object value) { All()[key] = value; Save(); }
 
         public static void Save() => File.WriteAllText(Path.Combine(Engine.DataPath, "PlayerPrefs.json"), JsonSerializer.Serialize(All()));
-        public static bool HasKey(string key) => All().ContainsKey(key);
         public static void DeleteKey(string key) { All().Remove(key); Save(); }
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetString(string key, string value) => Set(key, value);
         public static int GetInt(string key, int defaultValue = 0) => All().TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) =>
-            All().TryGetValue(key, out object v) ? v is float f ? f : v is int i ? i : defaultValue : defaultValue;
         public static string GetString(string key, string defaultValue = "") =>
             All().TryGetValue(key, out object v) && v is string s ? s : defaultValue;
     }
