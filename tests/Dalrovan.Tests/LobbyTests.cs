@@ -11,7 +11,7 @@ public class LobbyTests : System.IDisposable
     {
         if (server == null)
         {
-            server = new WebServer(8961);
+            server = new WebServer(OnlineTests.FreePort());	// a game server port of its own, where nothing listens
             server.Start(0);
         }
         URLs.webBase = "http://127.0.0.1:" + server.Port;

@@ -27,10 +27,7 @@ public class OnlineTests : IDisposable
     {
         if (web == null)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int gamePort = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int gamePort = FreePort();
             web = new WebServer(gamePort);
             web.Start(0);
             host = new GameHost(web) { MatchPause = 100 };
@@ -38,6 +35,15 @@ public class OnlineTests : IDisposable
         }
         URLs.webBase = "http://127.0.0.1:" + web.Port;
         return web;
+    }
+
+    internal static int FreePort()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
     }
 
     public void Dispose()

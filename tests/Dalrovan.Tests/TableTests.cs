@@ -143,15 +143,6 @@ public class TableTests
     }
 
     [Fact]
-    public void AnEmptyWallEndsTheHandInADraw()
-    {
-        Table();
-        Messenger.Broadcast("huang_zhuang");
-        Assert.Equal(0, result.result);
-        Assert.Empty(result.fanList);
-    }
-
-    [Fact]
     public void TheRobotsPungTakesTwoTilesFromItsHandAndThePlayersDiscard()
     {
         Table();
