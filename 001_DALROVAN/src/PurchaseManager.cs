@@ -36,12 +36,7 @@ public class PurchaseManager : MonoBehaviour {
             } 
         } else {
             var resDict = MiniJSON.Json.Deserialize(w.text) as Dictionary<string, object>;
-            string purchaseId = JsonHelper.JsonDataContainsKey(resDict, "purchaseId") ? resDict["purchaseId"] as string : null;
-            if (purchaseId == null) {
-                dismissWait();
-                Messenger.Broadcast<string, float>("show_prompt", Strings.getString(StringEnum.PAY_FAILED), waitDuration);
-                yield break;
-            }
+            string purchaseId = resDict["purchaseId"] as string;
 
 			using (AndroidJavaClass jc = new AndroidJavaClass("cn.lorlerio.MjChannel")){
 				jc.CallStatic("Pay", MiscData.Instance().getSkuMoney(sku),

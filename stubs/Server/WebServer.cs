@@ -144,7 +144,7 @@ namespace DalrovanServer
                 case "POST /user/updtmtrc":
                     return UpdateMetrics(user, args);
                 case "GET /iap/newpurchase":
-                    if (path.Length < 3 || !data["skus"].AsArray().Any(x => (string)x["id"] == path[2])) return new JsonObject { ["status"] = 1 };
+                    if (path.Length < 3 || !data["skus"].AsArray().Any(x => (string)x["id"] == path[2])) break;	// an unknown sku: 404
                     return new JsonObject { ["purchaseId"] = "P" + ++purchases };
             }
             status = 404;

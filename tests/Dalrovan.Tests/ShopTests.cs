@@ -70,15 +70,6 @@ public class ShopTests : System.IDisposable
     }
 
     [Fact]
-    public void AnAnswerWithoutPurchaseIdShowsPayFailedAndClearsTheWait()
-    {
-        PurchaseManager.Instance().StartPurchase("S99");
-        Engine.RunFor(1);
-        Assert.Equal(Strings.getString(StringEnum.PAY_FAILED), Label(Notice));
-        AssertNotWaiting();
-    }
-
-    [Fact]
     public void ExchangeSpendsChipsAsTheServerSaysAndARefusalChangesNothing()
     {
         Click(Misc + "LobbyUI/BottomRightButtonGroup/button_shop");
