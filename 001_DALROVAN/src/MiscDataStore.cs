@@ -322,84 +322,60 @@ public class MiscDataStore : MonoBehaviour
         return p;
     }
 
-    public IEnumerator FetchRankData()
+    // a GET whose JSON answer, if any, is read by read
+    IEnumerator Fetch(string path, Action<Dictionary<string, object>> read)
     {
-        WWW w = Get("/rank");
+        WWW w = Get(path);
         yield return w;
         Dictionary<string, object> d = Parse(w);
-        if (d == null)
-            yield break;
-        rankDataDict = new Dictionary<string, List<RankData>>();
-        foreach (string key in new string[] { "gain", "wealth", "champion" })
+        if (d != null)
+            read(d);
+    }
+
+    static List<T> Rows<T>(Dictionary<string, object> d, string key, Func<IDictionary, T> row)
+    {
+        List<T> rows = new List<T>();
+        foreach (object o in JsonHelper.GetList(d, key))
+            rows.Add(row(o as IDictionary));
+        return rows;
+    }
+
+    public IEnumerator FetchRankData()
+    {
+        return Fetch("/rank", (Dictionary<string, object> d) =>
         {
-            List<RankData> rows = new List<RankData>();
-            foreach (object o in JsonHelper.GetList(d, key))
+            rankDataDict = new Dictionary<string, List<RankData>>();
+            foreach (string key in new string[] { "gain", "wealth", "champion" })
             {
-                IDictionary r = o as IDictionary;
-                RankData rd = new RankData();
-                rd.name = JsonHelper.GetString(r, "name");
-                rd.value = JsonHelper.GetString(r, "value");
-                rd.faceURL = JsonHelper.GetString(r, "face");
-                rows.Add(rd);
+                rankDataDict[key] = Rows(d, key, (IDictionary r) => new RankData { name = JsonHelper.GetString(r, "name"),
+                    value = JsonHelper.GetString(r, "value"), faceURL = JsonHelper.GetString(r, "face") });
             }
-            rankDataDict[key] = rows;
-        }
-        rankDataReady = true;
+            rankDataReady = true;
+        });
     }
 
     public IEnumerator FetchEventData()
     {
-        WWW w = Get("/events");
-        yield return w;
-        Dictionary<string, object> d = Parse(w);
-        if (d == null)
-            yield break;
-        eventDataList = new List<EventData>();
-        foreach (object o in JsonHelper.GetList(d, "events"))
+        return Fetch("/events", (Dictionary<string, object> d) =>
         {
-            IDictionary e = o as IDictionary;
-            EventData ev = new EventData();
-            ev.title = JsonHelper.GetString(e, "title");
-            ev.content = JsonHelper.GetString(e, "content");
-            ev.timeStamp = JsonHelper.GetInt(e, "timeStamp");
-            eventDataList.Add(ev);
-        }
-        eventDataReady = true;
+            eventDataList = Rows(d, "events", (IDictionary e) => new EventData { title = JsonHelper.GetString(e, "title"),
+                content = JsonHelper.GetString(e, "content"), timeStamp = JsonHelper.GetInt(e, "timeStamp") });
+            eventDataReady = true;
+        });
     }
 
     public IEnumerator FetchShopData()
     {
-        WWW w = Get("/shop");
-        yield return w;
-        Dictionary<string, object> d = Parse(w);
-        if (d == null)
-            yield break;
-        skus = new List<Sku>();
-        foreach (object o in JsonHelper.GetList(d, "skus"))
+        return Fetch("/shop", (Dictionary<string, object> d) =>
         {
-            IDictionary s = o as IDictionary;
-            Sku sku = new Sku();
-            sku.id = JsonHelper.GetString(s, "id");
-            sku.name = JsonHelper.GetString(s, "name");
-            sku.desc = JsonHelper.GetString(s, "desc");
-            sku.iconURL = JsonHelper.GetString(s, "iconURL");
-            sku.price = JsonHelper.GetInt(s, "price");
-            sku.hidden = JsonHelper.GetBool(s, "hidden");
-            skus.Add(sku);
-        }
-        exchangeItemList = new List<ExchangeItem>();
-        foreach (object o in JsonHelper.GetList(d, "exchange"))
-        {
-            IDictionary x = o as IDictionary;
-            ExchangeItem item = new ExchangeItem();
-            item.id = JsonHelper.GetString(x, "id");
-            item.name = JsonHelper.GetString(x, "name");
-            item.desc = JsonHelper.GetString(x, "desc");
-            item.price = JsonHelper.GetInt(x, "price");
-            item.hidden = JsonHelper.GetBool(x, "hidden");
-            exchangeItemList.Add(item);
-        }
-        shopDataReady = true;
+            skus = Rows(d, "skus", (IDictionary s) => new Sku { id = JsonHelper.GetString(s, "id"), name = JsonHelper.GetString(s, "name"),
+                desc = JsonHelper.GetString(s, "desc"), iconURL = JsonHelper.GetString(s, "iconURL"), price = JsonHelper.GetInt(s, "price"),
+                hidden = JsonHelper.GetBool(s, "hidden") });
+            exchangeItemList = Rows(d, "exchange", (IDictionary x) => new ExchangeItem { id = JsonHelper.GetString(x, "id"),
+                name = JsonHelper.GetString(x, "name"), desc = JsonHelper.GetString(x, "desc"), price = JsonHelper.GetInt(x, "price"),
+                hidden = JsonHelper.GetBool(x, "hidden") });
+            shopDataReady = true;
+        });
     }
 
     // tasks

@@ -254,12 +254,7 @@ namespace DalrovanServer
                 case "ting":
                     tile = v[0];
                     if (g_playAction(0, THROW, ref tile, 0) == 0) break;
-                    if (type == "ting") { g_playAction(0, TING, ref tile, 0); t.ting[0] = true; t.tianTing[0] = OnTable(t) == (t.dealer == 0 ? 0 : 1); }
-                    t.thrown[0].Add(tile);
-                    t.lastThrow = tile;
-                    t.turn = 1;
-                    t.lastPos = 0;
-                    t.lastAction[0] = Act(type, tile);
+                    Discarded(t, 0, tile, type == "ting");
                     Send(t.socket, GameMsgId.MSGID_RES_PLAY_ACTION, new ResPlayAction());
                     Robot(t, THROW, tile);
                     return;
@@ -306,15 +301,21 @@ namespace DalrovanServer
             t.lastAction[seat] = Act(type, meld[0]);
         }
 
+        // a seat's discard (with its ting, when ready) is on the table; the other seat is next
+        static void Discarded(Table t, int seat, int tile, bool ready)
+        {
+            if (ready) { g_playAction(seat, TING, ref tile, 0); t.ting[seat] = true; t.tianTing[seat] = OnTable(t) == (t.dealer == seat ? 0 : 1); }
+            t.thrown[seat].Add(tile);
+            t.lastThrow = tile;
+            t.turn = 1 - seat;
+            t.lastPos = seat;
+            t.lastAction[seat] = Act(ready ? "ting" : "throw", tile);
+        }
+
         void RobotThrow(Table t, int tile, bool ready)
         {
             g_playAction(1, THROW, ref tile, 0);
-            if (ready) { g_playAction(1, TING, ref tile, 0); t.ting[1] = true; t.tianTing[1] = OnTable(t) == (t.dealer == 1 ? 0 : 1); }
-            t.thrown[1].Add(tile);
-            t.lastThrow = tile;
-            t.turn = 0;
-            t.lastPos = 1;
-            t.lastAction[1] = Act(ready ? "ting" : "throw", tile);
+            Discarded(t, 1, tile, ready);
             Event(t, ready ? new JsonObject { ["type"] = "action", ["data"] = Act("ting", tile) } : Act("throw", tile));
         }
 
