@@ -150,11 +150,12 @@ namespace DalrovanServer
             {
                 case GameMsgId.MSGID_REQ_INIT_PLAY:
                     bool resume = t != null && t.inHand;
-                    if (!resume && web.Field(Read<ReqInitPlay>(inner).roomId) != null) { JoinMatch(s, uid, Read<ReqInitPlay>(inner).roomId); break; }
                     if (!resume)
                     {
                         string room = Read<ReqInitPlay>(inner).roomId;
-                        if ((int)web.User(uid)["chips"] < web.RoomEntry(room)) { Send(s, GameMsgId.MSGID_RES_INIT_PLAY, new ResInitPlay { ret = (int)GameRetCode.ERR_NO_CHIPS }); break; }
+                        JsonNode field = web.Field(room);	// a match field, else a room
+                        if ((int)web.User(uid)["chips"] < (field != null ? (int)field["entry"] : web.RoomEntry(room))) { Send(s, GameMsgId.MSGID_RES_INIT_PLAY, new ResInitPlay { ret = (int)GameRetCode.ERR_NO_CHIPS }); break; }
+                        if (field != null) { JoinMatch(s, uid, room); break; }
                         t = tables[uid] = new Table { uid = uid, instId = "G" + ++instances, room = room, users = new[] { web.User(uid), web.Robot() }, bet = web.RoomBet(room) };
                     }
                     t.socket = s;
@@ -443,9 +444,7 @@ namespace DalrovanServer
         void JoinMatch(Socket s, string uid, string field)
         {
             JsonObject user = web.User(uid);
-            int entry = (int)web.Field(field)["entry"];
-            if ((int)user["chips"] < entry) { Send(s, GameMsgId.MSGID_RES_INIT_PLAY, new ResInitPlay { ret = (int)GameRetCode.ERR_NO_CHIPS }); return; }
-            lock (web) user["chips"] = (int)user["chips"] - entry;
+            lock (web) user["chips"] = (int)user["chips"] - (int)web.Field(field)["entry"];
             tables.Remove(uid);
             Match m = matches[uid] = new Match { id = "M" + ++instances, uid = uid, field = field, socket = s };
             m.slots[0][0] = uid;
