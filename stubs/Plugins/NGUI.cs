@@ -197,10 +197,14 @@ public class UICamera : MonoBehaviour
         Notify(go, "OnClick", null);
     }
 
+    // Return presses the selected object on its key-down and clicks it on the release, a frame later.
+    GameObject pressed;
+
     void Update()
     {
         if (FindObjectOfType<UICamera>() != this) return;
-        if (Input.GetKeyDown(KeyCode.Return)) Notify(selected, "OnClick", null);
+        if (pressed != null && !Input.GetKeyDown(KeyCode.Return)) { Notify(pressed, "OnClick", null); pressed = null; }
+        if (Input.GetKeyDown(KeyCode.Return)) pressed = selected;
         foreach (KeyCode k in arrows)
             if (Input.GetKeyDown(k)) Notify(selected, "OnKey", k);
     }

@@ -71,28 +71,26 @@ public class DialogTests : System.IDisposable
     {
         StartGame(dir);
         Assert.Equal("1", LobbyTests.Label(Misc + "LobbyUI/button_msg/Indicator/Label"));
-        // by keys: down to the lobby's row of buttons, right along it to the message button at its end
-        Key(KeyCode.DownArrow);
-        for (int i = 0; i < 5; i++)
-            Key(KeyCode.RightArrow);
-        Key(KeyCode.Return);
+        Click(Misc + "LobbyUI/button_msg");
         Transform list = Scenes.FindPath(Misc + "MsgDlg/Scroll View").transform;
         Assert.Equal(new[] { "公告", "欢迎" }, list.Cast<Transform>().Select(t => Text(t, "Label - Primary")).OrderBy(s => s));
         Assert.Null(Scenes.FindPath(Misc + "LobbyUI/button_msg/Indicator"));
 
-        // a GET whose answer is a PROMPT, down from the close button and left from 特惠: the dialog closes, the
-        // notice shows, and the lobby's keys answer again
+        // a GET whose answer is a PROMPT, by keys down to the close button, down and left from 特惠: the dialog closes,
+        // the notice shows, and the lobby's keys answer again
+        Key(KeyCode.DownArrow);
         Key(KeyCode.DownArrow);
         Key(KeyCode.LeftArrow);
         Assert.Equal("问候", UICamera.selectedObject.GetComponent<EmbeddedButtonLogic>().GetButtonAction().label);
         Key(KeyCode.Return);
         Assert.Null(Scenes.FindPath(Misc + "MsgDlg"));
-        Key(KeyCode.LeftArrow);
-        Assert.Equal("button_self_avator", UICamera.selectedObject.name);
+        Key(KeyCode.DownArrow);
+        Assert.Equal("button_event", UICamera.selectedObject.name);
         // (the notice queue is static: notices of earlier starts may still be ahead)
         for (int i = 0; i < 30 && LobbyTests.Label("UI Root/PaoMaDeng/gonggao/Label") != "你好"; i++)
             Engine.RunFor(1);
         Assert.Equal("你好", LobbyTests.Label("UI Root/PaoMaDeng/gonggao/Label"));
+        Assert.Equal(GameCtrlState.Lobby, (Singleton.getInstance(ClassName.GAME_CONTROLLER) as GameController).curState);	// the OK is the button's only
     }
 
     [Fact]
@@ -164,15 +162,20 @@ public class DialogTests : System.IDisposable
         StartGame(dir);
         FingerGestures.Tap(Scenes.FindPath("Lobby/pizza_main/practice"));
         GameController gc = Singleton.getInstance(ClassName.GAME_CONTROLLER) as GameController;
-        // by keys as soon as the deal is done (before the robot's first discard can offer an action)
-        for (int i = 0; i < 600 && !MiscData.Instance().BackButtonClickable; i++)
+        GameModel gm = Singleton.getInstance("GameModel") as GameModel;
+        // by keys on the player's turn, a tile picked
+        for (int i = 0; i < 1800 && !(MiscData.Instance().BackButtonClickable && gm.m_threadState == ThreadState.pick && gm.getHands(0).Count % 3 == 2); i++)
             Engine.Frame();
+        int tiles = gm.getHands(0).Count;
         Key(KeyCode.Escape, 0.1f);
         Assert.Equal("你确定要中途退出游戏吗？", LobbyTests.Label(Misc + "ModalDlg/ExitInfo"));
         Key(KeyCode.RightArrow, 0.1f);
         Key(KeyCode.Return, 0.1f);
         Assert.Null(Scenes.FindPath(Misc + "ModalDlg"));
         Assert.Equal(GameCtrlState.Practice, gc.curState);
+        Assert.Equal(tiles, gm.getHands(0).Count);	// 取消 only closes the dialog
+        Key(KeyCode.Return, 0.1f);
+        Assert.Equal(tiles - 1, gm.getHands(0).Count);
 
         // the table's keys answer again: Escape asks once more
         Key(KeyCode.Escape, 0.1f);
