@@ -273,7 +273,7 @@ namespace DalrovanServer
                 case "gang":
                     tile = v.Count == 3 ? tile : v[0];
                     if (g_playAction(0, v.Count == 4 ? ANGANG : MINGGANG, ref tile, 0) == 0) break;
-                    if (v.Count == 3) t.thrown[1].RemoveAt(t.thrown[1].Count - 1);
+                    if (v.Count == 3) Claim(t.thrown[1]);
                     t.combos[0].RemoveAll(c => c.Length == 3 && c[0] == tile && c[1] == tile);
                     t.combos[0].Add(v.Count == 4 ? new[] { -tile, -tile, -tile, -tile } : new[] { tile, tile, tile, tile });
                     t.lastAction[0] = Act("gang", tile);
@@ -293,10 +293,13 @@ namespace DalrovanServer
             Send(t.socket, GameMsgId.MSGID_RES_PLAY_ACTION, new ResPlayAction { ret = (int)GameRetCode.ERR_PLAY_ACTION });
         }
 
+        // a claimed discard stays in the thrower's list, negative as the game's snapshot reader drops it (~tile: face 0 too)
+        static void Claim(List<int> thrown) => thrown[thrown.Count - 1] = ~thrown[thrown.Count - 1];
+
         // a seat claimed the other's last discard
         void Claimed(Table t, int seat, string type, int[] meld)
         {
-            t.thrown[1 - seat].RemoveAt(t.thrown[1 - seat].Count - 1);
+            Claim(t.thrown[1 - seat]);
             t.combos[seat].Add(meld);
             t.turn = t.lastPos = seat;
             t.lastAction[seat] = Act(type, meld[0]);
@@ -364,7 +367,7 @@ namespace DalrovanServer
         }
 
         // tiles put on the table (discards and melds), as AppGameData counts them for tian ting and tian/di/ren hu
-        static int OnTable(Table t) => t.thrown.Sum(x => x.Count) + t.combos.Sum(x => x.Count);
+        static int OnTable(Table t) => t.thrown.Sum(x => x.Count(tile => tile >= 0)) + t.combos.Sum(x => x.Count);
 
         // the hand's end: winner seat (-1 drawn hand); the fans as the game's practice side counts them (the library's, ting,
         // self-draw, tian/di/ren hu, 5 for flower 16, a double for flower 17), the room's bet and the doubles, settled in the users' data

@@ -119,9 +119,9 @@ public class OnlineTests : IDisposable
     // the player as the table would play: the robot's choice of tile goes out (through the table, once it frees the tiles), a win offered is taken
     internal class Player
     {
-        public int dealer = -1, picks;
+        public int dealer = -1, picks, robotThrows;
         public string robotHu;
-        public bool drawGame, iWon, free;
+        public bool drawGame, iWon, free, claim, claimed;	// claim: a peng or chi of the robot's first discard is taken
         public Action next;
 
         public Player()
@@ -129,7 +129,13 @@ public class OnlineTests : IDisposable
             Messenger.AddListener<int, ArrayList>("show_zhuang_icon_2", (seat, ids) => { dealer = seat; if (seat == 0) next = () => Answer("", -1); });
             Messenger.AddListener<int, string>("ext_check_action_2", (seat, json) => next = () => Answer(json, -1));
             Messenger.AddListener<int, ArrayList, string>("pick_tile_res_3", (seat, ids, json) => { if (seat == 0) { picks++; next = () => Answer(json, (int)ids[ids.Count - 1]); } });
-            Messenger.AddListener<int, int, string>("on_discard_tile_req_3", (seat, tile, json) => { if (json.Contains("\"hu\"")) next = () => Hu(); else if (json.Contains("\"actions\"")) next = () => MJMessageHelper.sendPassToServer(LocalGameAgent.PASS); });
+            Messenger.AddListener<int, int, string>("on_discard_tile_req_3", (seat, tile, json) =>
+            {
+                robotThrows++;
+                if (json.Contains("\"hu\"")) next = () => Hu();
+                else if (claim && robotThrows == 1 && (json.Contains("\"peng\"") || json.Contains("\"chi\""))) next = () => Claim();
+                else if (json.Contains("\"actions\"")) next = () => MJMessageHelper.sendPassToServer(LocalGameAgent.PASS);
+            });
             Messenger.AddListener<int, string>("enemy_action_result_2", (seat, json) => { if (json.Contains("\"hu\"")) robotHu = json; });
             Messenger.AddListener("huang_zhuang", () => drawGame = true);
             Messenger.AddListener("unlock_tile_touch", () => free = true);
@@ -142,6 +148,19 @@ public class OnlineTests : IDisposable
         {
             iWon = true;
             new GameObject("hu").AddComponent<HuAction>().gameObject.SendMessage("OnClick");	// the table's hu button
+        }
+
+        // the table's peng or chi button, then the first of the chows offered
+        void Claim()
+        {
+            GameObject button = GameObject.Find("Main Camera").GetComponent<UIView>().uiActions.Cast<GameObject>()
+                .FirstOrDefault(b => b.activeSelf && b.GetComponent<ActionInfo>().actionType is "peng" or "chi");
+            if (button == null) { next = () => Claim(); return; }
+            FingerGestures.Tap(button);
+            Engine.Frame();
+            ArrayList choices = GameObject.Find("Table").GetComponent<TileChooseView>().uiChoose;
+            if (choices.Count > 0) FingerGestures.Tap((choices[0] as GameObject).transform.GetChild(0).gameObject);
+            claimed = true;
         }
 
         void Answer(string json, int drawn)
@@ -222,9 +241,21 @@ public class OnlineTests : IDisposable
     {
         string dir = Directory.CreateTempSubdirectory("dalrovan").FullName;
         Player p = Enter(dir);
-        p.Play(20, () => p.picks > 0);	// until the player's first pick: its turn, after a discard
-        Assert.False(p.Ended);
+        // hands until one where the player claims the robot's first discard, its only one on the table; the quit comes on
+        // the player's turn after the claim
+        for (int i = 0; i < 30 && !p.claimed; i++)
+        {
+            p.claim = true;
+            p.Play(80, () => p.claimed);
+            if (p.claimed) break;
+            RunUntil(() => Scenes.FindPath("UI Root/MiscUICtrl/WinningDlg")?.activeInHierarchy == true, 10);
+            p = new Player();
+            Engine.PressKey(KeyCode.Return);	// the next hand
+            RunUntil(() => p.dealer >= 0);
+        }
+        Assert.True(p.claimed);
         Engine.RunFor(2);
+        Assert.Equal(2, LocalGameAgent.main.getHandCards(0).Cast<int>().Sum() % 3);
         int[] hand = LocalGameAgent.main.getHandCards(0).Cast<int>().ToArray();
         int flowers = AppGameData.getInstance().Player[0].FlowerTiles.Count;
         int[] robotFlowers = AppGameData.getInstance().Player[1].FlowerTiles.ToArray();
