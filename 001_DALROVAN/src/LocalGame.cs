@@ -443,6 +443,7 @@ public class LocalGame
         Debug.Log("grab tile : " + _latestGrabTile);
         Debug.Log("dealerSeat : " + AppGameData.getInstance()._dealerSeat);
         LocalGameAgent.main.addPai(AppGameData.getInstance()._dealerSeat, _latestGrabTile);
+        AppGameData.getInstance().LastActionSeat = AppGameData.getInstance()._dealerSeat;
 
         MessageBase mbInitCard = new MessageBase();
         mbInitCard._messageName = "Game.Message.initcard";
