@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static LobbyTests;
@@ -163,9 +164,29 @@ public class DialogTests : System.IDisposable
         FingerGestures.Tap(Scenes.FindPath("Lobby/pizza_main/practice"));
         GameController gc = Singleton.getInstance(ClassName.GAME_CONTROLLER) as GameController;
         GameModel gm = Singleton.getInstance("GameModel") as GameModel;
-        // by keys on the player's turn, a tile picked
-        for (int i = 0; i < 1800 && !(MiscData.Instance().BackButtonClickable && gm.m_threadState == ThreadState.pick && gm.getHands(0).Count % 3 == 2); i++)
+        // by keys to a plain turn of the player's, a tile picked: an offer is passed (Escape), a hu taken, the dealer's first
+        // turn (init, after a passed offer) discarded, each at once, so that no turn runs into the auto play (托管)
+        TVController tv = GameObject.Find("Main Camera").GetComponent<TVController>();
+        FieldInfo tvState = typeof(TVController).GetField("curState", BindingFlags.NonPublic | BindingFlags.Instance);
+        for (int i = 0; i < 3600; i++)
+        {
             Engine.Frame();
+            string state = tvState.GetValue(tv).ToString();
+            if (!MiscData.Instance().BackButtonClickable || gm.TrustRobot)
+                continue;
+            if (state == "ChooseAction")
+                Key(KeyCode.Escape, 0.1f);
+            else if (state == "winOrDouble")
+            {
+                Key(KeyCode.RightArrow, 0.1f);
+                Key(KeyCode.Return, 0.1f);
+            }
+            else if (state == "Picking" && gm.getHands(0).Count % 3 == 2 && gm.m_threadState == ThreadState.init)
+                Key(KeyCode.Return, 0.1f);
+            else if (state == "Picking" && gm.getHands(0).Count % 3 == 2 && gm.m_threadState == ThreadState.pick)
+                break;
+        }
+        Assert.False(gm.TrustRobot);
         int tiles = gm.getHands(0).Count;
         Key(KeyCode.Escape, 0.1f);
         Assert.Equal("你确定要中途退出游戏吗？", LobbyTests.Label(Misc + "ModalDlg/ExitInfo"));
