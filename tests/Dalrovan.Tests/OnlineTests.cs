@@ -163,9 +163,22 @@ public class OnlineTests : IDisposable
             claimed = true;
         }
 
+        // the table's pass button (qi), once the kong offered on the drawn tile shows: the offer keeps the tiles locked
+        bool Pass()
+        {
+            GameObject drawn = (Singleton.getInstance("GameModel") as GameModel).m_curPickTile;
+            var buttons = GameObject.Find("Main Camera").GetComponent<UIView>().uiActions.Cast<GameObject>().Where(b => b.activeSelf).Select(b => b.GetComponent<ActionInfo>()).ToList();
+            if (!buttons.Any(b => b.actionType == "gang" && b.thrownTile == drawn)) return false;
+            GameObject button = buttons.First(b => b.actionType == "qi").gameObject;
+            FingerGestures.Tap(button);
+            Engine.Frame();
+            return true;
+        }
+
         void Answer(string json, int drawn)
         {
             if (json.Contains("\"hu\"")) { Hu(); return; }
+            if (json.Contains("\"gang\"") && !Pass()) { next = () => Answer(json, drawn); return; }
             var ai = new AIACTION();	// the tile the library's robot would let go
             LocalGameAgent.main.doAIAction(0, PLAERACTIONTYPE.GRAB, drawn, ref ai);
             Throw(ai.type == AI_ACTION_TYPE.DISCARD || ai.type == AI_ACTION_TYPE.READY ? ai.tile1 : LocalGameAgent.main.getHandCards(0).Cast<int>().ToList().FindIndex(n => n > 0));
@@ -243,7 +256,7 @@ public class OnlineTests : IDisposable
         Player p = Enter(dir);
         // hands until one where the player claims the robot's first discard, its only one on the table; the quit comes on
         // the player's turn after the claim
-        for (int i = 0; i < 30 && !p.claimed; i++)
+        for (int i = 0; i < 100 && !p.claimed; i++)
         {
             p.claim = true;
             p.Play(80, () => p.claimed);
