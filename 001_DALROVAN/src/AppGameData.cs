@@ -146,6 +146,7 @@ public class AppGameData
 	public void startGame(ArrayList dealTiles, ArrayList flowerTiles, int dealerSeat)
 	{
 		_dealerSeat = dealerSeat == mySeat ? 0 : 1;
+		LastActionSeat = _dealerSeat;	// the dealer's 14th tile is its draw: a win on it is a self-draw
 		ArrayList counts = new ArrayList();
 		for (int i = 0; i < LocalGameAgent.MAX_TILE_TYPE; i++) {
 			counts.Add(i < 16 && i < dealTiles.Count ? (int)dealTiles[i] : 0);
