@@ -73,7 +73,8 @@ namespace DalrovanServer
         public GameHost(WebServer web)
         {
             this.web = web;
-            web.Resume = uid => { lock (this) return tables.TryGetValue(uid, out Table t) && t.inHand ? t.instId : ""; };
+            // one lock for both parts, the web server's: its lobby asks here for a hand, the game part reads its users
+            web.Resume = uid => { lock (web) return tables.TryGetValue(uid, out Table t) && t.inHand ? t.instId : ""; };
         }
 
         public void Start(int port)
@@ -120,7 +121,7 @@ namespace DalrovanServer
                     var id = (GameMsgId)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(header, 4));
                     byte[] inner = Read<Message>(body).body;
                     Console.WriteLine("game " + id);
-                    lock (this)
+                    lock (web)
                     {
                         if (id == GameMsgId.MSGID_REQ_VERIFY)
                         {
@@ -135,7 +136,7 @@ namespace DalrovanServer
                 }
             }
             catch (Exception e) { Console.WriteLine(e); }
-            lock (this)
+            lock (web)
             {
                 foreach (Table t in tables.Values) if (t.socket == s) t.socket = null;
                 foreach (Match m in matches.Values.Where(m => m.socket == s).ToList()) { matches.Remove(m.uid); tables.Remove(m.uid); }
@@ -432,7 +433,7 @@ namespace DalrovanServer
             return new JsonObject { ["seats"] = seats, ["dealer"] = t.dealer, ["turn"] = t.turn, ["lastActionPos"] = t.lastPos };
         }
 
-        void Later(Action a) => new Thread(() => { Thread.Sleep(MatchPause); lock (this) a(); }) { IsBackground = true }.Start();
+        void Later(Action a) => new Thread(() => { Thread.Sleep(MatchPause); lock (web) a(); }) { IsBackground = true }.Start();
 
         bool Live(Match m) => matches.TryGetValue(m.uid, out Match now) && now == m;
 
