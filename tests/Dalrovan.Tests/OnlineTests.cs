@@ -262,6 +262,11 @@ public class OnlineTests : IDisposable
             p.Play(80, () => p.claimed);
             if (p.claimed) break;
             RunUntil(() => Scenes.FindPath("UI Root/MiscUICtrl/WinningDlg")?.activeInHierarchy == true, 10);
+            if (MiscData.Instance().Chips <= 0)	// out of chips the game asks to leave: a new player
+            {
+                p = Enter(dir = Directory.CreateTempSubdirectory("dalrovan").FullName);
+                continue;
+            }
             p = new Player();
             Engine.PressKey(KeyCode.Return);	// the next hand
             RunUntil(() => p.dealer >= 0);
