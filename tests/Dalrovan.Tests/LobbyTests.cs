@@ -26,12 +26,18 @@ public class LobbyTests : System.IDisposable
     internal static void StartGame(string dataPath)
     {
         Engine.Reset();
+        FreshNetworkQueue();
         Messenger.Cleanup();
         Engine.DataPath = dataPath;
         Scenes.Register();
         Engine.LoadLevel(0);
         Engine.RunFor(3);
     }
+
+    // a start after Engine.Reset is a new process, where the network's shared operation queue is empty: an operation whose
+    // dispatch the reset dropped never completes, and every message after it, in any later test, would wait behind it
+    internal static void FreshNetworkQueue() => typeof(DALROVAN.Network.OperationQueue).GetField("_sharedQueue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+        .SetValue(null, new DALROVAN.Network.OperationQueue());
 
     internal static string Label(string path)
     {

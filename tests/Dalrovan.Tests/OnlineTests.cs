@@ -73,6 +73,7 @@ public class OnlineTests : IDisposable
     public void ARequestAndAReplyGoThroughConnectionWithItsFraming()
     {
         Engine.Reset();
+        LobbyTests.FreshNetworkQueue();
         Messenger.Cleanup();
         new GameObject("Dispatcher").AddComponent<Dispatcher>();
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -280,6 +281,7 @@ public class OnlineTests : IDisposable
 
         ReConnData mine = null, other = null;
         Engine.Reset();
+        LobbyTests.FreshNetworkQueue();
         Messenger.Cleanup();
         Engine.DataPath = dir;
         Scenes.Register();
