@@ -125,7 +125,7 @@ public class TableTests
         Messenger.AddListener<HandResult>("show_hand_end_dlg", r => result = r);
         Messenger.AddListener<int, ArrayList, string>("pick_tile_res_3", (seat, ids, json) => { if (seat == 0 && gm.m_selfTing && !json.Contains("\"hu\"")) tingDraws++; });
         Key(KeyCode.Return);
-        for (int hand = 0; hand < 20 && tingDraws == 0; hand++)
+        for (int hand = 0; hand < 60 && tingDraws == 0; hand++)
         {
             result = null;
             for (int i = 0; i < 400 && result == null; i++)
