@@ -44,6 +44,9 @@ public class TableTests
         Engine.Frame();
     }
 
+    // the table holds the messages while a move (the drawn tile's) runs
+    static bool Held() => (bool)typeof(MessageDispatcher).GetField("paused", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(MessageDispatcher.Instance());
+
     // one input as a player would give it: hu, an offered action, a chi/kong choice, or a discard (a ting tile when ting
     // was chosen); with keys, hu and a ting offered alone go by the TV keys, and after ting the drawn tiles are left to auto play
     static void Play(bool keys = false)
@@ -68,7 +71,7 @@ public class TableTests
             Tap(actions[actions.Count - 1] as GameObject);
         else if (choices.Count > 0)
             Tap((choices[0] as GameObject).transform.GetChild(0).gameObject);
-        else if (hands.Count % 3 == 2 && !(keys && gm.m_selfTing))
+        else if (hands.Count % 3 == 2 && !(keys && gm.m_selfTing) && !Held())	// once the drawn tile has landed and its offers show
         {
             GameObject tile = gm.m_curPickTile != null && hands.Contains(gm.m_curPickTile) ? gm.m_curPickTile : hands[hands.Count - 1] as GameObject;
             if (gm.m_threadState == ThreadState.tingSelect)
