@@ -40,7 +40,6 @@ public class MatchTests : IDisposable
     [Fact]
     public void TheMatchItemJoinsFillsTheBracketAndIsPlayedToItsEnd()
     {
-        Environment.SetEnvironmentVariable("MAHJONG_SEED", "20261212");
         LobbyTests.StartGame(Directory.CreateTempSubdirectory("dalrovan").FullName);
         RunUntil(() => DALROVAN.Game.Game.current != null);
         string uid = MiscData.Instance().getUid();

@@ -18,7 +18,6 @@ public class OnlineTests : IDisposable
 
     public OnlineTests()
     {
-        Environment.SetEnvironmentVariable("MAHJONG_SEED", "20261212");
         Servers();
     }
 

@@ -14,7 +14,6 @@ public class PracticeHandTests
     // the objects of the path as the program joins them; practice (matchType -1) with a room
     public static void Table()
     {
-        Environment.SetEnvironmentVariable("MAHJONG_SEED", "20261211");
         Engine.Reset();
         Messenger.Cleanup();
         MessageDispatcher.Instance().Clear();

@@ -71,7 +71,7 @@ public class TableTests
             Tap(actions[actions.Count - 1] as GameObject);
         else if (choices.Count > 0)
             Tap((choices[0] as GameObject).transform.GetChild(0).gameObject);
-        else if (hands.Count % 3 == 2 && !(keys && gm.m_selfTing) && !Held())	// once the drawn tile has landed and its offers show
+        else if (hands.Count % 3 == 2 && !(keys && gm.m_selfTing) && (!Held() || gm.m_threadState == ThreadState.tingSelect))	// once the drawn tile has landed and its offers show, or a ting is chosen (an offer holds the messages until its answer)
         {
             GameObject tile = gm.m_curPickTile != null && hands.Contains(gm.m_curPickTile) ? gm.m_curPickTile : hands[hands.Count - 1] as GameObject;
             if (gm.m_threadState == ThreadState.tingSelect)
