@@ -1,5 +1,5 @@
 // Queue of server-side game messages for the table; GameProxy ticks it and one message is handed to its named listener per tick,
-// none while paused or while a move TableView started has not yet ended with its continueMsg.
+// none while paused, while a move TableView started has not yet ended with its continueMsg, or while the player's claim is held.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -12,6 +12,7 @@ public class MessageDispatcher
 	Dictionary<string, Action<MessageBase>> listeners = new Dictionary<string, Action<MessageBase>>();
 	bool paused;
 	int moves;
+	Func<bool> claimLaid;
 
 	public static MessageDispatcher Instance()
 	{
@@ -33,9 +34,10 @@ public class MessageDispatcher
 
 	public void OnTick()
 	{
-		if (paused || moves > 0 || queue.Count == 0) {
+		if (paused || moves > 0 || queue.Count == 0 || (claimLaid != null && !claimLaid())) {
 			return;
 		}
+		claimLaid = null;
 		MessageBase mb = queue.Dequeue();
 		Action<MessageBase> listener;
 		if (listeners.TryGetValue(mb._messageName, out listener)) {
@@ -57,6 +59,12 @@ public class MessageDispatcher
 		moves++;
 	}
 
+	// the player's claim (chi, peng, kong) holds the messages until it is laid, whatever other move ends meanwhile
+	public void holdClaim(Func<bool> laid)
+	{
+		claimLaid = laid;
+	}
+
 	public void continueMsg()
 	{
 		paused = false;
@@ -70,6 +78,7 @@ public class MessageDispatcher
 		queue.Clear();
 		paused = false;
 		moves = 0;
+		claimLaid = null;
 	}
 
 	public void printMessageList()

@@ -30,6 +30,7 @@ public class TableView : MonoBehaviour
 		Messenger.AddListener<int, GameObject>("do_action_request_2", doAction);
 		Messenger.AddListener<int, int>("self_ting_action_2", selfTing);
 		Messenger.AddListener<ReConnData, ReConnData>("reset_table_state_2", resumeHand);
+		Messenger.AddListener<int, GameObject>("do_ui_choose_request_2", chooseClaim);
 	}
 
 	GameModel model()
@@ -46,6 +47,32 @@ public class TableView : MonoBehaviour
 	void pause()
 	{
 		MessageDispatcher.Instance().startMove();
+	}
+
+	// the player's claim: a move, and a hold on the messages until its tiles are laid in the player's melds; the count alone
+	// lets the end of a move that was not counted (the robot's discard after a pause) hand them over mid-claim
+	void claim()
+	{
+		pause();
+		int laid = meldTiles();
+		MessageDispatcher.Instance().holdClaim(() => meldTiles() > laid);
+	}
+
+	int meldTiles()
+	{
+		int tiles = 0;
+		foreach (GameObject meld in self.tableMeldTile) {
+			tiles += meld.transform.childCount;
+		}
+		return tiles;
+	}
+
+	// a chi or kong chosen among several groups (TileChooseView makes it)
+	void chooseClaim(int seat, GameObject btn)
+	{
+		if (GetComponent<TileChooseView>().uiChoose.Contains(btn)) {
+			claim();
+		}
 	}
 
 	void cleanTable()
@@ -301,7 +328,7 @@ public class TableView : MonoBehaviour
 				break;
 			}
 			ArrayList tiles = new ArrayList(ext[0] as ArrayList);
-			pause();
+			claim();
 			Global.lightAllHands();
 			if (info.actionType == "chi") {
 				tiles.Remove(gm.m_lastDiscardTile.GetComponent<TileObj>().tileFace);
@@ -317,7 +344,7 @@ public class TableView : MonoBehaviour
 			ArrayList pair = new ArrayList();
 			pair.Add(face);
 			pair.Add(face);
-			pause();
+			claim();
 			self.makeGroup3("peng", pair);
 			MJMessageHelper.sendActionToServer("peng", pair);
 			break;

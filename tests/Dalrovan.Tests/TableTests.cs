@@ -168,4 +168,27 @@ public class TableTests
         Tap(mine);
         Assert.Contains(mine, gm.getHands(0).Cast<GameObject>());
     }
+
+    // the robot discards; before its move has ended the player takes chi, choosing one of two groups; the ting offer
+    // that the server sends after the chi is handed over only once the chi's meld is laid
+    [Fact]
+    public void AChiTakenWhileTheRobotsDiscardMovesHoldsTheNextOfferUntilItsMeldIsLaid()
+    {
+        Table();
+        Messenger.Broadcast("show_zhuang_icon_2", 1, new ArrayList(new[] { 0, 1, 3, 4, 5, 5, 5, 6, 6, 6, 7, 7, 8 }));
+        Engine.RunFor(6);
+        PlayerInfo self = GameObject.Find("selfPlayer").GetComponent<PlayerInfo>();
+        int meldsAtOffer = -1;
+        Messenger.AddListener<int, string>("ext_check_action_2", (seat, json) => meldsAtOffer = self.tableMeldTile.Count);
+        MessageDispatcher.Instance().pushMessage(new MessageBase { _messageName = "Game.Message.onthrow", _messageValue = "{\"type\":\"onthrow\",\"seat\":1,\"tileID\":2,\"tileIDs\":[2],\"actions\":[{\"type\":\"chi\",\"tileGroup\":[[0,1,2],[2,3,4]]}]}" });
+        ArrayList actions = GameObject.Find("Main Camera").GetComponent<UIView>().uiActions;
+        ArrayList choices = GameObject.Find("Table").GetComponent<TileChooseView>().uiChoose;
+        for (int i = 0; i < 90 && !(actions.Count > 0 && (actions[0] as GameObject).activeSelf); i++)
+            Engine.Frame();
+        Tap(actions[actions.Count - 1] as GameObject);
+        Tap((choices[0] as GameObject).transform.GetChild(0).gameObject);
+        MessageDispatcher.Instance().pushMessage(new MessageBase { _messageName = "Game.Message.checkAction", _messageValue = "{\"type\":\"nextactions\",\"seat\":0,\"tileIDs\":[-1],\"actions\":[{\"type\":\"ting\",\"tileIDs\":[{\"tileId\":8,\"callTileCount\":1,\"callFans\":[0,0,0,0,0,0,0,1]}]}]}" });
+        Engine.RunFor(6);
+        Assert.Equal(1, meldsAtOffer);
+    }
 }
