@@ -50,7 +50,7 @@ public class TableView : MonoBehaviour
 	}
 
 	// the player's claim: a move, and a hold on the messages until its tiles are laid in the player's melds; the count alone
-	// lets the end of a move that was not counted (the robot's discard after a pause) hand them over mid-claim
+	// does not hold it, as a claim TileChooseView makes is not counted and a continueMsg that ends a pause takes a move off
 	void claim()
 	{
 		pause();
