@@ -220,19 +220,22 @@ public class GlobalUI : MonoBehaviour {
 
 	public void searchToLobby(int seat)
 	{
+		StopAllCoroutines();
 		StartCoroutine(breakBack(seat));
 	}  
 
 	IEnumerator breakBack(int seat)
 	{
-		playMoveAnimation(getLocalPosFromRatio(gamePosition), getLocalPosFromRatio(lobbyPosition), searchToLobbyTime);
-		playScaleAnimation(bigScale, normalScale, searchToBattleTime);
+		playMoveAnimation(getLocalPosFromRatio(searchPosition), getLocalPosFromRatio(lobbyPosition), searchToLobbyTime);
+		playScaleAnimation(bigScale, normalScale, searchToLobbyTime);
 		Messenger.Broadcast<Texture2D, bool>("stop_scroll_enemy_head_2", null, false);
 		
 		yield return new WaitForSeconds(searchToLobbyTime);
 		if(seat == 0)
 		{
 			hideVS();
+			Messenger.Broadcast("set_my_icon_collider_active", true);
+			showExtInfo(lobbyExtPosition);
 		}
 		else
 		{

@@ -163,7 +163,7 @@ public class GlobalUIController : MonoBehaviour
         Messenger.Broadcast<bool>("set_my_head_back_visible_1", false);
 
         myHeadUI.GetComponent<GlobalUI>().gameToLobby(0);
-        myHeadUI.SetActive(false);
+        StartCoroutine(Utilities.delayAction(() => { if (curState == GlobalUIState.MatchUI) myHeadUI.SetActive(false); }, myHeadUI.GetComponent<GlobalUI>().battleToLobbyTime + 0.1f));
         
         enemyHeadUI.GetComponent<GlobalUI>().gameToLobby(1);
         enemyHeadUI.SetActive(false);

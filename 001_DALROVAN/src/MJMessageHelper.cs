@@ -417,7 +417,7 @@ public class MJMessageHelper{
                         reconnState.state = ThreadState.pick;
                         reconnState.m_curPickSeat = 0;
                         reconnState.m_curPickTile = lastActionTiles[0];
-                        reconnState.lastDiscardTile = anotherSeatThrowTiles[anotherSeatThrowTiles.Count - 1];
+                        reconnState.lastDiscardTile = anotherSeatThrowTiles.Count > 0 ? anotherSeatThrowTiles[anotherSeatThrowTiles.Count - 1] : -1;
                         break;
                     case LocalGameAgent.CHI:
                         hasActions = checkAndSendAction(1, -1, false, true);
@@ -445,13 +445,13 @@ public class MJMessageHelper{
                         }
                         reconnState.m_curPickSeat = 0;
                         reconnState.m_curPickTile = lastActionTiles[0];
-                        reconnState.lastDiscardTile = anotherSeatThrowTiles[anotherSeatThrowTiles.Count - 1];
+                        reconnState.lastDiscardTile = anotherSeatThrowTiles.Count > 0 ? anotherSeatThrowTiles[anotherSeatThrowTiles.Count - 1] : -1;
                         break;
                     case LocalGameAgent.GANG:
                         reconnState.state = ThreadState.discard;
                         reconnState.m_curPickSeat = 0;
                         reconnState.m_curPickTile = lastActionTiles[0];
-                        reconnState.lastDiscardTile = anotherSeatThrowTiles[anotherSeatThrowTiles.Count - 1];
+                        reconnState.lastDiscardTile = anotherSeatThrowTiles.Count > 0 ? anotherSeatThrowTiles[anotherSeatThrowTiles.Count - 1] : -1;
                         if (LocalGameAgent.main.checkCanGrab(0))
                         {
                             sendActionToServer(LocalGameAgent.GRAB, new ArrayList());

@@ -462,7 +462,7 @@ public class MatchController : MonoBehaviour {
         }
 
         for (int i = 0; i < _listStagePlayer[(int)_stage].Count; i++) {
-            if (_listStagePlayer[(int)_stage][i]._id.Contains(winner))
+            if (_listStagePlayer[(int)_stage][i]._id == winner)
             {
                 Debug.Log("i:" + i);
 
@@ -474,7 +474,7 @@ public class MatchController : MonoBehaviour {
                         Messenger.Broadcast<int, int, string>("match_info_add_player" , p , s , winner);
                 }, 0.5f));
             }
-            else if (_listStagePlayer[(int)_stage][i]._id.Contains(loser))
+            else if (_listStagePlayer[(int)_stage][i]._id == loser)
             {
                 Messenger.Broadcast<int, int, bool>("match_stage_win" , i , (int)_stage ,false);
             }

@@ -534,8 +534,8 @@ public class MiscData : MonoBehaviour
                     {
                         if (Social.localUser.image.width != 76 || Social.localUser.image.height != 76)
                             UploadFace(Social.localUser.image);
+                        Debug.Log("same login id img dim " + Social.localUser.image.width + "*" + Social.localUser.image.height);
                     }
-                    Debug.Log("same login id img dim " + Social.localUser.image.width + "*" + Social.localUser.image.height);
                 }
             });
 

@@ -60,7 +60,7 @@ public class MiscUICtrl : MonoBehaviour
 	private UIWidget myHeadWidget;
 	private UIWidget myBackWidget;
 	private bool qdTest_isLoadingPay;
-	private bool myHeadBackVisible;
+	private bool myHeadBackVisible = true;
 	private bool lobbyUIVisiableAfterClose = true;
 	private bool isShowingMyMoney = true;
 	public bool TaskCompleteShowing
@@ -271,6 +271,7 @@ public class MiscUICtrl : MonoBehaviour
 		{
 			Messenger.Broadcast<bool>("set_my_head_back_visible_1", false);
 			Messenger.Broadcast<bool>("set_lobby_ui_visiable_1", false);
+			lobbyUIVisiableAfterClose = true;
 		}
 		if (!uiRoot3D.fogIsOn)
 		{

@@ -917,7 +917,7 @@ public class PlayerInfo : MonoBehaviour
         GameModel gm = Singleton.getInstance("GameModel") as GameModel;
         ArrayList hands = gm.getHands(this.seat);
 
-        yield return (this.StartCoroutine(this.tileAnim.moveSort(hands, this.firstObject.transform.position)));
+        yield return (this.StartCoroutine(this.tileAnim.moveSort(hands, this.firstObject.transform.localPosition)));
 
         this.pauseFinsh();
     }

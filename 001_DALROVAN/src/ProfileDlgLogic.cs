@@ -177,7 +177,7 @@ public class ProfileDlgLogic : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-        if (this.dirty)
+        if (this.dirty && this.pdata != null && (this.isEnemyProfile || this.tasks != null))
         {
             this.profileMoney.text = Strings.getStringByInt(this.money);
             this.profileName.text = this.nick;

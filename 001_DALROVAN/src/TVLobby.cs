@@ -437,7 +437,7 @@ public class TVLobby : MonoBehaviour
 	{
 		if (lastSelectObj != null)
 		{
-			if (lastSelectObj == btnHelp)
+			if (lastSelectObj == btnHelp || lastSelectObj == btnBack)
 				changeFocusState(FocusState.up);
 			else
 				changeFocusState(FocusState.down);

@@ -325,13 +325,13 @@ public class TileAnimation : MonoBehaviour
 		if(seat == 1)
 		{
 			tarPos = new Vector3(-24.0f,1.0f,22.5f);
-			Debug.Log("Move My Tile");
-			iTween.MoveTo(winTile,iTween.Hash("position",tarPos,"time",downTime,"easeType",iTween.EaseType.easeInExpo));
-			yield return StartCoroutine(waitSecond(0.2f));
-			Messenger.Broadcast("shake_camera");
-			yield return StartCoroutine(waitSecond(downTime - 0.2f));
-			yield return StartCoroutine(huTileEffect(winTile.transform.localPosition));
 		}
+		Debug.Log("Move My Tile");
+		iTween.MoveTo(winTile,iTween.Hash("position",tarPos,"time",downTime,"easeType",iTween.EaseType.easeInExpo));
+		yield return StartCoroutine(waitSecond(0.2f));
+		Messenger.Broadcast("shake_camera");
+		yield return StartCoroutine(waitSecond(downTime - 0.2f));
+		yield return StartCoroutine(huTileEffect(winTile.transform.localPosition));
 	}
 	public IEnumerator huTileEffect(Vector3 effPos)
 	{

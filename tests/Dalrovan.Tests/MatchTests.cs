@@ -124,5 +124,22 @@ public class MatchTests : IDisposable
         Assert.Equal(won ? "27500" : "19500", LobbyTests.Label(Misc + "MyBack/Money"));
     }
 
+    // the bracket left after a won round: the own head, hidden for the bracket, comes back to the lobby with its info
+    [Fact]
+    public void LeavingTheBracketAfterARoundBringsTheOwnHeadBackWithItsInfo()
+    {
+        URLs.webBase = "http://127.0.0.1:1";
+        LobbyTests.StartGame(Directory.CreateTempSubdirectory("dalrovan").FullName);
+        Transform head = GameObject.Find("GlobalUIController").GetComponent<GlobalUIController>().myHeadUI.transform;
+        foreach (GlobalUIState state in new[] { GlobalUIState.MatchUI, GlobalUIState.GameUI, GlobalUIState.MatchUI, GlobalUIState.LobbyUI })
+        {
+            Messenger.Broadcast("change_global_ui_1", state);
+            Engine.RunFor(3);
+            Assert.Equal(state != GlobalUIState.MatchUI, head.gameObject.activeSelf);
+        }
+        Assert.True(head.gameObject.activeInHierarchy);
+        Assert.Equal(1f, head.Find("extInfo").GetComponent<UIWidget>().alpha);
+    }
+
     static string[] MatchIds() => Enumerable.Range(0, 8).Select(i => i == 0 ? MiscData.Instance().getUid() : (string)web.Robot("robot" + i)["uid"]).ToArray();
 }

@@ -75,6 +75,9 @@ public class OnlineTests : IDisposable
         LobbyTests.FreshNetworkQueue();
         Messenger.Cleanup();
         new GameObject("Dispatcher").AddComponent<Dispatcher>();
+        bool? resolved = null;	// a host name that does not resolve: not connected
+        new Connection("nowhere.invalid", 1).connect(ok => resolved = ok);
+        RunUntil(() => resolved == false, 300);
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var connection = new Connection("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
@@ -92,26 +95,44 @@ public class OnlineTests : IDisposable
         Assert.True(deliver.sendRequest(13, new mj.ReqPlayAction { instId = "G1", data = "{\"type\":\"grab\",\"value\":[]}" }));
         byte[] header = ReadAll(server, 8);
         Assert.Equal(13, IPAddress.NetworkToHostOrder(BitConverter.ToInt32(header, 4)));
-        mj.Message request = NetworkHelper.readMessage<mj.Message>(ReadAll(server, IPAddress.NetworkToHostOrder(BitConverter.ToInt32(header, 0))));
+        byte[] frame = header.Concat(ReadAll(server, IPAddress.NetworkToHostOrder(BitConverter.ToInt32(header, 0)))).ToArray();
+        mj.Message request = NetworkHelper.readMessage<mj.Message>(frame, 8);	// the body after the header
         Assert.Equal(1, request.head.version);
         Assert.Equal("G1", NetworkHelper.readMessage<mj.ReqPlayAction>(request.body).instId);
         RunUntil(() => AppGameData.getInstance()._listForRespone.Contains(request.head.sequence));
 
-        // an event with a body, then a bare frame (length 0), then the server closes
+        // an event with a body, then a bare frame (length 0), arriving in pieces: part of the header, the rest and part of
+        // the body, the rest; then the server closes
         var ms = new MemoryStream();
         new com.dalrovan.ProtobufSerializer().Serialize(ms, new mj.Message { head = new mj.Head { version = 1 }, body = new byte[] { 10, 2, 123, 125 } });
         byte[] body = ms.ToArray();
-        server.Send(BitConverter.GetBytes(IPAddress.HostToNetworkOrder(body.Length)).Concat(BitConverter.GetBytes(IPAddress.HostToNetworkOrder(201))).Concat(body)
-            .Concat(new byte[] { 0, 0, 0, 0, 0, 0, 3, 143 }).ToArray());
+        byte[] frames = BitConverter.GetBytes(IPAddress.HostToNetworkOrder(body.Length)).Concat(BitConverter.GetBytes(IPAddress.HostToNetworkOrder(201))).Concat(body)
+            .Concat(new byte[] { 0, 0, 0, 0, 0, 0, 3, 143 }).ToArray();
+        foreach (int[] piece in new[] { new[] { 0, 3 }, new[] { 3, 8 + body.Length / 2 }, new[] { 8 + body.Length / 2, frames.Length } })
+        {
+            server.Send(frames[piece[0]..piece[1]]);
+            for (int i = 0; i < 10; i++) { Engine.Frame(); System.Threading.Thread.Sleep(10); }
+        }
         RunUntil(() => arrived.Count == 2);
         Assert.Equal(201u, arrived[0].messageType);
         Assert.Equal("{}", NetworkHelper.readMessage<mj.SseGameEvent>(NetworkHelper.readMessage<mj.Message>(arrived[0].message).body).data);
         Assert.Equal(911u, arrived[1].messageType);
         Assert.Null(arrived[1].message);
+
+        // a DeliverData given up while a message for it waits in the shared queue: the next one's messages still come
+        deliver.dataArrived += (s, e) => deliver.Dispose();
+        server.Send(new byte[] { 0, 0, 0, 0, 0, 0, 3, 144, 0, 0, 0, 0, 0, 0, 3, 145 });
+        RunUntil(() => arrived.Count == 3);
+        Engine.RunFor(1);
+        var later = new List<DataArrivedEventArgs>();
+        connection.fork().dataArrived += (s, e) => later.Add(e);
+        server.Send(new byte[] { 0, 0, 0, 0, 0, 0, 3, 146 });
+        RunUntil(() => later.Count == 1);
+        Assert.Equal(914u, later[0].messageType);
         server.Close();
         RunUntil(() => broken == true && prompt == (int)PromptType.SystemBroadCast);
         Engine.RunFor(1);
-        Assert.Equal(2, arrived.Count);	// nothing more after the close
+        Assert.Equal(3, arrived.Count);	// nothing more after the close
         Assert.False(connection.isConnected);
         listener.Stop();
     }
@@ -247,6 +268,28 @@ public class OnlineTests : IDisposable
         var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
         typeof(MiscData).GetMethod("OnApplicationPause", flags).Invoke(MiscData.Instance(), new object[] { false });
         RunUntil(() => !(bool)typeof(MiscData).GetField("needPingRes", flags).GetValue(MiscData.Instance()), 2);
+    }
+
+    // a room's entry that the chips do not cover: refused while the search shows, the lobby comes back as it was, the own
+    // head's info shown and its profile at a click
+    [Fact]
+    public void ARoomsEntryTheChipsDoNotCoverEndsTheSearchBackInTheLobby()
+    {
+        LobbyTests.StartGame(Directory.CreateTempSubdirectory("dalrovan").FullName);
+        RunUntil(() => DALROVAN.Game.Game.current != null);
+        web.User(MiscData.Instance().getUid())["chips"] = 500;
+        GameController gc = Singleton.getInstance("GameController") as GameController;
+        Engine.PressKey(KeyCode.RightArrow);
+        Engine.Frame();
+        Engine.PressKey(KeyCode.Return);
+        Engine.Frame();
+        Assert.Equal(GameCtrlState.VsPlayer, gc.curState);
+        RunUntil(() => gc.curState == GameCtrlState.Lobby);
+        Engine.RunFor(2);
+        Assert.Equal(1f, GameObject.Find("MyHeadUI").transform.Find("extInfo").GetComponent<UIWidget>().alpha);
+        UICamera.Click(Scenes.FindPath("UI Root/MiscUICtrl/button_self_avator"));
+        Engine.RunFor(1);
+        Assert.NotNull(Scenes.FindPath("UI Root/MiscUICtrl/ProfileDlg"));
     }
 
     [Fact]

@@ -113,6 +113,8 @@ public class ShopTests : System.IDisposable
         Assert.False(MiscData.Instance().TaskCompleteShowing);
         Assert.Null(Scenes.FindPath(Misc + "TaskCompleteItem"));
         Assert.Equal("21000", Label(Money));
+        Engine.RunFor(1);	// the lobby, hidden while the card showed, comes back
+        Assert.Equal(1f, Scenes.FindPath(Misc + "LobbyUI").GetComponent<UIWidget>().alpha);
     }
 
     [Fact]

@@ -113,6 +113,49 @@ public class TableTests
         Assert.Equal(27, gm.getHands(0).Count + gm.getHands(1).Count);
     }
 
+    // the player's self-drawn win: hands of the debug deal (ConfigForDebug: the nine gates, every suit tile drawn wins), a
+    // win on the robot's discard passed, until the player wins; the winning tile goes down beside the hand, its effect there
+    [Fact]
+    public void APlayersSelfDrawnWinLaysItsTileDownBesideTheHandWithItsEffect()
+    {
+        Table();
+        ConfigForDebug.m_debugFlag = true;
+        try
+        {
+            UICamera.Click(Scenes.FindPath("UI Root/startGame"));
+            Vector3? fire = null;
+            for (int hand = 0; hand < 10 && result?.result != 1; hand++)
+            {
+                if (hand > 0)	// the robot won: the next hand
+                {
+                    Messenger.Broadcast("clean_table_view");
+                    gm.clearData();
+                    (Singleton.getInstance("GameController") as GameController).RestartGame();
+                }
+                result = null;
+                fire = null;
+                for (int i = 0; i < 3000 && result == null; i++)
+                {
+                    Engine.Frame();
+                    fire ??= GameObject.Find("fire")?.transform.position;
+                    ArrayList actions = GameObject.Find("Main Camera").GetComponent<UIView>().uiActions;
+                    if (i % 15 != 0) continue;
+                    if (actions.Count > 0 && (actions[0] as GameObject).activeSelf)
+                        Tap(actions[0] as GameObject);	// pass
+                    else
+                        Play();
+                }
+            }
+            Assert.Equal(1, result.result);
+            Assert.True(AppGameData.getInstance().HuData.SelfDraw);
+            Assert.Equal(new Vector3(24, 0, -22.5f), fire);
+        }
+        finally
+        {
+            ConfigForDebug.m_debugFlag = false;
+        }
+    }
+
     // the whole start offline, practice chosen by keys: hands until one where the player drew a tile that does not win
     // after a ting; such tiles go by auto play at once (not after the time-out and hosting, 托管), a winning one offers hu,
     // and each hand ends in its result at the table

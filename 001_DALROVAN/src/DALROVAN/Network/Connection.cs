@@ -59,7 +59,12 @@ namespace DALROVAN.Network
             }
 
             Dns.BeginGetHostAddresses (_url, (connectionAr) => {
-                var addresses = Dns.EndGetHostAddresses(connectionAr);
+                var addresses = new IPAddress[0];
+                try {
+                    addresses = Dns.EndGetHostAddresses(connectionAr);
+                } catch (Exception e) {
+                    UnityEngine.Debug.Log("Cannot resolve server, error is: " + e.Message);
+                }
                 if (addresses.Length == 0) {
                     callback(false);
                     return;
@@ -91,10 +96,11 @@ namespace DALROVAN.Network
 
             //receive head
             byte[] header = new byte[8];
+            int headerBytes = 0;
             SocketError error = SocketError.Success;
+            AsyncCallback onHeader = null;
             
-            _socket.BeginReceive (header, 0, 8, SocketFlags.None, out error,
-                                 (ar) => {
+            onHeader = (ar) => {
                 var socket = ar.AsyncState as Socket;
                 int receivedBytes = 0;
                 try {
@@ -114,6 +120,11 @@ namespace DALROVAN.Network
                     }
                     socket.Close();
                     _socket = null;
+                    return;
+                }
+                headerBytes += receivedBytes;
+                if (headerBytes < 8) {
+                    socket.BeginReceive (header, headerBytes, 8 - headerBytes, SocketFlags.None, out error, onHeader, socket);
                     return;
                 }
 
@@ -136,13 +147,23 @@ namespace DALROVAN.Network
 
                 Action func = () => {
                     var body = new byte[bodyLength];
+                    int bodyBytes = 0;
+                    AsyncCallback onBody = null;
                     //receive body
-                    _socket.BeginReceive (body, 0, bodyLength, SocketFlags.None, out error,
-                                         (bodyAr) => {
+                    onBody = (bodyAr) => {
                         socket = bodyAr.AsyncState as Socket;
                         try {
                             receivedBytes = socket.EndReceive (bodyAr);
                         } catch (Exception) {
+                            readNextMessage ();
+                            return;
+                        }
+                        bodyBytes += receivedBytes;
+                        if (receivedBytes > 0 && bodyBytes < bodyLength) {
+                            socket.BeginReceive (body, bodyBytes, bodyLength - bodyBytes, SocketFlags.None, out error, onBody, socket);
+                            return;
+                        }
+                        if (bodyBytes < bodyLength) {
                             readNextMessage ();
                             return;
                         }
@@ -152,10 +173,12 @@ namespace DALROVAN.Network
                             _dataArrived.fire (new DataArrivedEventArgs{messageType = messageType, message = body}, null);
                         });
                         readNextMessage ();
-                    }, socket);
+                    };
+                    _socket.BeginReceive (body, 0, bodyLength, SocketFlags.None, out error, onBody, socket);
                 };
                 Dispatcher.main.dispatchAsync(func);
-            }, _socket);
+            };
+            _socket.BeginReceive (header, 0, 8, SocketFlags.None, out error, onHeader, _socket);
         }
     }
 

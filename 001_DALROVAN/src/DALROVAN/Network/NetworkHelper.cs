@@ -12,7 +12,7 @@ namespace DALROVAN.Network
         public static object readMessage (System.Type type, byte[] buffer, int offset = 0, int length = -1)
         {
             if (length == -1) {
-                length = buffer.Length;
+                length = buffer.Length - offset;
             }
             com.dalrovan.ProtobufSerializer serializer = new com.dalrovan.ProtobufSerializer ();
             object ret = null;

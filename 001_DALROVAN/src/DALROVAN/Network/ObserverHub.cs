@@ -78,6 +78,9 @@ namespace DALROVAN.Network
                         foreach (var observer in _observers) {
                             dispatchFunc (observer);
                         }
+                        if (totalCount == 0) {
+                            callback ();
+                        }
                     });
                 } else if (completion != null) {
                     completion ();
