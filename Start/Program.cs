@@ -24,7 +24,9 @@ static class Program
             {
                 case "": break;
                 case "key":
-                    Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+                    KeyCode key;
+                    if (!Enum.TryParse(arg, true, out key)) { Console.WriteLine("no key " + arg); break; }
+                    Engine.PressKey(key);
                     Engine.Frame();
                     Engine.Frame();
                     break;
@@ -36,7 +38,9 @@ static class Program
                     Engine.Frame();
                     break;
                 case "wait":
-                    Engine.RunFor(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+                    float seconds;
+                    if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds)) { Console.WriteLine("wait takes seconds: " + arg); break; }
+                    Engine.RunFor(seconds);
                     break;
                 case "look":
                     Console.Write(Scenes.Look());
