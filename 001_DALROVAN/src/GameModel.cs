@@ -109,6 +109,7 @@ public class GameModel : MonoBehaviour {
 		foreach (GameObject child in m_totalContainer) {
 			Destroy(child);
 		}
+		m_totalContainer.Clear();
 		
 		MessageDispatcher.Instance().Clear();
 		

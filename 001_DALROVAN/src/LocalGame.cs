@@ -734,11 +734,11 @@ public class LocalGame
         }
         else if (type == "gang")
         {
-            Debug.Log("current action is key_gang! tile : " + tileIDs[0]);
             if (tileIDs.Count > 0)
             {
                 tileId = tileIDs[0];
             }
+            Debug.Log("current action is key_gang! tile : " + tileId);
 
             if (tileIDs.Count == 4)
             {

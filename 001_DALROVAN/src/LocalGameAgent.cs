@@ -27,7 +27,7 @@ public class MJCardGroup
         string type = string.Empty;
         string cards = string.Empty;
 
-        cards = this.cards.ToString();
+        cards = string.Join(",", this.cards.ToArray());
 
         switch (Category)
         {

@@ -31,7 +31,7 @@ public class MatchLoseDlgLogic : MonoBehaviour {
         if (lbl)
         {
             StringBuilder ss = new StringBuilder();
-            ss.AppendFormat("初级赛奖金：{0}", MatchController._instance.MatchPrize);
+            ss.AppendFormat("{0}奖金：{1}", MatchController._instance.MatchName, MatchController._instance.MatchPrize);
             lbl.text = ss.ToString();
         }
     }

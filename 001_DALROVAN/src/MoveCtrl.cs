@@ -45,6 +45,9 @@ public class MoveCtrl : MonoBehaviour
             transform.localEulerAngles = Vector3.Lerp(initRot, rot, curvedTime);
             yield return new WaitForEndOfFrame();
         }
+        transform.localPosition = Vector3.Lerp(initPos, target, curve.Evaluate(1f));
+        transform.localScale = Vector3.Lerp(initScale, scale, curve.Evaluate(1f));
+        transform.localEulerAngles = Vector3.Lerp(initRot, rot, curve.Evaluate(1f));
     }
 
     public void Run()

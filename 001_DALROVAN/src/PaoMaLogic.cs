@@ -64,7 +64,7 @@ public class PaoMaDengCtrl : MonoBehaviour
         {
             pm.message = message;
             pm.type = 1;
-            pm.delay = 5f;
+            pm.delay = delay;
 
             lock (this)
             {

@@ -216,6 +216,7 @@ public class PizzaScrollViewItem : MonoBehaviour
 	{
 		transform.localRotation = initRot;
 		targetRot = 0f;
+		curRot = 0f;
 	}
 
 	void LateUpdate ()
@@ -305,8 +306,8 @@ public class PizzaScrollViewItem : MonoBehaviour
 
 	private void rotateClick (GameObject obj)
 	{
-		Utilities.playSoundEffect ("按钮点击");
 		if (obj == this.gameObject) {
+			Utilities.playSoundEffect ("按钮点击");
 			targetRot = 180;
 			Messenger.Broadcast<GameObject> ("pizza_click", obj);
 			Debug.Log (gameObject.name + " tapped");

@@ -17,7 +17,7 @@ public class MyHighLight : HighlightableObject
 
     public void endLight()
     {
-        isHighLight = true;
+        isHighLight = false;
         OccluderOn();
         FlashingOff();
     }

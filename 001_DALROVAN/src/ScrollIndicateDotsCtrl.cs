@@ -30,7 +30,7 @@ public class ScrollIndicateDotsCtrl : MonoBehaviour {
         int ans = 0;
 
         for (int i = 0; i < itemCnt; i++) {
-            float d = Mathf.Abs(par - (float)i/itemCnt);
+            float d = Mathf.Abs(par - (float)i/(itemCnt-1));
             if (d < dist) {
                 ans = i;
                 dist = d;

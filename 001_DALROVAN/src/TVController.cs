@@ -912,7 +912,7 @@ public class TVController : MonoBehaviour
 
         curIndex = (int)tingTileIndexList[0];
         touchDown(curIndex);
-        tingSelectWay(curIndex);
+        tingSelectWay(0);
     }
 
     void onAutoPlayBegin() {

@@ -89,8 +89,9 @@ public class TaskCardGroupCtrl : MonoBehaviour {
     private IEnumerator Fadeout()
     {
         float startTime = Time.time;
+        Vector3 startPos = transform.localPosition;
         while (Time.time < startTime + dismissTime) {
-            transform.localPosition += Vector3.Lerp(Vector3.zero, dismissTargetPos, (Time.time - startTime) / dismissTime);
+            transform.localPosition = startPos + Vector3.Lerp(Vector3.zero, dismissTargetPos, (Time.time - startTime) / dismissTime);
             yield return new WaitForEndOfFrame();
         }
 

@@ -19,7 +19,7 @@ public class UITouch : MonoBehaviour
 				{
 					Debug.Log("Exit Hover UI");
 					GameObject click = e.Selection;
-					click.GetComponent<BoxCollider>().size *= 0.91f;
+					click.GetComponent<BoxCollider>().size /= 1.1f;
 					click.transform.localScale = new Vector3(1, 1, 1);
 				}
 			}

@@ -179,10 +179,11 @@ public class UserDataFetcher : MonoBehaviour {
     {
         if (isUserDataReady(userId))
         {
-            basicCallback(true, db[userId].profile, db[userId].name, db[userId].chips);
+            if (basicCallback != null)
+                basicCallback(true, db[userId].profile, db[userId].name, db[userId].chips);
             if (isFetchingFace(userId)) {
                 addFaceCallback(userId, faceCallback);
-            } else {
+            } else if (faceCallback != null) {
                 faceCallback(db[userId].face);
             }
             return;
@@ -244,6 +245,7 @@ public class UserDataFetcher : MonoBehaviour {
         if (!JsonHelper.JsonDataContainsKey(dataBuffer, "chips"))
         {
             ExecuteBasicCallbacks(userId, false);
+            ExecuteFaceCallbacks(userId, false);
             yield break;
         }
         string name = "serverSaysNull";

@@ -21,6 +21,7 @@ public class fansyDebuger : MonoBehaviour {
 				Global.highLightAround( (GameObject) test[i] );
 			}
 		}
+		lighton = !lighton;
 	}
 	
 	private void reconTest() {
