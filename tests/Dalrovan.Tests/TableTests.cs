@@ -113,8 +113,9 @@ public class TableTests
         Assert.Equal(27, gm.getHands(0).Count + gm.getHands(1).Count);
     }
 
-    // the player's self-drawn win: hands of the debug deal (ConfigForDebug: the nine gates, every suit tile drawn wins), a
-    // win on the robot's discard passed, until the player wins; the winning tile goes down beside the hand, its effect there
+    // the player's self-drawn win: hands of the debug deal (ConfigForDebug: the nine gates, every suit tile drawn wins), an
+    // offer on the robot's discard passed, until the player wins on a drawn tile; the winning tile goes down beside the hand,
+    // its effect there
     [Fact]
     public void APlayersSelfDrawnWinLaysItsTileDownBesideTheHandWithItsEffect()
     {
@@ -124,9 +125,9 @@ public class TableTests
         {
             UICamera.Click(Scenes.FindPath("UI Root/startGame"));
             Vector3? fire = null;
-            for (int hand = 0; hand < 10 && result?.result != 1; hand++)
+            for (int hand = 0; hand < 10 && !(result?.result == 1 && AppGameData.getInstance().HuData.SelfDraw); hand++)
             {
-                if (hand > 0)	// the robot won: the next hand
+                if (hand > 0)	// the robot won, or the player on a discard: the next hand
                 {
                     Messenger.Broadcast("clean_table_view");
                     gm.clearData();
@@ -146,8 +147,7 @@ public class TableTests
                         Play();
                 }
             }
-            Assert.Equal(1, result.result);
-            Assert.True(AppGameData.getInstance().HuData.SelfDraw);
+            Assert.True(result.result == 1 && AppGameData.getInstance().HuData.SelfDraw);
             Assert.Equal(new Vector3(24, 0, -22.5f), fire);
         }
         finally
@@ -177,7 +177,7 @@ public class TableTests
             for (int i = 0; i < 400 && result == null; i++)
             {
                 Engine.RunFor(0.5f);
-                held = gm.m_selfTing && gm.m_threadState == ThreadState.pick && gm.getHands(0).Count % 3 == 2 ? held + 1 : 0;
+                held = gm.m_selfTing && gm.m_threadState == ThreadState.pick && gm.getHands(0).Count % 3 == 2 && AppGameData.getInstance().Gaming ? held + 1 : 0;	// while the hand is played: a hu taken lays it down
                 Assert.True(held < 6);
                 Play(true);
             }
