@@ -139,8 +139,8 @@ public class TableTests
                 {
                     Engine.Frame();
                     fire ??= GameObject.Find("fire")?.transform.position;
-                    ArrayList actions = GameObject.Find("Main Camera").GetComponent<UIView>().uiActions;
                     if (i % 15 != 0) continue;
+                    ArrayList actions = GameObject.Find("Main Camera").GetComponent<UIView>().uiActions;
                     if (actions.Count > 0 && (actions[0] as GameObject).activeSelf)
                         Tap(actions[0] as GameObject);	// pass
                     else
