@@ -331,7 +331,11 @@ public class TileAnimation : MonoBehaviour
 		yield return StartCoroutine(waitSecond(0.2f));
 		Messenger.Broadcast("shake_camera");
 		yield return StartCoroutine(waitSecond(downTime - 0.2f));
-		yield return StartCoroutine(huTileEffect(winTile.transform.localPosition));
+		Coroutine effect = StartCoroutine(huTileEffect(winTile.transform.localPosition));
+		if(seat == 1)
+		{
+			yield return effect;
+		}
 	}
 	public IEnumerator huTileEffect(Vector3 effPos)
 	{

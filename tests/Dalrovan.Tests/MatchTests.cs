@@ -97,6 +97,36 @@ public class MatchTests : IDisposable
         Assert.Equal(won ? "27500" : "19500", LobbyTests.Label(Misc + "MyBack/Money"));
     }
 
+    // a round won by the player's own draw: the match closes its hand-end dialog, and the next round's hand stays to be played
+    [Fact]
+    public void ARoundWonByTheOwnDrawGoesOnToTheNextRoundsHand()
+    {
+        LobbyTests.StartGame(Directory.CreateTempSubdirectory("dalrovan").FullName);
+        RunUntil(() => DALROVAN.Game.Game.current != null);
+        var p = new OnlineTests.Player { ownDraw = true };
+        while (!p.iWon)
+        {
+            if (Gc().curState == GameCtrlState.Lobby)
+                foreach (KeyCode k in new[] { KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.Return })
+                {
+                    Engine.PressKey(k);
+                    Engine.Frame();
+                }
+            p = new OnlineTests.Player { ownDraw = true };
+            RunUntil(() => p.dealer >= 0);
+            p.Play(60);
+            System.Threading.Thread.Sleep(500);	// the server's answers come in before the next frame, as in real time
+            Engine.RunFor(2);
+            if (p.drawGame) Messenger.Broadcast("close_hand_end_dlg_1", true);
+            if (p.robotHu != null) Yes("MatchLoseDlg");
+        }
+        Assert.True(AppGameData.getInstance().HuData.SelfDraw);
+        var next = new OnlineTests.Player();
+        RunUntil(() => next.dealer >= 0);
+        next.Play(60);
+        Assert.True(next.Ended);
+    }
+
     // the round's result as the server sends it: the final won ends with the prize, a round lost with the lobby
     [Theory]
     [InlineData(true)]

@@ -143,6 +143,7 @@ public class OnlineTests : IDisposable
         public int dealer = -1, picks, robotThrows;
         public string robotHu;
         public bool drawGame, iWon, free, claim, claimed;	// claim: a peng or chi of the robot's first discard is taken
+        public bool ownDraw;	// a hu is taken only on the own draw
         public Action next;
 
         public Player()
@@ -153,7 +154,7 @@ public class OnlineTests : IDisposable
             Messenger.AddListener<int, int, string>("on_discard_tile_req_3", (seat, tile, json) =>
             {
                 robotThrows++;
-                if (json.Contains("\"hu\"")) next = () => Hu();
+                if (json.Contains("\"hu\"") && !ownDraw) next = () => Hu();
                 else if (claim && robotThrows == 1 && (json.Contains("\"peng\"") || json.Contains("\"chi\""))) next = () => Claim();
                 else if (json.Contains("\"actions\"")) next = () => MJMessageHelper.sendPassToServer(LocalGameAgent.PASS);
             });
