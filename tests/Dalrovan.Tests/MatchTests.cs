@@ -37,6 +37,16 @@ public class MatchTests : IDisposable
         Assert.Null(Scenes.FindPath(Misc + dlg));
     }
 
+    // the lobby's match item, chosen by keys
+    static void Join()
+    {
+        foreach (KeyCode k in new[] { KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.Return })
+        {
+            Engine.PressKey(k);
+            Engine.Frame();
+        }
+    }
+
     [Fact]
     public void TheMatchItemJoinsFillsTheBracketAndIsPlayedToItsEnd()
     {
@@ -45,14 +55,6 @@ public class MatchTests : IDisposable
         string uid = MiscData.Instance().getUid();
         var results = new List<SseMatchResult>();
         Messenger.AddListener<SseMatchResult>("match_result_update", r => results.Add(r));
-        void Join()
-        {
-            foreach (KeyCode k in new[] { KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.Return })
-            {
-                Engine.PressKey(k);
-                Engine.Frame();
-            }
-        }
 
         // fewer chips than the entry: refused, told on the notice bar, the lobby back with its keys
         web.User(uid)["chips"] = 400;
@@ -103,15 +105,10 @@ public class MatchTests : IDisposable
     {
         LobbyTests.StartGame(Directory.CreateTempSubdirectory("dalrovan").FullName);
         RunUntil(() => DALROVAN.Game.Game.current != null);
-        var p = new OnlineTests.Player { ownDraw = true };
-        while (!p.iWon)
+        OnlineTests.Player p;
+        do
         {
-            if (Gc().curState == GameCtrlState.Lobby)
-                foreach (KeyCode k in new[] { KeyCode.RightArrow, KeyCode.RightArrow, KeyCode.Return })
-                {
-                    Engine.PressKey(k);
-                    Engine.Frame();
-                }
+            if (Gc().curState == GameCtrlState.Lobby) Join();
             p = new OnlineTests.Player { ownDraw = true };
             RunUntil(() => p.dealer >= 0);
             p.Play(60);
@@ -119,7 +116,7 @@ public class MatchTests : IDisposable
             Engine.RunFor(2);
             if (p.drawGame) Messenger.Broadcast("close_hand_end_dlg_1", true);
             if (p.robotHu != null) Yes("MatchLoseDlg");
-        }
+        } while (!p.iWon);
         Assert.True(AppGameData.getInstance().HuData.SelfDraw);
         var next = new OnlineTests.Player();
         RunUntil(() => next.dealer >= 0);
