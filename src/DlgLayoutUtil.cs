@@ -1,4 +1,4 @@
-// Anchors a widget above or below another (shared by the dialogs; was private in WinningDlgLogic).
+// Anchors a widget above or below another (shared by the dialogs).
 using UnityEngine;
 
 public class DlgLayoutUtil {
