@@ -155,7 +155,7 @@ public class AppGameData
 			counts[tile] = (int)counts[tile] + 1;
 		}
 		LocalGameAgent.main.initGame();
-		LocalGameAgent.main.initHands(0, counts);
+		LocalGameAgent.main.initHands(LocalGame.PLAYER_SEAT, counts);
 		for (int tile = 16; tile < dealTiles.Count; tile++) {
 			if ((int)dealTiles[tile] > 0) {
 				layFlower(tile);
@@ -166,15 +166,15 @@ public class AppGameData
 	// a flower seat 0 was dealt or drew online: counted by the rules library, not held
 	public void layFlower(int tile)
 	{
-		LocalGameAgent.main.addPai(0, tile);
-		LocalGameAgent.main.playAction(0, PLAERACTIONTYPE.THROW, ref tile, 0);
+		LocalGameAgent.main.addPai(LocalGame.PLAYER_SEAT, tile);
+		LocalGameAgent.main.playAction(LocalGame.PLAYER_SEAT, PLAERACTIONTYPE.THROW, ref tile, 0);
 	}
 
 	// reconnect: seat 0's hand and melds (type, tile pairs) for the rules library
 	public void startGameGoBack(List<int> dealTiles, List<int> flowerTiles, List<int> combineActions)
 	{
-		Player[0].FlowerTiles.AddRange(flowerTiles);
+		Player[LocalGame.PLAYER_SEAT].FlowerTiles.AddRange(flowerTiles);
 		LocalGameAgent.main.initGame();
-		LocalGameAgent.main.initHandWithCombols(0, dealTiles, combineActions);
+		LocalGameAgent.main.initHandWithCombols(LocalGame.PLAYER_SEAT, dealTiles, combineActions);
 	}
 }

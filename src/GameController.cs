@@ -24,7 +24,7 @@ public class GameController : MonoBehaviour {
     public bool m_isOffLine = true;
 	bool _newSetting = false;
 
-	public string BlackMtlName
+	public string BackMtlName
 	{
 		get{
 			switch(matchType){
@@ -151,7 +151,7 @@ public class GameController : MonoBehaviour {
 		GameModel gm = Singleton.getInstance ("GameModel") as GameModel;
 		if (gm.m_threadState == ThreadState.init) {
 			GameProxy gp = Singleton.getInstance ("GameProxy") as GameProxy;
-			gp.initHandsTile (0, m_isOffLine); 
+			gp.initHandsTile (GameModel.SELF_SEAT, m_isOffLine); 
 		}
 	}
 
@@ -161,7 +161,7 @@ public class GameController : MonoBehaviour {
 			return;
 		}
 		GameProxy gp =  Singleton.getInstance ("GameProxy") as GameProxy;
-		gp.initHandsTile (0, m_isOffLine);
+		gp.initHandsTile (GameModel.SELF_SEAT, m_isOffLine);
 	}
 
 	void Clean()

@@ -139,7 +139,7 @@ public class GameModel : MonoBehaviour {
 		newTransform.localPosition = pos;
 		newTransform.localRotation = tilePrefab.transform.rotation;
 		
-	 	if(seat == 0){
+	 	if(seat == SELF_SEAT){
 			if(id  <16){
                 //手牌
                 newTile.tag = "MyTile" ;
@@ -156,11 +156,10 @@ public class GameModel : MonoBehaviour {
 			id=0;
 		}
 		
-		int Face = id;
 		TileObj obj = newTile.GetComponent<TileObj>();
-		obj.tileFace = Face;
+		obj.tileFace = id;
 		obj.tileID = selfID;
-		obj.updateFaceMtl(Face,false);
+		obj.updateFaceMtl(id,false);
 		obj.lightTile();
 		
 		m_handTiles[seat].Add(newTile);
@@ -200,7 +199,7 @@ public class GameModel : MonoBehaviour {
 	public ArrayList getTileByID(int seat,int face){
 		ArrayList handQueue= m_handTiles[seat];
 		ArrayList ret = new ArrayList();
-        if(seat==0){
+        if(seat==SELF_SEAT){
 			for(int i=0;i<handQueue.Count;i++){
 				GameObject obj=handQueue[i] as GameObject;
 				if(obj.GetComponent<TileObj>().tileFace == face){
@@ -304,9 +303,9 @@ public class TileSort : IComparer {
 			return temp;
 		}
 		
-		int lid = xCast.GetComponent<TileObj>().tileID;
-		int lright = yCast.GetComponent<TileObj>().tileID;
+		int leftId = xCast.GetComponent<TileObj>().tileID;
+		int rightId = yCast.GetComponent<TileObj>().tileID;
 		
-		return lid-lright;
+		return leftId-rightId;
 	}
 }

@@ -199,14 +199,14 @@ public class GameServer
 			data.NoDealCount--;
 			data.NoDealTileIndexs[tile]--;
 			if (tile >= 16) {
-				data.Player[0].FlowerTiles.Add(tile);
+				data.Player[LocalGame.PLAYER_SEAT].FlowerTiles.Add(tile);
 				data.layFlower(tile);
 			}
 		}
 		int kept = tiles[tiles.Count - 1];
-		data.LastActionSeat = 0;
-		data._currentSeat = 0;
-		LocalGameAgent.main.addPai(0, kept);
-		MJMessageHelper.sendAction(0, LocalGameAgent.GRAB, new ArrayList(tiles));
+		data.LastActionSeat = LocalGame.PLAYER_SEAT;
+		data._currentSeat = LocalGame.PLAYER_SEAT;
+		LocalGameAgent.main.addPai(LocalGame.PLAYER_SEAT, kept);
+		MJMessageHelper.sendAction(LocalGame.PLAYER_SEAT, LocalGameAgent.GRAB, new ArrayList(tiles));
 	}
 }

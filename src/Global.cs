@@ -31,7 +31,7 @@ public class Global
 
 	public static void lightAllHands()
 	{
-		foreach (GameObject tile in model().getHands(0)) {
+		foreach (GameObject tile in model().getHands(GameModel.SELF_SEAT)) {
 			lightTile(tile);
 		}
 	}
@@ -87,7 +87,7 @@ public class Global
 				if (group is ArrayList) faces.AddRange((ArrayList)group);
 			}
 		}
-		foreach (GameObject tile in model().getHands(0)) {
+		foreach (GameObject tile in model().getHands(GameModel.SELF_SEAT)) {
 			if (tile != thrownTile && faces.Contains(tile.GetComponent<TileObj>().tileFace)) {
 				prompt(tile, type);
 			}
@@ -113,7 +113,7 @@ public class Global
 	// robot hosting of seat 0
 	public static void autoPlay(bool on, int seat)
 	{
-		if (seat == 0) {
+		if (seat == GameModel.SELF_SEAT) {
 			model().m_isAutoPlay = on;
 		}
 	}
@@ -122,7 +122,7 @@ public class Global
 	public static void judgeSendPass()
 	{
 		AppGameData data = AppGameData.getInstance();
-		if (data._currentSeat == 0 && data._lastThrowSeat == 1 && LocalGameAgent.main.checkCanGrab(0)) {
+		if (data._currentSeat == LocalGame.PLAYER_SEAT && data._lastThrowSeat == 1 && LocalGameAgent.main.checkCanGrab(LocalGame.PLAYER_SEAT)) {
 			MJMessageHelper.sendPassToServer(LocalGameAgent.PASS);
 		}
 	}

@@ -86,7 +86,7 @@ public class GlobalUI : MonoBehaviour {
 
 	public void lobbyToSearch()
 	{
-		if(seat == 0)
+		if(seat == GameModel.SELF_SEAT)
 		{
 			playMoveAnimation(getLocalPosFromRatio(lobbyPosition), getLocalPosFromRatio(searchPosition), lobbyToSearchTime);
 			playScaleAnimation(normalScale, bigScale, lobbyToSearchTime);
@@ -136,7 +136,7 @@ public class GlobalUI : MonoBehaviour {
 	
 	void hideEnemyHead()
 	{
-		if(seat == 0)
+		if(seat == GameModel.SELF_SEAT)
 			return;
 		
 		hideExtInfo();
@@ -145,7 +145,7 @@ public class GlobalUI : MonoBehaviour {
 	
 	void restoreEnemyHead()
 	{
-		if(seat == 0)
+		if(seat == GameModel.SELF_SEAT)
 			return;
 		
 		showExtInfo(gameExtPosition);
@@ -207,7 +207,7 @@ public class GlobalUI : MonoBehaviour {
 		hideExtInfo();
 		Messenger.Broadcast<Texture2D, bool>("stop_scroll_enemy_head_2", null, false);
 		yield return new WaitForSeconds(battleToLobbyTime);
-		if(seat == 0)
+		if(seat == GameModel.SELF_SEAT)
 		{
 			Messenger.Broadcast("set_my_icon_collider_active", true);
 			showExtInfo(lobbyExtPosition);
@@ -231,7 +231,7 @@ public class GlobalUI : MonoBehaviour {
 		Messenger.Broadcast<Texture2D, bool>("stop_scroll_enemy_head_2", null, false);
 		
 		yield return new WaitForSeconds(searchToLobbyTime);
-		if(seat == 0)
+		if(seat == GameModel.SELF_SEAT)
 		{
 			hideVS();
 			Messenger.Broadcast("set_my_icon_collider_active", true);

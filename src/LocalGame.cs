@@ -13,8 +13,8 @@ public class LocalGame
 
     static LocalGame _instance;
 
-    int _tmp1 = 0;
-    int _tmp2 = 0;
+    int _throwTile = 0;
+    int _buHuaTile = 0;
     int _latestGrabTile = 0;
 
 
@@ -61,13 +61,13 @@ public class LocalGame
         {
             IDictionary actionIDict = actions[i] as Dictionary<string, object>;
             string actionType = actionIDict["type"].ToString();
-            Debug.Log("type : " + actionType.ToString());
+            Debug.Log("type : " + actionType);
             switch (actionType)
             {
                 case "throw":
                     Debug.LogWarning("throw a card: " + actionIDict["tileID"].ToString());
-                    _tmp1 = Int32.Parse(actionIDict["tileID"].ToString());
-                    actionThrow(PLAYER_SEAT, _tmp1);
+                    _throwTile = Int32.Parse(actionIDict["tileID"].ToString());
+                    actionThrow(PLAYER_SEAT, _throwTile);
                     break;
                 case "chi":
                     Utilities.playFemaleSoundEffect(enumGenderAction.chi, PLAYER_SEAT);
@@ -176,7 +176,7 @@ public class LocalGame
         LocalGameAgent.main.initGame();
 
         ArrayList debugInitHands = new ArrayList();
-        for (int i = 0; i < 18; i++)
+        for (int i = 0; i < LocalGameAgent.MAX_TILE_TYPE; i++)
         {
             debugInitHands.Add(ConfigForDebug.initHands[i]);
         }
@@ -217,12 +217,12 @@ public class LocalGame
                 case (AI_ACTION_TYPE.READY):
                     Debug.Log("robot ready action : " + action.tile1);
                     AppGameData.getInstance().Player[ROBOT_SEAT].Ting = true;
-                    if (AppGameData.getInstance().checkTTing(1))
+                    if (AppGameData.getInstance().checkTTing(ROBOT_SEAT))
                         AppGameData.getInstance().Player[ROBOT_SEAT].TTing = true;
                     LocalGameAgent.main.playAction(ROBOT_SEAT, PLAERACTIONTYPE.TING, ref action.tile1, 0);
 
                     tiles.Add(action.tile1);
-                    MJMessageHelper.sendAction(1, "ting", tiles);
+                    MJMessageHelper.sendAction(ROBOT_SEAT, "ting", tiles);
 
                     delayAction(() => { actionThrow(ROBOT_SEAT, action.tile1); });
                     break;
@@ -249,16 +249,16 @@ public class LocalGame
                     if (tiles.Count == 4)
                     {
                         //暗杠
-                        LocalGameAgent.main.playAction(1, PLAERACTIONTYPE.ANGANG, ref action.tile1, 0);
+                        LocalGameAgent.main.playAction(ROBOT_SEAT, PLAERACTIONTYPE.ANGANG, ref action.tile1, 0);
                     }
                     else
                     {
                         //明杠
                         AppGameData.getInstance().NoDealTileIndexs[action.tile1] = 0;
-                        LocalGameAgent.main.playAction(1, PLAERACTIONTYPE.MINGGANG, ref action.tile1, 0);
+                        LocalGameAgent.main.playAction(ROBOT_SEAT, PLAERACTIONTYPE.MINGGANG, ref action.tile1, 0);
                     }
                     robotHands = LocalGameAgent.main.getHandCards(ROBOT_SEAT);
-                    MJMessageHelper.sendAction(1, "gang", tiles);
+                    MJMessageHelper.sendAction(ROBOT_SEAT, "gang", tiles);
                     actionGrab(ROBOT_SEAT);
                     Debug.Log("robot next action is " + action.nextType);
                     if (action.nextType == AI_ACTION_TYPE.DISCARD)
@@ -270,7 +270,7 @@ public class LocalGame
                         tiles.Clear();
                         tile = action.nextTile;
                         tiles.Add(tile);
-                        MJMessageHelper.sendAction(1, "ting", tiles);
+                        MJMessageHelper.sendAction(ROBOT_SEAT, "ting", tiles);
                         delayAction(() => {  actionThrow(ROBOT_SEAT, tile);  });
                         Debug.Log("action : " + action.nextType + ", nextTile :" + action.nextTile);
                     }
@@ -288,7 +288,7 @@ public class LocalGame
 
                     AppGameData.getInstance().NoDealTileIndexs[action.tile1] -= 2;
                     LocalGameAgent.main.playAction(ROBOT_SEAT, PLAERACTIONTYPE.PENG, ref tile, 0);
-                    MJMessageHelper.sendAction(1, "peng", tiles);
+                    MJMessageHelper.sendAction(ROBOT_SEAT, "peng", tiles);
                     Debug.Log("robot next action is " + action.nextType);
                     if (action.nextType == AI_ACTION_TYPE.DISCARD)
                     {
@@ -320,7 +320,7 @@ public class LocalGame
                     Debug.Log("tile: " + tile + ", chi : " + tiles[0] + ", " + tiles[1] + ", " + tiles[2]);
 
                     LocalGameAgent.main.playAction(ROBOT_SEAT, PLAERACTIONTYPE.CHI, ref tile, (int)tiles[0]);
-                    MJMessageHelper.sendAction(1, "chi", tiles);
+                    MJMessageHelper.sendAction(ROBOT_SEAT, "chi", tiles);
 
                     if (action.nextType == AI_ACTION_TYPE.DISCARD)
                     {
@@ -332,7 +332,7 @@ public class LocalGame
                         tile = action.nextTile;
                         tiles.Add(tile);
                         AppGameData.getInstance().LastThrowTile = tile;
-                        MJMessageHelper.sendAction(1, "ting", tiles);
+                        MJMessageHelper.sendAction(ROBOT_SEAT, "ting", tiles);
                         actionThrow(ROBOT_SEAT, tile);
                         Debug.Log("action : " + action.nextType + ", nextTile :" + action.nextTile);
                     }
@@ -352,25 +352,25 @@ public class LocalGame
                         {
                             if (AppGameData.getInstance().Player[ROBOT_SEAT].TTing)
                             {
-                                AppGameData.getInstance().HuData.Hu.fanDetail.Add((int)FanEnum.TIAN_TING);
+                                AppGameData.getInstance().HuData.Hu.fanDetail.Add(FanEnum.TIAN_TING);
                                 AppGameData.getInstance().HuData.Hu.nFan += 32;
                             }
                             else
                             {
-                                AppGameData.getInstance().HuData.Hu.fanDetail.Add((int)FanEnum.TING);
+                                AppGameData.getInstance().HuData.Hu.fanDetail.Add(FanEnum.TING);
                                 AppGameData.getInstance().HuData.Hu.nFan += 1;
                             }
                         }
 
-                        if (AppGameData.getInstance().LastActionSeat == (int)ROBOT_SEAT)
+                        if (AppGameData.getInstance().LastActionSeat == ROBOT_SEAT)
                         {
-                            AppGameData.getInstance().HuData.Hu.fanDetail.Add((int)FanEnum.SELF_DRAW);
+                            AppGameData.getInstance().HuData.Hu.fanDetail.Add(FanEnum.SELF_DRAW);
                             AppGameData.getInstance().HuData.Hu.nFan += 1;
                         }
 
-                        AppGameData.getInstance().HuData.Flowers = AppGameData.getInstance().Player[1].FlowerTiles;
+                        AppGameData.getInstance().HuData.Flowers = AppGameData.getInstance().Player[ROBOT_SEAT].FlowerTiles;
                         AppGameData.getInstance().HuData.SelfDraw = false;
-                        if (AppGameData.getInstance().LastActionSeat == (int)ROBOT_SEAT)
+                        if (AppGameData.getInstance().LastActionSeat == ROBOT_SEAT)
                             AppGameData.getInstance().HuData.SelfDraw = true;
 
                         if (AppGameData.getInstance().Player[ROBOT_SEAT].hasFan())
@@ -383,9 +383,9 @@ public class LocalGame
                             chips *= 2;
                         }
                         AppGameData.getInstance().HuData.Chips = chips;
-                        if (AppGameData.getInstance().HuData.Chips > AppGameData.getInstance().Player[0].LocalChips)
+                        if (AppGameData.getInstance().HuData.Chips > AppGameData.getInstance().Player[PLAYER_SEAT].LocalChips)
                         {
-                            AppGameData.getInstance().HuData.Chips = AppGameData.getInstance().Player[0].LocalChips;
+                            AppGameData.getInstance().HuData.Chips = AppGameData.getInstance().Player[PLAYER_SEAT].LocalChips;
                             chips = AppGameData.getInstance().HuData.Chips;
                         }
                         if (actionType == PLAERACTIONTYPE.GRAB)
@@ -402,12 +402,12 @@ public class LocalGame
                         ArrayList huTilesAL = new ArrayList();
                         huTilesAL.Add(new ArrayList(huTiles));
                         huTilesAL.Add(new ArrayList());
-                        MJMessageHelper.sendAction(1, "hu", huTilesAL);
+                        MJMessageHelper.sendAction(ROBOT_SEAT, "hu", huTilesAL);
                     }
                     onHu(ROBOT_SEAT, tile);
                         break;
                 case (AI_ACTION_TYPE.PASS):
-                    actionGrab(1);
+                    actionGrab(ROBOT_SEAT);
 
                     break;
             }
@@ -499,23 +499,23 @@ public class LocalGame
     int checkHuaTile(int seat, int tile)
     {
         AppGameData.getInstance().Player[seat].FlowerTiles.Add(tile);
-        LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.GRAB, ref _latestGrabTile, _tmp2);
-        _tmp1 = tile;
+        LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.GRAB, ref _latestGrabTile, _buHuaTile);
+        _throwTile = tile;
 
-        LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.THROW, ref _tmp1, _tmp2);
+        LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.THROW, ref _throwTile, _buHuaTile);
 
         if (_latestGrabTile < 16)
         {
             LocalGameAgent.main.addPai(seat, _latestGrabTile);
         }
-        _tmp2 = _latestGrabTile;
+        _buHuaTile = _latestGrabTile;
         Debug.Log("bu hua tile :" + _latestGrabTile);
         AppGameData.getInstance().NoDealCount--;
         if (seat == ROBOT_SEAT && _latestGrabTile < 16)
-            _tmp2 = tile;
+            _buHuaTile = tile;
         else
-            AppGameData.getInstance().NoDealTileIndexs[_tmp2]--;
-        return _tmp2;
+            AppGameData.getInstance().NoDealTileIndexs[_buHuaTile]--;
+        return _buHuaTile;
     }
 
     void actionBuHua(int seat)
@@ -561,8 +561,8 @@ public class LocalGame
         }
         LocalGameAgent.main.getHandCards(seat);
 
-        MessageBase mbInitCard = new MessageBase();
-        mbInitCard._messageName = "Game.Message.grab";
+        MessageBase mbGrab = new MessageBase();
+        mbGrab._messageName = "Game.Message.grab";
         Dictionary<string, object> dict = new Dictionary<string, object>();
         dict.Add("type", "nextactions");
         dict.Add("seat", seat);
@@ -572,7 +572,7 @@ public class LocalGame
         dict_item.Add("type", "grab");
         actions.Add(dict_item);
         List<int> tileIDs = new List<int>();
-        if (!LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.GRAB, ref _latestGrabTile, _tmp2))
+        if (!LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.GRAB, ref _latestGrabTile, _buHuaTile))
         {
             Debug.Log("huang zhuang la !!!!");
             MJMessageHelper.onHuangZhuang();
@@ -594,7 +594,7 @@ public class LocalGame
                 Debug.Log("some error !!");
                 break;
             }
-            if (!LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.GRAB, ref _latestGrabTile, _tmp2))
+            if (!LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.GRAB, ref _latestGrabTile, _buHuaTile))
             {
                 Debug.Log("huang zhuang la !!!!");
                 MJMessageHelper.onHuangZhuang();
@@ -625,9 +625,9 @@ public class LocalGame
         {
             dict.Add("actions", actions);
         }
-        mbInitCard._messageValue = Json.Serialize(dict);
-        Debug.Log("mini json message grab:" + mbInitCard._messageValue +", seat:" + seat);
-        MJMessageHelper.SendMessage(mbInitCard);
+        mbGrab._messageValue = Json.Serialize(dict);
+        Debug.Log("mini json message grab:" + mbGrab._messageValue +", seat:" + seat);
+        MJMessageHelper.SendMessage(mbGrab);
 
         if (seat == ROBOT_SEAT)
             NotifyRobot(PLAERACTIONTYPE.GRAB, grabTile);
@@ -645,14 +645,14 @@ public class LocalGame
             return;
         }
         Debug.Log("=========onThrowTile============= : " + tileID + ",seat : " + seat);
-        _tmp1 = tileID;
+        _throwTile = tileID;
         AppGameData.getInstance().put2Table(tileID);
         AppGameData.getInstance()._lastThrowTile = tileID;
         AppGameData.getInstance()._lastThrowSeat = seat;
         AppGameData.getInstance().LastActionSeat = seat;
 
 
-        bool bActionFlag = LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.THROW, ref _tmp1, _tmp2);
+        LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.THROW, ref _throwTile, _buHuaTile);
         int tipSeat = AppGameData.getInstance().nextSeat;
         Debug.Log("seat: " + seat + ", tipSeat:" +tipSeat);
         if (seat == ROBOT_SEAT)
@@ -660,8 +660,8 @@ public class LocalGame
             AppGameData.getInstance().NoDealTileIndexs[tileID]--;
             AppGameData.getInstance()._currentSeat = PLAYER_SEAT;
 
-            MessageBase mbInitCard = new MessageBase();
-            mbInitCard._messageName = "Game.Message.onthrow";
+            MessageBase mbThrow = new MessageBase();
+            mbThrow._messageName = "Game.Message.onthrow";
             Dictionary<string, object> dict = new Dictionary<string, object>();
             dict.Add("type", "onthrow");
             dict.Add("seat", ROBOT_SEAT);
@@ -675,8 +675,8 @@ public class LocalGame
             }
 
 
-            mbInitCard._messageValue = Json.Serialize(dict);
-            MJMessageHelper.SendMessage(mbInitCard);
+            mbThrow._messageValue = Json.Serialize(dict);
+            MJMessageHelper.SendMessage(mbThrow);
             if (ret == 0 )
             {
                 delayAction(() => { actionGrab(tipSeat); });
@@ -752,8 +752,8 @@ public class LocalGame
                 NotifyRobot(PLAERACTIONTYPE.MINGGANG, tileId);
             }
 
-            AppGameData.getInstance().LastGrabSeat = (int)-1;
-            if (LocalGameAgent.main.checkCanGrab(0) && AppGameData.getInstance().LastGrabSeat != (int)0)
+            AppGameData.getInstance().LastGrabSeat = -1;
+            if (LocalGameAgent.main.checkCanGrab(PLAYER_SEAT) && AppGameData.getInstance().LastGrabSeat != PLAYER_SEAT)
             {
                 actionGrab(seat);
             }
@@ -770,7 +770,7 @@ public class LocalGame
                     if (callData[i].tileId == tileId)
                     {
                         AppGameData.getInstance().Player[PLAYER_SEAT].Ting = true;
-                        if (AppGameData.getInstance().checkTTing(0))
+                        if (AppGameData.getInstance().checkTTing(PLAYER_SEAT))
                         {
                             AppGameData.getInstance().Player[PLAYER_SEAT].TTing = true;
                         }

@@ -87,11 +87,11 @@ public class TileObj : MonoBehaviour
         // choose back
         GameController gc = Singleton.getInstance("GameController") as GameController;
 
-        string mtlName = gc.BlackMtlName;
+        string mtlName = gc.BackMtlName;
 
         if (!TileObj.backMatDict.ContainsKey(mtlName))
         {
-            string path = "Model/Texture/Materials/" + gc.BlackMtlName;
+            string path = "Model/Texture/Materials/" + gc.BackMtlName;
             Material backMat = Resources.Load(path) as Material;
             TileObj.backMatDict[mtlName] = backMat;
         }
@@ -110,7 +110,7 @@ public class TileObj : MonoBehaviour
 
         GameController gc = Singleton.getInstance("GameController") as GameController;
         
-        string mtlName = gc.BlackMtlName;
+        string mtlName = gc.BackMtlName;
         
         renderer.materials = new Material[] { TileObj.backMatDict[mtlName], TileObj.blackMatDict[tileFace] };
 
@@ -124,7 +124,7 @@ public class TileObj : MonoBehaviour
         
         GameController gc = Singleton.getInstance("GameController") as GameController;
         
-        string mtlName = gc.BlackMtlName;
+        string mtlName = gc.BackMtlName;
         renderer.materials = new Material[] { TileObj.backMatDict[mtlName], TileObj.lightMatDict[tileFace] };
 
         faceStatus = TileFaceStatus.Light;
