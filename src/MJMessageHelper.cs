@@ -127,7 +127,7 @@ public class MJMessageHelper{
         AppGameData.getInstance().reset();
         AppGameData.getInstance()._gameState = GAME_STATE.LOCAL_INIT;
         GameController gameController = Singleton.getInstance("GameController") as GameController;
-        if(gameController.matchType == 1)
+        if(gameController.matchType == (int)MATCH_TYPE.ThreeMatch)
         {
             Messenger.Broadcast("match_stage_init_card");
         }
@@ -157,7 +157,7 @@ public class MJMessageHelper{
         {
             myflowerTiles.ForEach(data => 
             {
-                AppGameData.getInstance().Player[0].FlowerTiles.Add(data);
+                AppGameData.getInstance().Player[GameModel.SELF_SEAT].FlowerTiles.Add(data);
             });
 
             foreach (int flower in myflowerTiles)
@@ -233,7 +233,7 @@ public class MJMessageHelper{
 
         if (myflowerTiles.Count > 0)
         {
-            sendRepick("repickcard", new ArrayList(myflowerTiles.ToArray()),0);
+            sendRepick("repickcard", new ArrayList(myflowerTiles.ToArray()),GameModel.SELF_SEAT);
         }
         if (anotherFlowerTiles.Count > 0)
         {
@@ -248,8 +248,8 @@ public class MJMessageHelper{
         if (dealerSeat == AppGameData.getInstance().mySeat)
         {
             Debug.Log("I am dealer, so send check and send action!");
-            AppGameData.getInstance()._currentSeat = 0;
-            checkAndSendAction(0, -1, true);
+            AppGameData.getInstance()._currentSeat = GameModel.SELF_SEAT;
+            checkAndSendAction(GameModel.SELF_SEAT, -1, true);
         }
         Utilities.outputIntList(AppGameData.getInstance().NoDealTileIndexs);
         AppGameData.getInstance()._gameState = GAME_STATE.GAMING;
@@ -286,9 +286,9 @@ public class MJMessageHelper{
 
         if ((mySeatData["isTing"]) as string == "true")
         {
-            AppGameData.getInstance().Player[0].Ting = true;
+            AppGameData.getInstance().Player[GameModel.SELF_SEAT].Ting = true;
         }
-        AppGameData.getInstance().Player[0].Double = parseInt32(mySeatData, "doubles");
+        AppGameData.getInstance().Player[GameModel.SELF_SEAT].Double = parseInt32(mySeatData, "doubles");
         List<object> combineActions = mySeatData["cardsCombo"] as List<object>;
         List<int> mySeatCombineActions = new List<int>();
         foreach (object objMyCombineActionTiles in combineActions) {
@@ -404,7 +404,7 @@ public class MJMessageHelper{
             IDictionary lastAction = null;
             if (lastActionPos == curTurn)
             {
-                reconnectMsg.seat = 0;
+                reconnectMsg.seat = GameModel.SELF_SEAT;
                 lastAction = mySeatData["lastAction"] as Dictionary<string, object>;
                 string lastActionType = lastAction["type"] as string;
                 reconnectMsg.type = lastActionType;
@@ -413,9 +413,9 @@ public class MJMessageHelper{
                 switch (lastActionType)
                 {
                     case LocalGameAgent.GRAB:
-                        hasActions = checkAndSendAction(0, -1, true, true);
+                        hasActions = checkAndSendAction(GameModel.SELF_SEAT, -1, true, true);
                         reconnState.state = ThreadState.pick;
-                        reconnState.m_curPickSeat = 0;
+                        reconnState.m_curPickSeat = GameModel.SELF_SEAT;
                         reconnState.m_curPickTile = lastActionTiles[0];
                         reconnState.lastDiscardTile = anotherSeatThrowTiles.Count > 0 ? anotherSeatThrowTiles[anotherSeatThrowTiles.Count - 1] : -1;
                         break;
@@ -429,12 +429,12 @@ public class MJMessageHelper{
                     case LocalGameAgent.PENG:
                         hasActions = checkAndSendAction(1, -1, false, true);
                         reconnState.state = ThreadState.discard;
-                        reconnState.m_curPickSeat = 0;
+                        reconnState.m_curPickSeat = GameModel.SELF_SEAT;
                         reconnState.m_curPickTile = lastActionTiles[0];
                         reconnState.lastDiscardTile = anotherSeatThrowTiles[anotherSeatThrowTiles.Count - 1];
                         break;
                     case LocalGameAgent.DOUBLE:
-                        hasActions = checkAndSendAction(0, -1, false, false);
+                        hasActions = checkAndSendAction(GameModel.SELF_SEAT, -1, false, false);
                         if (myDealTilesAndFlowers.Count % 3 == 2)
                         {
                             reconnState.state = ThreadState.pick;
@@ -443,16 +443,16 @@ public class MJMessageHelper{
                         {
                             reconnState.state = ThreadState.discard;
                         }
-                        reconnState.m_curPickSeat = 0;
+                        reconnState.m_curPickSeat = GameModel.SELF_SEAT;
                         reconnState.m_curPickTile = lastActionTiles[0];
                         reconnState.lastDiscardTile = anotherSeatThrowTiles.Count > 0 ? anotherSeatThrowTiles[anotherSeatThrowTiles.Count - 1] : -1;
                         break;
                     case LocalGameAgent.GANG:
                         reconnState.state = ThreadState.discard;
-                        reconnState.m_curPickSeat = 0;
+                        reconnState.m_curPickSeat = GameModel.SELF_SEAT;
                         reconnState.m_curPickTile = lastActionTiles[0];
                         reconnState.lastDiscardTile = anotherSeatThrowTiles.Count > 0 ? anotherSeatThrowTiles[anotherSeatThrowTiles.Count - 1] : -1;
-                        if (LocalGameAgent.main.checkCanGrab(0))
+                        if (LocalGameAgent.main.checkCanGrab(GameModel.SELF_SEAT))
                         {
                             sendActionToServer(LocalGameAgent.GRAB, new ArrayList());
                             hasActions = true;
@@ -550,8 +550,6 @@ public class MJMessageHelper{
 
     public static void onActionResult(IDictionary sgeData)
     {
-        MessageBase mbActionResult = new MessageBase();
-        mbActionResult._messageName = "Game.Message.result";
         IDictionary data = sgeData["value"] as Dictionary<string, object>;
         Debug.Log("onActionResult : " + Json.Serialize(data));
         if (data != null)
@@ -603,8 +601,8 @@ public class MJMessageHelper{
                 AppGameData.getInstance().HuData.SelfDraw = false;
                 if (AppGameData.getInstance().HuData.Seat == AppGameData.getInstance().mySeat)
                 {
-                    AppGameData.getInstance().HuData.Flowers = AppGameData.getInstance().Player[0].FlowerTiles;
-                    if (AppGameData.getInstance().LastActionSeat == 0)
+                    AppGameData.getInstance().HuData.Flowers = AppGameData.getInstance().Player[GameModel.SELF_SEAT].FlowerTiles;
+                    if (AppGameData.getInstance().LastActionSeat == GameModel.SELF_SEAT)
                     {
                         AppGameData.getInstance().HuData.SelfDraw = true;
                     }
@@ -654,19 +652,19 @@ public class MJMessageHelper{
             {
                 if (AppGameData.getInstance().Player[seat].TTing)
                 {
-                    AppGameData.getInstance().HuData.Hu.fanDetail.Add(88);
+                    AppGameData.getInstance().HuData.Hu.fanDetail.Add(FanEnum.TIAN_TING);
                     AppGameData.getInstance().HuData.Hu.nFan += 32;
                 }
                 else
                 {
-                    AppGameData.getInstance().HuData.Hu.fanDetail.Add(101);
+                    AppGameData.getInstance().HuData.Hu.fanDetail.Add(FanEnum.TING);
                     AppGameData.getInstance().HuData.Hu.nFan += 1;
                 }
             }
 
             if (inTile)
             {
-                AppGameData.getInstance().HuData.Hu.fanDetail.Add(79);
+                AppGameData.getInstance().HuData.Hu.fanDetail.Add(FanEnum.SELF_DRAW);
                 AppGameData.getInstance().HuData.Hu.nFan += 1;
             }
             
@@ -693,10 +691,10 @@ public class MJMessageHelper{
             }
 
             GameController gameController = Singleton.getInstance("GameController") as GameController;
-            if (!gameController.m_isOffLine ||gameController.matchType != -1)
+            if (!gameController.m_isOffLine ||gameController.matchType != (int)MATCH_TYPE.Practice)
             {
                 AppGameData.getInstance().HuData.Chips = gameController.BaseBet* huFan * (int)Math.Pow(2, actionDouble);
-                if (seat == 0)
+                if (seat == GameModel.SELF_SEAT)
                 {
                     // i win , and the enemys chips is not enough
                     if (AppGameData.getInstance().HuData.Chips > MiscData.Instance().enemyChipsOnTable)
@@ -715,10 +713,10 @@ public class MJMessageHelper{
             }
             else
             {
-                AppGameData.getInstance().HuData.Chips = 10000 * huFan * (int)Math.Pow(2, actionDouble);
-                if (AppGameData.getInstance().HuData.Chips > AppGameData.getInstance().Player[1].LocalChips)
+                AppGameData.getInstance().HuData.Chips = LocalGame.BASE_CHIPS_PERFAN * huFan * (int)Math.Pow(2, actionDouble);
+                if (AppGameData.getInstance().HuData.Chips > AppGameData.getInstance().Player[LocalGame.ROBOT_SEAT].LocalChips)
                 {
-                    AppGameData.getInstance().HuData.Chips = AppGameData.getInstance().Player[1].LocalChips;
+                    AppGameData.getInstance().HuData.Chips = AppGameData.getInstance().Player[LocalGame.ROBOT_SEAT].LocalChips;
                 }
             }
 
@@ -776,7 +774,7 @@ public class MJMessageHelper{
             return actionCount;
         }
 
-        if (AppGameData.getInstance().Player[0].Ting)
+        if (AppGameData.getInstance().Player[GameModel.SELF_SEAT].Ting)
         {
             Debug.Log("has ting, no need continue check!!!!!!!!!!!!!!!!!!!!!!!!!!!");
             return actionCount;
@@ -796,13 +794,13 @@ public class MJMessageHelper{
             int count = 0;
             if (LocalGameAgent.main.checkTing(seat, checkTile, ref count))
             {
-                if (seat == 0)
+                if (seat == GameModel.SELF_SEAT)
                 {
                     AppGameData.getInstance().CountTing = count;
                 }
                 List<LocalGameAgent.CallData> listCallData = LocalGameAgent.main.getCallDataInfo(seat, count);
-                Dictionary<string, object> listTing = new Dictionary<string, object>();
-                listTing.Add("type", LocalGameAgent.TING);
+                Dictionary<string, object> tingAction = new Dictionary<string, object>();
+                tingAction.Add("type", LocalGameAgent.TING);
                 List<object> tileIDs = new List<object>();
                 bool hasTingTilesValid = false;
 
@@ -840,14 +838,14 @@ public class MJMessageHelper{
                 }
                 if (hasTingTilesValid)
                 {
-                    listTing.Add("tileIDs", tileIDs);
-                    actions.Add(listTing);
+                    tingAction.Add("tileIDs", tileIDs);
+                    actions.Add(tingAction);
                     actionCount++;
                 }
 
             }else
             {
-                if(seat == 0)
+                if(seat == GameModel.SELF_SEAT)
                 { 
                     AppGameData.getInstance().CountTing = 0;
                 }
@@ -876,10 +874,10 @@ public class MJMessageHelper{
                     gangTiles.Add(tiles);
                 }
             
-                Dictionary<string, object> listGang = new Dictionary<string, object>();
-                listGang.Add("type", LocalGameAgent.GANG);
-                listGang.Add("tileGroup", gangTiles);
-                actions.Add(listGang);
+                Dictionary<string, object> gangAction = new Dictionary<string, object>();
+                gangAction.Add("type", LocalGameAgent.GANG);
+                gangAction.Add("tileGroup", gangTiles);
+                actions.Add(gangAction);
                 actionCount++;
             }
         }
@@ -891,7 +889,7 @@ public class MJMessageHelper{
             if (LocalGameAgent.main.checkChi(seat,tile, listChiTiles))
             {
                 Debug.Log("can chi");
-                Dictionary<string, object> listChi = new Dictionary<string, object>();
+                Dictionary<string, object> chiAction = new Dictionary<string, object>();
                 List<List<int>> chiTiles = new List<List<int>>();
                 for (int i = 0; i < listChiTiles.Count; i++)
                 {
@@ -902,9 +900,9 @@ public class MJMessageHelper{
                     tiles.Add((int)listChiTiles[i] + 2);
                     chiTiles.Add(tiles);
                 }
-                listChi.Add("type", LocalGameAgent.CHI);
-                listChi.Add("tileGroup", chiTiles);
-                actions.Add(listChi);
+                chiAction.Add("type", LocalGameAgent.CHI);
+                chiAction.Add("tileGroup", chiTiles);
+                actions.Add(chiAction);
                 actionCount++;
             }
 
@@ -942,10 +940,10 @@ public class MJMessageHelper{
                 }
                 
                 Debug.Log("can gang");
-                Dictionary<string, object> listGang = new Dictionary<string, object>();
-                listGang.Add("type", LocalGameAgent.GANG);
-                listGang.Add("tileGroup", gangTiles);
-                actions.Add(listGang);
+                Dictionary<string, object> gangAction = new Dictionary<string, object>();
+                gangAction.Add("type", LocalGameAgent.GANG);
+                gangAction.Add("tileGroup", gangTiles);
+                actions.Add(gangAction);
                 actionCount++;
             }
 
@@ -960,7 +958,7 @@ public class MJMessageHelper{
 
         AppGameData.getInstance().LastActionSeat = 1;
         AppGameData.getInstance().LastGrabSeat = -1;
-        AppGameData.getInstance()._currentSeat = 0;
+        AppGameData.getInstance()._currentSeat = GameModel.SELF_SEAT;
         MessageBase messageBase = new MessageBase();
         messageBase._messageName = "Game.Message.onthrow";
         Dictionary<string, object> value = new Dictionary<string, object>();
@@ -985,7 +983,7 @@ public class MJMessageHelper{
         AppGameData.getInstance()._lastThrowSeat = 1;
 
         List<object> actions = new List<object>();
-        int actionCount = combineRelationAction(0,thrownTile, actions, false);
+        int actionCount = combineRelationAction(GameModel.SELF_SEAT,thrownTile, actions, false);
         if (actionCount != 0)
         {
             value.Add("actions", actions);
@@ -998,7 +996,7 @@ public class MJMessageHelper{
 
         Utilities.outputIntList(AppGameData.getInstance().NoDealTileIndexs);
 
-        if (actionCount == 0 && LocalGameAgent.main.checkCanGrab(0))
+        if (actionCount == 0 && LocalGameAgent.main.checkCanGrab(GameModel.SELF_SEAT))
         {
             sendActionToServer(LocalGameAgent.GRAB, new ArrayList());
         }
@@ -1010,7 +1008,7 @@ public class MJMessageHelper{
     public static bool checkAndSendAction(int seat, int tile, bool inTile, bool checkHUAndDouble = true)
     {
         List<object> actions = new List<object>();
-        int actionCount = combineRelationAction(0, tile,actions, inTile, checkHUAndDouble);
+        int actionCount = combineRelationAction(GameModel.SELF_SEAT, tile,actions, inTile, checkHUAndDouble);
         
 
         Debug.Log("count : " + actionCount.ToString() + ", actions:" + Json.Serialize(actions));
@@ -1094,7 +1092,7 @@ public class MJMessageHelper{
         ArrayList meldTiles = new ArrayList(valueList.ToArray());
 
         List<object> actions = new List<object>();
-        int actionCount = combineRelationAction(0, (int)meldTiles[0], actions, false);
+        combineRelationAction(GameModel.SELF_SEAT, (int)meldTiles[0], actions, false);
         sendAction(1, LocalGameAgent.TING, meldTiles);
 
         onActionThrow(sgeData);
@@ -1112,7 +1110,6 @@ public class MJMessageHelper{
         AppGameData.getInstance().Player[1].Fan = fanData;
         ArrayList actionDoubleTiles = new ArrayList();
         actionDoubleTiles.Add(doublesData);
-        GameController gameController = Singleton.getInstance("GameController") as GameController;
         int chips =  (int)Math.Pow(2, doublesData) * fanData;
         actionDoubleTiles.Add(chips);
         sendAction(1, LocalGameAgent.DOUBLE, actionDoubleTiles);
@@ -1160,7 +1157,7 @@ public class MJMessageHelper{
     public static ReqPlayAction MessageBase2ReqPlayAction(MessageBase messageBase)
     {
         Utilities.outputIntList(AppGameData.getInstance().NoDealTileIndexs);
-        LocalGameAgent.main.getHandCards(0);
+        LocalGameAgent.main.getHandCards(GameModel.SELF_SEAT);
         Debug.Log("==> MessageBase2SseGameEvent");
         IDictionary data = Json.Deserialize(messageBase._messageValue as string) as Dictionary<string, object>;
         Debug.Log("data : " + Json.Serialize(data));
@@ -1169,7 +1166,7 @@ public class MJMessageHelper{
         int tile = 0;
         Dictionary<string, object> value = new Dictionary<string, object>();
         List<int> valueList = new List<int>();
-        int i = 0;
+        int seat = GameModel.SELF_SEAT;
         if (listData.Count > 0)
         {
             {
@@ -1180,23 +1177,23 @@ public class MJMessageHelper{
                 switch(actionType)
                 {
                     case LocalGameAgent.THROW :
-                        if (LocalGameAgent.main.checkCanGrab(0))
+                        if (LocalGameAgent.main.checkCanGrab(GameModel.SELF_SEAT))
                         {
                             Debug.Log("zhe zhong zhuangkuang buneng zai dapai !");
                             return null;
                         }
                         tile = Int32.Parse(itemData["tileID"].ToString());
-                        LocalGameAgent.main.playAction(0, 5, ref tile, 0);
+                        LocalGameAgent.main.playAction(GameModel.SELF_SEAT, PLAERACTIONTYPE.THROW, ref tile, 0);
                         valueList.Add(tile);
                         AppGameData.getInstance()._lastThrowTile = tile;
                         AppGameData.getInstance().put2Table(tile);
                         AppGameData.getInstance()._currentSeat = 1;
-                        AppGameData.getInstance().LastActionSeat = 0;
+                        AppGameData.getInstance().LastActionSeat = GameModel.SELF_SEAT;
                         break;
                     case LocalGameAgent.CHI:
                         Utilities.playFemaleSoundEffect(enumGenderAction.chi, 0);
                         valueList = parseIntList(itemData["tileIDs"] as List<object>);
-                        if (!LocalGameAgent.main.checkChi(i, AppGameData.getInstance()._lastThrowTile, new ArrayList(valueList.ToArray())))
+                        if (!LocalGameAgent.main.checkChi(seat, AppGameData.getInstance()._lastThrowTile, new ArrayList(valueList.ToArray())))
                         {
                             Debug.Log("client sent a invalid CHI message!");
                         }
@@ -1206,12 +1203,12 @@ public class MJMessageHelper{
                             AppGameData.getInstance().put2Table(valueList[k]);
                         }
                         tile = (AppGameData.getInstance()._lastThrowTile < valueList[0]) ? AppGameData.getInstance()._lastThrowTile : valueList[0];
-                        LocalGameAgent.main.playAction(i, 0, ref AppGameData.getInstance()._lastThrowTile, tile);
-                        LocalGameAgent.main.getHandCards(0);
+                        LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.CHI, ref AppGameData.getInstance()._lastThrowTile, tile);
+                        LocalGameAgent.main.getHandCards(GameModel.SELF_SEAT);
                         checkAndSendAction(1, -1,true, false);
                         break;
                     case LocalGameAgent.PENG:
-                        if (!LocalGameAgent.main.checkPeng(i, AppGameData.getInstance()._lastThrowTile))
+                        if (!LocalGameAgent.main.checkPeng(seat, AppGameData.getInstance()._lastThrowTile))
                         {
                             Debug.Log("client sent a invalid peng message!");
                         }
@@ -1220,15 +1217,15 @@ public class MJMessageHelper{
                         valueList = parseIntList(itemData["tileIDs"] as List<object>);
                         AppGameData.getInstance().put2Table(valueList[0]);
                         AppGameData.getInstance().put2Table(valueList[0]);
-                        AppGameData.getInstance()._lastThrowSeat = 0;
-                        LocalGameAgent.main.playAction(i, 1, ref AppGameData.getInstance()._lastThrowTile, 0);
-                        LocalGameAgent.main.getHandCards(0);
+                        AppGameData.getInstance()._lastThrowSeat = GameModel.SELF_SEAT;
+                        LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.PENG, ref AppGameData.getInstance()._lastThrowTile, 0);
+                        LocalGameAgent.main.getHandCards(GameModel.SELF_SEAT);
                         checkAndSendAction(1, -1,true, false);
                         break;
                     case LocalGameAgent.GANG :
                         valueList = parseIntList(itemData["tileIDs"] as List<object>);
                         Debug.Log("gang tiles count: " + valueList.Count+", tile :"+ valueList[0].ToString());
-                        if (!LocalGameAgent.main.checkGang(i, valueList[0]))
+                        if (!LocalGameAgent.main.checkGang(seat, valueList[0]))
                         {
                             Debug.Log("client sent a invalid GANG message!");
                         }
@@ -1238,24 +1235,24 @@ public class MJMessageHelper{
                         if (valueList.Count == 1)
                         {
                             AppGameData.getInstance().put2Table(valueList[0]);
-                            LocalGameAgent.main.playAction(i, 2, ref tile, 0);
+                            LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.MINGGANG, ref tile, 0);
                         }
                         else if(valueList.Count == 3)
                         {
                             AppGameData.getInstance().put2Table(valueList[0]);
                             AppGameData.getInstance().put2Table(valueList[0]);
-                            LocalGameAgent.main.playAction(i, 2, ref tile, 0);
+                            LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.MINGGANG, ref tile, 0);
                         }
                         else if(valueList.Count == 4)
                         {
-                            LocalGameAgent.main.playAction(i, 3, ref tile, 0);
+                            LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.ANGANG, ref tile, 0);
                         }
 
-                        LocalGameAgent.main.getHandCards(0);
+                        LocalGameAgent.main.getHandCards(GameModel.SELF_SEAT);
                         AppGameData.getInstance().LastGrabSeat = -1;
-                        if (LocalGameAgent.main.checkCanGrab(i)&& AppGameData.getInstance().LastGrabSeat != i)
+                        if (LocalGameAgent.main.checkCanGrab(seat)&& AppGameData.getInstance().LastGrabSeat != seat)
                         {
-                            AppGameData.getInstance().LastGrabSeat = i;
+                            AppGameData.getInstance().LastGrabSeat = seat;
                             sendActionToServer("grab", new ArrayList());
                         }
                             
@@ -1264,7 +1261,7 @@ public class MJMessageHelper{
                         Utilities.playFemaleSoundEffect(enumGenderAction.hu, 0);
                         {
                             tile = AppGameData.getInstance()._lastThrowTile;
-                            if(!LocalGameAgent.main.checkCanGrab(i))
+                            if(!LocalGameAgent.main.checkCanGrab(seat))
                             {
                                 tile = -1;
                             }else
@@ -1272,7 +1269,7 @@ public class MJMessageHelper{
                                 valueList.Add(tile);
                             }
                             
-                            if (!LocalGameAgent.main.checkHu(i, tile))
+                            if (!LocalGameAgent.main.checkHu(seat, tile))
                             {
                                 Debug.Log("client sent a ZHAHU message!");
                                 return null;
@@ -1282,19 +1279,19 @@ public class MJMessageHelper{
                     case LocalGameAgent.DOUBLE:
                         {
                             tile = AppGameData.getInstance()._lastThrowTile;
-                            if (!LocalGameAgent.main.checkCanGrab(i))
+                            if (!LocalGameAgent.main.checkCanGrab(seat))
                             {
                                 tile = -1;
                             }
-                            if (!LocalGameAgent.main.checkHu(i,tile))
+                            if (!LocalGameAgent.main.checkHu(seat,tile))
                             {
                                 Debug.Log("client senta zha hu message!");
                                 return null;
                             }
 
-                            AppGameData.getInstance().Player[i].Double += 1;
-                            Utilities.playFemaleSoundEffect(enumGenderAction.adouble, AppGameData.getInstance().Player[i].Double);
-                            string doubleEffect = FanEnum.doublePre + AppGameData.getInstance().Player[i].Double;
+                            AppGameData.getInstance().Player[seat].Double += 1;
+                            Utilities.playFemaleSoundEffect(enumGenderAction.adouble, AppGameData.getInstance().Player[seat].Double);
+                            string doubleEffect = FanEnum.doublePre + AppGameData.getInstance().Player[seat].Double;
                             Debug.Log("double follow sound " + doubleEffect);
                             SoundManager.sharedInstance.concurrentPlayEffect(doubleEffect);
                         }
@@ -1306,30 +1303,30 @@ public class MJMessageHelper{
                             valueList = new List<int>();
                             valueList.Add(tile);
                             int count = 0;
-                            if (LocalGameAgent.main.checkTing(i, tile, ref count))
+                            if (LocalGameAgent.main.checkTing(seat, tile, ref count))
                             {
-                                List<LocalGameAgent.CallData> listCallData = LocalGameAgent.main.getCallDataInfo(i, count);
+                                List<LocalGameAgent.CallData> listCallData = LocalGameAgent.main.getCallDataInfo(seat, count);
                                 for (int m = 0; m < listCallData.Count; m++)
                                 {
                                     if (listCallData[m].tileId == tile)
                                     {
-                                        AppGameData.getInstance().Player[i].Ting = true;
-                                        if (AppGameData.getInstance().checkTTing(i))
+                                        AppGameData.getInstance().Player[seat].Ting = true;
+                                        if (AppGameData.getInstance().checkTTing(seat))
                                         {
-                                            AppGameData.getInstance().Player[i].TTing = true;
+                                            AppGameData.getInstance().Player[seat].TTing = true;
                                         }
 
-                                        LocalGameAgent.main.playAction(i, 5, ref tile, 0);
+                                        LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.THROW, ref tile, 0);
                                         AppGameData.getInstance()._lastThrowTile = tile;
                                      
-                                        AppGameData.getInstance().LastActionSeat = 0;
-                                        LocalGameAgent.main.playAction(i, 6, ref tile, 0);
+                                        AppGameData.getInstance().LastActionSeat = GameModel.SELF_SEAT;
+                                        LocalGameAgent.main.playAction(seat, PLAERACTIONTYPE.TING, ref tile, 0);
                                         for (int ll = 0; ll < listCallData[m].callFans.Count; ll++)
                                         {
                                             if (listCallData[m].callFans[ll] > 0)
                                             {
                                                 Debug.Log("ting tiles :" + ll);
-                                                AppGameData.getInstance().Player[i].TingTiles.Add(ll);
+                                                AppGameData.getInstance().Player[seat].TingTiles.Add(ll);
                                             }
                                         }
                                         break;
@@ -1343,11 +1340,11 @@ public class MJMessageHelper{
                         }
                         break;
                     case LocalGameAgent.PASS :
-                        if (LocalGameAgent.main.checkCanGrab(i))
+                        if (LocalGameAgent.main.checkCanGrab(seat))
                         {
-                            if (AppGameData.getInstance().LastGrabSeat != i)
+                            if (AppGameData.getInstance().LastGrabSeat != seat)
                             {
-                                AppGameData.getInstance().LastGrabSeat = i;
+                                AppGameData.getInstance().LastGrabSeat = seat;
                                 actionType = LocalGameAgent.GRAB;
                             }
                         }else
@@ -1356,11 +1353,11 @@ public class MJMessageHelper{
                         }
                         break;
                     case LocalGameAgent.GRAB :
-                        if (LocalGameAgent.main.checkCanGrab(i))
+                        if (LocalGameAgent.main.checkCanGrab(seat))
                         {
-                            if (AppGameData.getInstance().LastGrabSeat != i)
+                            if (AppGameData.getInstance().LastGrabSeat != seat)
                             {
-                                AppGameData.getInstance().LastGrabSeat = i;
+                                AppGameData.getInstance().LastGrabSeat = seat;
                                 actionType = LocalGameAgent.GRAB;
                             }
                         }else
@@ -1377,7 +1374,7 @@ public class MJMessageHelper{
         ReqPlayAction reqPlayAction = new ReqPlayAction();
         reqPlayAction.instId = AppGameData.getInstance()._instId;
         reqPlayAction.data = Json.Serialize(value);
-        LocalGameAgent.main.getHandCards(0);
+        LocalGameAgent.main.getHandCards(GameModel.SELF_SEAT);
         Debug.Log("inst_id:" + AppGameData.getInstance()._instId + ",mini json Data : " + reqPlayAction.data);
         return reqPlayAction;
     }
@@ -1392,19 +1389,19 @@ public class MJMessageHelper{
         value.Add("type", "nextactions");
         value.Add("seat", 1);
 
-        Dictionary<string, object> actions = new Dictionary<string, object>();
-        actions.Add("type", "grab");
+        Dictionary<string, object> action = new Dictionary<string, object>();
+        action.Add("type", "grab");
 
 
         List<int> gangFlowers = parseIntList(sgeData["value"] as List<object>);
         if (gangFlowers.Count > 0)
         {
-            List<object> list = new List<object>();
-            list.Add(actions);
-            value.Add("actions", list);
+            List<object> actions = new List<object>();
+            actions.Add(action);
+            value.Add("actions", actions);
             foreach (int flower in gangFlowers)
             {
-                if (flower >= 0 && flower < 18)
+                if (flower >= 0 && flower < LocalGameAgent.MAX_TILE_TYPE)
                 {
                     AppGameData.getInstance().Player[1].FlowerTiles.Add(flower);
                     AppGameData.getInstance().showOnTable(flower, true);
@@ -1525,7 +1522,7 @@ public class MJMessageHelper{
         {
             Debug.Log(" geneActionMessageBase : 5");
             messageBase._messageName = "Game.Message.grab";
-            combineRelationAction(0,(int)tileIDs[tileIDs.Count - 1], actions, true);
+            combineRelationAction(GameModel.SELF_SEAT,(int)tileIDs[tileIDs.Count - 1], actions, true);
             value.Add("tileIDs", Utilities.parseArrayList2IntList(tileIDs));
 
             Debug.Log(" geneActionMessageBase : 6");
