@@ -30,13 +30,7 @@ public class GUIEffect : MonoBehaviour {
             Debug.Log("set light");
             highLight = gameObject.AddComponent<UISprite>();
 
-            Object obj;
-
-			UIAtlas uiAtlas;
-
-			obj = Resources.Load("UI_Texture/TableUI/TableUI", typeof(UIAtlas)) as UIAtlas;
-
-			uiAtlas = (UIAtlas)obj;
+			UIAtlas uiAtlas = Resources.Load("UI_Texture/TableUI/TableUI", typeof(UIAtlas)) as UIAtlas;
 
 			if (!uiAtlas)
 			{

@@ -6,6 +6,6 @@ public class HuAction : MonoBehaviour {
         GameObject go = new GameObject();
         go.AddComponent<ActionInfo>();
         go.GetComponent<ActionInfo>().actionType = "hu";
-        Messenger.Broadcast<int, GameObject>("do_action_request_2", 0, go);
+        Messenger.Broadcast<int, GameObject>("do_action_request_2", GameModel.SELF_SEAT, go);
     }
 }

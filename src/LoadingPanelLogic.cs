@@ -40,7 +40,6 @@ public class LoadingPanelLogic : MonoBehaviour {
     public void OnAlphaChangeFinished()
     {
         Debug.Log("alpha change finished");
-        float a = gameObject.GetComponent<UIPanel>().alpha;
         rot = true;
     }
 

@@ -66,7 +66,7 @@ public class PlayerInfo : MonoBehaviour
 
     void Start()
     {
-        this.tileAnim = this.gameObject.GetComponent<TileAnimation>() as TileAnimation;
+        this.tileAnim = this.gameObject.GetComponent<TileAnimation>();
 
         this.fromObjectPos = this.fromObject.transform.localPosition;
         this.firstObjectPos = this.firstObject.transform.localPosition;
@@ -158,7 +158,7 @@ public class PlayerInfo : MonoBehaviour
         //Fourth hand
         else
         {
-            if ((gm.m_isZhuang && this.seat == 0) || (!gm.m_isZhuang && this.seat == 1))
+            if ((gm.m_isZhuang && this.seat == GameModel.SELF_SEAT) || (!gm.m_isZhuang && this.seat == 1))
             {
                 this.setAnimEnable((GameObject)curHandTile[13], this.initAnimName);
                 this.setAnimEnable((GameObject)curHandTile[12], this.initAnimName);
@@ -177,7 +177,7 @@ public class PlayerInfo : MonoBehaviour
             yield return (this.StartCoroutine(this.sortTile()));
 
             //let zhuang twist arounds
-            if ((gm.m_isZhuang && this.seat == 0) || (!gm.m_isZhuang && this.seat == 1))
+            if ((gm.m_isZhuang && this.seat == GameModel.SELF_SEAT) || (!gm.m_isZhuang && this.seat == 1))
             {
                 yield return (this.StartCoroutine(this.WaitSecond(0.1f)));
 
@@ -258,10 +258,10 @@ public class PlayerInfo : MonoBehaviour
 
         }
         yield return (this.StartCoroutine(this.sortTile()));
-        ArrayList hands = gm.getHands(0);
-        if ((this.seat == 0) && (hands.Count == 14))
+        ArrayList hands = gm.getHands(GameModel.SELF_SEAT);
+        if ((this.seat == GameModel.SELF_SEAT) && (hands.Count == 14))
         {
-            yield return (this.StartCoroutine(this.tileAnim.tipMoveTile(0)));
+            yield return (this.StartCoroutine(this.tileAnim.tipMoveTile(GameModel.SELF_SEAT)));
         }
 
         if (gm.m_isZhuang)
@@ -304,7 +304,7 @@ public class PlayerInfo : MonoBehaviour
         for (int i = 0; i < hands.Count; i++)
         {
             Vector3 pos = new Vector3(basePos.x + count * offset, basePos.y, basePos.z);
-            GameObject obj = gm.createTile(pos, (int)hands[i], this.seat);
+            gm.createTile(pos, (int)hands[i], this.seat);
             count++;
         }
 
@@ -411,7 +411,7 @@ public class PlayerInfo : MonoBehaviour
                 GameObject angObj = this.createOnTableTile(angPos, (int)meld[3]);
                 angObj.tag = "TileOnTable";
                 this.setAnimEnable(angObj, this.initAnimName);
-                if (this.seat == 0)
+                if (this.seat == GameModel.SELF_SEAT)
                 {
                     this.setAnimEnable(angObj, this.meldAnGangShowAnimName);
                 }
@@ -424,7 +424,7 @@ public class PlayerInfo : MonoBehaviour
                 this.addMeld(list);
             }
 
-            if (this.seat == 0)
+            if (this.seat == GameModel.SELF_SEAT)
             {
                 this.tableMeldFirst.transform.localPosition = this.tableMeldFirst.transform.TransformPoint(Vector3.right * (3.0f * this.tileOffset + 1));
             }
@@ -462,21 +462,20 @@ public class PlayerInfo : MonoBehaviour
         {
             id = 0;
         }
-        int theID = id;
 
         TileObj tarInfo = obj.GetComponent<TileObj>();
-        tarInfo.tileFace = theID;
+        tarInfo.tileFace = id;
         tarInfo.tileID = id;
         (Singleton.getInstance("GameModel") as GameModel).m_totalContainer.Add(obj);
 
-        tarInfo.updateFaceMtl(theID, true);
+        tarInfo.updateFaceMtl(id, true);
         return obj;
     }
 
     public void doubleAction(int fan, int doubles)
     {
         GameModel gm = Singleton.getInstance("GameModel") as GameModel;
-        if (this.seat == 0)
+        if (this.seat == GameModel.SELF_SEAT)
         {
             if (gm.m_threadState == ThreadState.pick || gm.m_threadState == ThreadState.init)
             {
@@ -521,7 +520,7 @@ public class PlayerInfo : MonoBehaviour
         GameModel gm = Singleton.getInstance("GameModel") as GameModel;
         if (gm.m_isAutoPlay && gm.m_threadState == ThreadState.pick)
         {
-            if (this.seat == 0)
+            if (this.seat == GameModel.SELF_SEAT)
             {
                 Messenger.Broadcast<GameObject, int, string>("discard_tile_req_3", gm.m_curPickTile, this.seat, string.Empty);
             }
@@ -588,13 +587,13 @@ public class PlayerInfo : MonoBehaviour
              
         //Do Pick Animation
         yield return (this.StartCoroutine(this.tileAnim.pickTileAnim(obj, this.pickcardPath)));
-        if (this.seat == 0)
+        if (this.seat == GameModel.SELF_SEAT)
         {
             Messenger.Broadcast<GameObject>("notify_tv_pick_card_1", obj);
         }
-        if (gm.m_curPickSeat == 0)
+        if (gm.m_curPickSeat == GameModel.SELF_SEAT)
         {
-            Messenger.Broadcast<int, int>("table_round_begin_1", 0, 2);
+            Messenger.Broadcast<int, int>("table_round_begin_1", GameModel.SELF_SEAT, (int)ThreadState.pick);
         }
         Debug.Log("======> will pickTile Animation 2------->>>>>>>!");
         gm.m_threadState = ThreadState.pick;
@@ -603,7 +602,7 @@ public class PlayerInfo : MonoBehaviour
         Debug.Log("pickTileAnimation Message : " + message);
         bool canHu = this.checkMessage(obj, message);
 
-        bool selfAutoPlay = gm.m_isAutoPlay && this.seat == 0;
+        bool selfAutoPlay = gm.m_isAutoPlay && this.seat == GameModel.SELF_SEAT;
         if ((!selfAutoPlay) || (selfAutoPlay && canHu))
         {
             this.pauseFinsh();
@@ -679,7 +678,7 @@ public class PlayerInfo : MonoBehaviour
         }
         Debug.Log("extAction 3 =>from seat : " + fromSeat + ", gm.m_threadState : " + gm.m_threadState);
 
-        if (fromSeat == 0 && gm.m_threadState == ThreadState.discard)
+        if (fromSeat == GameModel.SELF_SEAT && gm.m_threadState == ThreadState.discard)
         {
             Debug.LogError("You throw too fast");
         }
@@ -751,7 +750,7 @@ public class PlayerInfo : MonoBehaviour
 
             //list hover callback
 
-            if (this.seat == 0)
+            if (this.seat == GameModel.SELF_SEAT)
             {
                 ArrayList hands = gm.getHands(this.seat);
                 Vector3 curPos = (hands[0] as GameObject).transform.position;
@@ -808,8 +807,7 @@ public class PlayerInfo : MonoBehaviour
 
         ArrayList list = gm.getTileByIDS(actType, this.seat, idlist);
 
-        GameObject lastTile = gm.m_lastDiscardTile;
-        list.Add(lastTile);
+        list.Add(gm.m_lastDiscardTile);
 
         Debug.Log("Tile 0 :" + ((GameObject)list[0]).transform.position + "Tile 1 :" + ((GameObject)list[1]).transform.position);
         Debug.Log("list id is :" + ((GameObject)list[0]).GetComponent<TileObj>().tileID + "face is :" + ((GameObject)list[0]).GetComponent<TileObj>().tileFace +
@@ -856,8 +854,7 @@ public class PlayerInfo : MonoBehaviour
         {
             Debug.Log("Nor Gang");
 
-            GameObject lastTile = gm.m_lastDiscardTile;
-            list.Add(lastTile);
+            list.Add(gm.m_lastDiscardTile);
             ((GameObject)list[0]).tag = "TileOnTable";
             ((GameObject)list[1]).tag = "TileOnTable";
             ((GameObject)list[2]).tag = "TileOnTable";
@@ -939,12 +936,11 @@ public class PlayerInfo : MonoBehaviour
         GameObject theParent = new GameObject();
         theParent.name = "Meld";
         IComparer myComparer = new TileSort();
-        ArrayList targetTile = tiles;
-        targetTile.Sort(myComparer);
+        tiles.Sort(myComparer);
 
         for (int i = 0; i < tiles.Count; i++)
         {
-            GameObject obj = targetTile[i] as GameObject;
+            GameObject obj = tiles[i] as GameObject;
             obj.transform.parent = theParent.transform;
         }
         this.tableMeldTile.Add(theParent);
@@ -956,20 +952,19 @@ public class PlayerInfo : MonoBehaviour
         Debug.Log("Down in Line:" + tiles + " upDown is :" + upDown);
 
         IComparer myComparer = new TileSort();
-        ArrayList targetTile = tiles;
-        targetTile.Sort(myComparer);
+        tiles.Sort(myComparer);
 
         if (upDown)
         {
-            yield return (this.StartCoroutine(this.tileAnim.moveToUpDown(targetTile, this.tableMeldFirst.transform.localPosition)));
+            yield return (this.StartCoroutine(this.tileAnim.moveToUpDown(tiles, this.tableMeldFirst.transform.localPosition)));
         }
         else
         {
-            yield return (this.StartCoroutine(this.tileAnim.moveToLineOrder(targetTile, this.tableMeldFirst.transform.localPosition)));
+            yield return (this.StartCoroutine(this.tileAnim.moveToLineOrder(tiles, this.tableMeldFirst.transform.localPosition)));
         }
         this.firstObject.transform.localPosition = this.firstObject.transform.TransformPoint(Vector3.right * 3.0f * this.tileOffset);
 
-        if (this.seat == 0)
+        if (this.seat == GameModel.SELF_SEAT)
         {
             this.tableMeldFirst.transform.localPosition = this.tableMeldFirst.transform.TransformPoint(Vector3.right * (3.0f * this.tileOffset + 1));
         }
@@ -1006,7 +1001,7 @@ public class PlayerInfo : MonoBehaviour
         Debug.Log("-----------IEnumerator moveChiPeng :> 6");
 
 
-        if (this.seat == 0)
+        if (this.seat == GameModel.SELF_SEAT)
         {
             Messenger.Broadcast("unlock_tile_touch");
             Messenger.Broadcast("notify_select_last_tile");
@@ -1163,7 +1158,7 @@ public class PlayerInfo : MonoBehaviour
         }
 
         //Update Local Value
-        if (gc.matchType == -1)
+        if (gc.matchType == (int)MATCH_TYPE.Practice)
         {
 
             if (MiscData.Instance().hasTask("101"))
@@ -1263,8 +1258,7 @@ public class PlayerInfo : MonoBehaviour
                 }
 
                 //If not win    no auto play
-                bool autoPlay = gm.m_isAutoPlay;
-                if (!showWinButton && !autoPlay)
+                if (!showWinButton && !gm.m_isAutoPlay)
                 {
                     //显示出来
                     for (int i = 0; i < actionList.Count; i++)
@@ -1376,13 +1370,13 @@ public class PlayerInfo : MonoBehaviour
         }
 
         //If Not Win And No Action
-        if (!hasLeftAction && !showWinButton && this.seat == 0 && gm.m_threadState == ThreadState.pick)
+        if (!hasLeftAction && !showWinButton && this.seat == GameModel.SELF_SEAT && gm.m_threadState == ThreadState.pick)
         {
             Messenger.Broadcast("unlock_tile_touch");
         }
 
         //here has a warn condition
-        if (!showWinButton && gm.m_isAutoPlay && this.seat == 0 && gm.m_threadState == ThreadState.pick)
+        if (!showWinButton && gm.m_isAutoPlay && this.seat == GameModel.SELF_SEAT && gm.m_threadState == ThreadState.pick)
         {
             Messenger.Broadcast("discard_tile_req_3", obj, this.seat, string.Empty);
         }
@@ -1393,11 +1387,11 @@ public class PlayerInfo : MonoBehaviour
     private void blackOtherTile(ArrayList tilefaces)
     {
         GameModel gm = Singleton.getInstance("GameModel") as GameModel;
-        ArrayList hands = gm.getHands(0);
+        ArrayList hands = gm.getHands(GameModel.SELF_SEAT);
         for (int i = 0; i < hands.Count; i++)
         {
             GameObject tile = hands[i] as GameObject;
-            TileObj script = tile.GetComponent<TileObj>() as TileObj;
+            TileObj script = tile.GetComponent<TileObj>();
             int face = script.tileFace;
             bool keepWhite = false;
             for (int j = 0; j < tilefaces.Count; j++)

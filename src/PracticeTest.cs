@@ -54,7 +54,5 @@ public class PracticeTest : MonoBehaviour {
             Messenger.Broadcast<string, int>("server_notify_enemy_table_info_2", "53be1454fa77e06c078c9ce7", 88);
         }
 
-        HandResult up;
-
     }
 }

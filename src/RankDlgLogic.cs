@@ -53,7 +53,7 @@ public class RankDlgLogic : MonoBehaviour {
 
 		UIButtonKeys gainKey = LocationSetter.addChooseFocus (gain, GUIEffectType.dialog);
 		UIButtonKeys wealthKey = LocationSetter.addChooseFocus (wealth, GUIEffectType.dialog);
-		UIButtonKeys closeKey = LocationSetter.addChooseFocus ((GameObject)transform.FindChild("BGSprite/Close").gameObject,GUIEffectType.close);
+		UIButtonKeys closeKey = LocationSetter.addChooseFocus (transform.FindChild("BGSprite/Close").gameObject,GUIEffectType.close);
 		gainKey.selectOnLeft = wealthKey;
 		gainKey.selectOnRight = wealthKey;
 		gainKey.selectOnUp = closeKey;

@@ -25,12 +25,12 @@ public class ScrollIndicateDotsCtrl : MonoBehaviour {
         dot.transform.localPosition = Vector3.SmoothDamp(dot.transform.localPosition, dotTargetPos, ref dotV, dotMoveTime);
     }
 
-    int getProperIdx(float par) {
+    int getProperIdx(float scrollValue) {
         float dist = 2.0f;
         int ans = 0;
 
         for (int i = 0; i < itemCnt; i++) {
-            float d = Mathf.Abs(par - (float)i/(itemCnt-1));
+            float d = Mathf.Abs(scrollValue - (float)i/(itemCnt-1));
             if (d < dist) {
                 ans = i;
                 dist = d;

@@ -37,7 +37,6 @@ public class SimpleUI : MonoBehaviour {
                     isFirst = false;
                     continue;
                 }
-                CameraPathBezierControlPoint cpcp = cp.GetComponent<CameraPathBezierControlPoint>();
                 if (path.name == "CameraPath" && cp.name == "bezier control point 2") {
                     cp.transform.localPosition = new Vector3(0, 
                         getGameCameraPosY(getActiveUIWidth()), 
@@ -87,8 +86,8 @@ public class SimpleUI : MonoBehaviour {
         if (null == uiRoot) {
             return 0;
         }
-        float widthHeightRatio1 = (float)((float)uiRoot.activeHeight / (float)Screen.height);
-        return Mathf.CeilToInt(Screen.width * widthHeightRatio1);
+        float uiUnitsPerPixel = (float)uiRoot.activeHeight / (float)Screen.height;
+        return Mathf.CeilToInt(Screen.width * uiUnitsPerPixel);
     }
     //getActiveUIHeight
     public static int getActiveUIHeight()

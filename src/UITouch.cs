@@ -34,7 +34,7 @@ public class UITouch : MonoBehaviour
 			Debug.Log("Up");
 			GameObject click = e.Selection;
 			Global.ClearActionColorPrompt();
-			Messenger.Broadcast<int, GameObject>("do_action_request_2", 0, click);
+			Messenger.Broadcast<int, GameObject>("do_action_request_2", GameModel.SELF_SEAT, click);
 			Messenger.Broadcast("hide_action_btn");
 		}
 
@@ -42,7 +42,7 @@ public class UITouch : MonoBehaviour
 		{
 			Debug.Log("Up");
 			GameObject click = e.Selection;
-			Messenger.Broadcast<int, GameObject>("do_action_request_2", 0, click);
+			Messenger.Broadcast<int, GameObject>("do_action_request_2", GameModel.SELF_SEAT, click);
 		}
 
 		if (e.Selection && e.Selection.tag == "ChooseAction")
@@ -54,7 +54,7 @@ public class UITouch : MonoBehaviour
 			{
 				thrown.GetComponent<TileObj>().clearPromptColor();
 			}
-			Messenger.Broadcast<int, GameObject>("do_ui_choose_request_2", 0, click.transform.parent.gameObject);
+			Messenger.Broadcast<int, GameObject>("do_ui_choose_request_2", GameModel.SELF_SEAT, click.transform.parent.gameObject);
 		}
 	}
 }

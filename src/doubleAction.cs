@@ -6,6 +6,6 @@ public class doubleAction : MonoBehaviour {
 		GameObject actObj = new GameObject();
 		actObj.AddComponent<ActionInfo>();
 		actObj.GetComponent<ActionInfo>().actionType = "double";
-		Messenger.Broadcast<int, GameObject>("do_action_request_2", 0, actObj);
+		Messenger.Broadcast<int, GameObject>("do_action_request_2", GameModel.SELF_SEAT, actObj);
 	}
 }

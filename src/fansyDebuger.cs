@@ -12,7 +12,7 @@ public class fansyDebuger : MonoBehaviour {
 	
 	private void testHighLight(){
 		GameModel gm = (GameModel)Singleton.getInstance("GameModel");
-		ArrayList test = gm.getHands(0);
+		ArrayList test = gm.getHands(GameModel.SELF_SEAT);
 		for ( int i = 0; i < 3; ++i ) {
 			if ( lighton ) {
 				Global.highLightClose( (GameObject) test[i] );

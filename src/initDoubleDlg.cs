@@ -36,7 +36,7 @@ public class initDoubleDlg : MonoBehaviour {
 		GameModel model = Singleton.getInstance ("GameModel") as GameModel;
 		model.lastStateBeforeDouble = model.m_threadState;
 		model.m_threadState = ThreadState.winOrDouble;
-		Messenger.Broadcast<int, int>("table_round_begin_1", 0, 1);
+		Messenger.Broadcast<int, int>("table_round_begin_1", GameModel.SELF_SEAT, (int)ThreadState.winOrDouble);
 	}
 	
 	void otherDouble(int chips){
@@ -63,7 +63,7 @@ public class initDoubleDlg : MonoBehaviour {
 		desActiveWindow();
 	}
 	void finishGame(int seat){
-		if(seat ==0){
+		if(seat == GameModel.SELF_SEAT){
 			GameModel model = Singleton.getInstance ("GameModel") as GameModel;
 			Debug.Log("thread state : " + model.m_threadState + ", last : " + model.lastStateBeforeDouble);
 			model.m_threadState = model.lastStateBeforeDouble;

@@ -11,7 +11,7 @@ namespace DALROVAN.Network
 {
     public class Connection : IDisposable
     {
-        private string _url;
+        private string _host;
         private Socket _socket;
         private Thread _receiveThread;
         private ManualResetEvent _event = new ManualResetEvent(false);
@@ -27,9 +27,9 @@ namespace DALROVAN.Network
             }
         }
             
-        public Connection (string url, int port)
+        public Connection (string host, int port)
         {
-            this._url = url;
+            this._host = host;
             this._port = port;
         }
 
@@ -47,8 +47,7 @@ namespace DALROVAN.Network
         
         public DeliverData fork ()
         {
-            DeliverData ns = new DeliverData (_socket, _dataArrived);
-            return ns;
+            return new DeliverData (_socket, _dataArrived);
         }
 
         public void connect (Action<bool> callback)
@@ -58,7 +57,7 @@ namespace DALROVAN.Network
                 return;
             }
 
-            Dns.BeginGetHostAddresses (_url, (connectionAr) => {
+            Dns.BeginGetHostAddresses (_host, (connectionAr) => {
                 var addresses = new IPAddress[0];
                 try {
                     addresses = Dns.EndGetHostAddresses(connectionAr);
@@ -242,8 +241,7 @@ namespace DALROVAN.Network
                 if (message != null){
                     using(MemoryStream packetStream = new MemoryStream()){
                        serializer.Serialize(packetStream,message);
-                        var buff =packetStream.GetBuffer();
-                        UnityEngine.Debug.Log("packetStream len: " + buff.Length.ToString());
+                        UnityEngine.Debug.Log("packetStream len: " + packetStream.GetBuffer().Length.ToString());
                         int netlen = IPAddress.HostToNetworkOrder ((int)packetStream.Length);
                         stream.Write (BitConverter.GetBytes ((uint)netlen), 0, 4);
                         stream.Write (BitConverter.GetBytes ((uint)IPAddress.HostToNetworkOrder (messageType)), 0, 4);
@@ -255,7 +253,7 @@ namespace DALROVAN.Network
                                   (ar) => {
                     SocketError error = SocketError.Success;
                     int length = _socket.EndSend (ar, out error);
-                    if(messageType == 13) {
+                    if(messageType == (int)GameMsgId.MSGID_REQ_PLAY_ACTION) {
                         lock(AppGameData.getInstance()._listForRespone) {
                             AppGameData.getInstance()._listForRespone.Add(message.head.sequence);
                         }

@@ -15,11 +15,9 @@ namespace DALROVAN.Network
                 length = buffer.Length - offset;
             }
             com.dalrovan.ProtobufSerializer serializer = new com.dalrovan.ProtobufSerializer ();
-            object ret = null;
             using (System.IO.MemoryStream msStream = new System.IO.MemoryStream (buffer, offset, length)) {
-                ret = serializer.Deserialize (msStream, null, type);
+                return serializer.Deserialize (msStream, null, type);
             }
-            return ret;
         }
     }
 }
