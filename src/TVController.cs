@@ -163,7 +163,7 @@ public class TVController : MonoBehaviour
             return;
         }
         GameModel gm = Singleton.getInstance("GameModel") as GameModel;
-        ArrayList hands = gm.getHands(0);
+        ArrayList hands = gm.getHands(GameModel.SELF_SEAT);
 
         switch (curState)
         {
@@ -235,7 +235,7 @@ public class TVController : MonoBehaviour
         touchDown(curIndex);
         Messenger.Broadcast("hide_ting_info");
         GameModel t_gm = Singleton.getInstance("GameModel") as GameModel;
-        ArrayList hands = t_gm.getHands(0);
+        ArrayList hands = t_gm.getHands(GameModel.SELF_SEAT);
         int tile_face = (hands[tn] as GameObject).GetComponent<TileObj>().tileFace;
         UnityEngine.Debug.Log("face is :" + tile_face);
         for (int i = 0; i < t_gm.m_tingInfo.Count; i++) {
@@ -273,11 +273,11 @@ public class TVController : MonoBehaviour
             if (curState == TVTouchState.ChooseAction) {
                 Global.ClearActionColorPrompt();
                 changeState(TVTouchState.Picking);
-                GameObject waitObject = new GameObject();
-                waitObject.AddComponent<ActionInfo>();
-                waitObject.GetComponent<ActionInfo>().actionType = "qi";
+                GameObject passAction = new GameObject();
+                passAction.AddComponent<ActionInfo>();
+                passAction.GetComponent<ActionInfo>().actionType = "qi";
 
-                Messenger.Broadcast("do_action_request_2", 0, waitObject);
+                Messenger.Broadcast("do_action_request_2", GameModel.SELF_SEAT, passAction);
                 Messenger.Broadcast("hide_action_btn");
                 actionObject = null;
                 backState = null;
@@ -330,21 +330,21 @@ public class TVController : MonoBehaviour
                     {
                         Global.ClearActionColorPrompt();
                         changeState(TVTouchState.Picking);
-                        Messenger.Broadcast<int, GameObject>("do_action_request_2", 0, actionObject);
+                        Messenger.Broadcast<int, GameObject>("do_action_request_2", GameModel.SELF_SEAT, actionObject);
                         Messenger.Broadcast("hide_action_btn");
                         actionObject = null;
                     }
                     break;
                 case TVTouchState.SecondChoose:
                     {
-                        GameObject thrwTile = (secondGroup[actionIndex] as GameObject);
-                        GameObject centerTile = thrwTile.GetComponentInChildren<chiPlaneLogic>().thrownTile;
+                        GameObject choice = (secondGroup[actionIndex] as GameObject);
+                        GameObject centerTile = choice.GetComponentInChildren<chiPlaneLogic>().thrownTile;
                         if(null != centerTile) {
                             centerTile.GetComponent<TileObj>().clearPromptColor();
                         }
                         
                         changeState(TVTouchState.Picking);
-                        Messenger.Broadcast<int, GameObject>("do_ui_choose_request_2", 0, (secondGroup[actionIndex] as GameObject));
+                        Messenger.Broadcast<int, GameObject>("do_ui_choose_request_2", GameModel.SELF_SEAT, (secondGroup[actionIndex] as GameObject));
                         break;
                     }
                 case TVTouchState.End:
@@ -365,7 +365,7 @@ public class TVController : MonoBehaviour
                     switchToUp();
                 }
             }
-        } else if(offset == -1 && focusState == FocusState.Up && AppGameData.getInstance()._gameState >= 2) {
+        } else if(offset == -1 && focusState == FocusState.Up && AppGameData.getInstance()._gameState >= AppGameData.GAME_STATUS_GAMING) {
             switchToHands();
             if (curState == TVTouchState.ChooseAction || curState == TVTouchState.SecondChoose) {
                 downSelectTile();
@@ -640,7 +640,7 @@ public class TVController : MonoBehaviour
             }
 
             if (gm.TrustRobot) {
-                Global.autoPlay(false, 0);
+                Global.autoPlay(false, GameModel.SELF_SEAT);
             }
         }
         else if (touchCount == 1)
@@ -695,7 +695,7 @@ public class TVController : MonoBehaviour
 
     void onPickTile(GameObject pickTile) {
         GameModel gm = Singleton.getInstance("GameModel") as GameModel;
-        var hands = gm.getHands(0);
+        var hands = gm.getHands(GameModel.SELF_SEAT);
         curIndex = hands.Count - 1;
         if (focusState == FocusState.Hands) {
             changeState(TVTouchState.Picking);
@@ -779,13 +779,13 @@ public class TVController : MonoBehaviour
 
         if (gm.m_threadState == ThreadState.tingSelect) {
             Messenger.Broadcast("hide_ting_info");
-            Messenger.Broadcast<int, int>("self_ting_action_2", dragObject.GetComponent<TileObj>().tileFace, 0);
+            Messenger.Broadcast<int, int>("self_ting_action_2", dragObject.GetComponent<TileObj>().tileFace, GameModel.SELF_SEAT);
         }
         if (gm.m_threadState == ThreadState.tingSelect || gm.m_threadState == ThreadState.preTingSelect) {
             dragObject.GetComponent<TileObj>().lightTile();
         }
 
-        Messenger.Broadcast("discard_tile_req_3", dragObject, 0, string.Empty);
+        Messenger.Broadcast("discard_tile_req_3", dragObject, GameModel.SELF_SEAT, string.Empty);
         Messenger.Broadcast("hide_action_btn");
         lockTileTouch();
         dragObject = null;
@@ -804,11 +804,10 @@ public class TVController : MonoBehaviour
     GameObject getPosTile(int index)
     {
         GameModel gm = Singleton.getInstance("GameModel") as GameModel;
-        ArrayList hands = gm.getHands(0);
+        ArrayList hands = gm.getHands(GameModel.SELF_SEAT);
         bool isChange = checkRangeInt(ref index, hands.Count);
         if (! isChange) {
-            GameObject tmp = hands[index] as GameObject;
-            return tmp;
+            return hands[index] as GameObject;
         }
         return null;
     }
@@ -860,7 +859,7 @@ public class TVController : MonoBehaviour
         }
     }
 
-    void onCloseDlg(GameObject tile) {
+    void onCloseDlg(GameObject dlg) {
         onCloseCurDlg();        
     }
 
@@ -890,7 +889,7 @@ public class TVController : MonoBehaviour
         }
         arr.Sort();
 
-        ArrayList l_hands = gm.getHands(0);
+        ArrayList l_hands = gm.getHands(GameModel.SELF_SEAT);
         int curFace = 0;
         bool isHave = false;
         for (int i = 0; i < l_hands.Count; i++) {
@@ -930,7 +929,7 @@ public class TVController : MonoBehaviour
             return;
         }
 
-        curIndex = gm.getHands(0).Count - 1;
+        curIndex = gm.getHands(GameModel.SELF_SEAT).Count - 1;
         touchDown(curIndex);
         changeState(TVTouchState.Picking);
     }
@@ -940,7 +939,7 @@ public class TVController : MonoBehaviour
             onControlTips(0);
             Messenger.Broadcast("user_action_random");
             if (receiveMouseTouch) {
-                curIndex = gm.getHands(0).Count - 1;
+                curIndex = gm.getHands(GameModel.SELF_SEAT).Count - 1;
                 touchDown(curIndex);
             }
             return true;

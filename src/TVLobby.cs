@@ -380,7 +380,7 @@ public class TVLobby : MonoBehaviour
 
 	bool checkRangeInt(ref int index, int max)
 	{
-		bool composite = false;
+		bool isChange = false;
 		if (index < 0)
 		{
 			index = max - 1;
@@ -389,7 +389,7 @@ public class TVLobby : MonoBehaviour
 		{
 			index = 0;
 		}
-		return composite;
+		return isChange;
 	}
 
 	void changeFocusState(FocusState f)
@@ -420,7 +420,7 @@ public class TVLobby : MonoBehaviour
 		}
 	}
 
-	void saveLobbyFocus(GameObject tile)
+	void saveLobbyFocus(GameObject button)
 	{
 		Debug.Log("save LastSelect");
 		if (focusState == FocusState.down || focusState == FocusState.up)
@@ -433,7 +433,7 @@ public class TVLobby : MonoBehaviour
 			lastSelectObj = null;
 	}
 
-	void recvLobbyFocus(GameObject tile)
+	void recvLobbyFocus(GameObject dlg)
 	{
 		if (lastSelectObj != null)
 		{

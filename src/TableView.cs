@@ -40,7 +40,7 @@ public class TableView : MonoBehaviour
 
 	PlayerInfo player(int seat)
 	{
-		return seat == 0 ? self : other;
+		return seat == GameModel.SELF_SEAT ? self : other;
 	}
 
 	// the animations that follow end with PlayerInfo.pauseFinsh, which lets the next message through
@@ -136,7 +136,7 @@ public class TableView : MonoBehaviour
 		Messenger.Broadcast("init_tile_result_2", gm.m_isZhuang ? 0 : 1, mine.hands);
 		if (mine.hands.Count % 3 == 2) {
 			gm.m_threadState = ThreadState.pick;
-			gm.m_curPickTile = gm.getHands(0)[mine.hands.Count - 1] as GameObject;
+			gm.m_curPickTile = gm.getHands(GameModel.SELF_SEAT)[mine.hands.Count - 1] as GameObject;
 			Messenger.Broadcast("unlock_tile_touch");
 			Messenger.Broadcast("notify_select_last_tile");
 		} else {
@@ -286,7 +286,7 @@ public class TableView : MonoBehaviour
 	void selfTing(int face, int seat)
 	{
 		GameModel gm = model();
-		Global.autoPlay(true, 0);
+		Global.autoPlay(true, GameModel.SELF_SEAT);
 		foreach (LocalGameAgent.CallData data in gm.m_tingInfo) {
 			if (data.tileId == face) {
 				gm.m_huData = data;
@@ -354,8 +354,8 @@ public class TableView : MonoBehaviour
 			Messenger.Broadcast<ArrayList>("ting_button_clicked_1", ext);
 			break;
 		case "hu":
-			Messenger.Broadcast("finish_game_1", 0);
-			Messenger.Broadcast("show_win_dlg_1", 0);
+			Messenger.Broadcast("finish_game_1", GameModel.SELF_SEAT);
+			Messenger.Broadcast("show_win_dlg_1", GameModel.SELF_SEAT);
 			MJMessageHelper.sendPassToServer("hu");
 			self.finishGame();
 			break;

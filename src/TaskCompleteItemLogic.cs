@@ -3,21 +3,21 @@ using System.Collections;
 
 public class TaskCompleteItemLogic : MonoBehaviour {
     private TaskData data;
-    private UILabel name;
+    private UILabel nameLabel;
     private UILabel desc;
     private UILabel progress;
     private UILabel reward;
     private ExtremeTweenRotation iconRotate;
     private DismissCtrl cardDismissCtrl;
     private DismissCtrl iconDismissCtrl;
-    private GameObject collider;
+    private GameObject colliderObject;
     private bool claimed = true;
     private bool dirty;
     private float lastActiveTime;
 
     void Awake() {
-        collider = transform.FindChild("Collider").gameObject;
-        name = transform.FindChild("Card/Label - Title").GetComponent<UILabel>();
+        colliderObject = transform.FindChild("Collider").gameObject;
+        nameLabel = transform.FindChild("Card/Label - Title").GetComponent<UILabel>();
         desc = transform.FindChild("Card/Label - Desc").GetComponent<UILabel>();
         progress = transform.FindChild("Card/Label - Progress").GetComponent<UILabel>();
         reward = transform.FindChild("Icon/Label").GetComponent<UILabel>();
@@ -29,7 +29,7 @@ public class TaskCompleteItemLogic : MonoBehaviour {
     void Update()
     {
         if (dirty) {
-            name.text = data.name;
+            nameLabel.text = data.name;
             desc.text = data.desc;
             reward.text = data.reward.desc;
             dirty = false;
@@ -52,15 +52,14 @@ public class TaskCompleteItemLogic : MonoBehaviour {
             return;
         
         claimed = true;
-        int newChips = MiscData.Instance().Chips + data.reward.amount;
-        MiscData.Instance().Chips = newChips;
+        MiscData.Instance().Chips += data.reward.amount;
         Messenger.Broadcast("update_my_money");
     }
 
     public IEnumerator Retain()
     {
         cardDismissCtrl.gameObject.SetActive(false);
-        collider.SetActive(false);
+        colliderObject.SetActive(false);
         iconDismissCtrl.Retain();
         iconRotate.Run();
         yield return new WaitForSeconds(iconDismissCtrl.retainTime > iconRotate.duration ?
@@ -68,12 +67,12 @@ public class TaskCompleteItemLogic : MonoBehaviour {
         cardDismissCtrl.gameObject.SetActive(true);
         cardDismissCtrl.Retain();
         yield return new WaitForSeconds(cardDismissCtrl.retainTime);
-        collider.SetActive(true);
+        colliderObject.SetActive(true);
     }
 
     public IEnumerator Dismiss()
     {
-        collider.SetActive(false);
+        colliderObject.SetActive(false);
         iconDismissCtrl.Dismiss();
         cardDismissCtrl.Dismiss();
         float max = iconDismissCtrl.dismissTime > cardDismissCtrl.dismissTime ?

@@ -3,7 +3,7 @@ using UnityEngine;
 public class TaskItemLogic : MonoBehaviour {
     private TaskData data;
 
-    private UILabel name;
+    private UILabel nameLabel;
     private UILabel desc;
     private UILabel progress;
     private UILabel reward;
@@ -12,7 +12,7 @@ public class TaskItemLogic : MonoBehaviour {
 
     // Use this for initialization
     void Start () {
-        name = transform.FindChild("Label - Title").GetComponent<UILabel>();
+        nameLabel = transform.FindChild("Label - Title").GetComponent<UILabel>();
         desc = transform.FindChild("Label - Desc").GetComponent<UILabel>();
         progress = transform.FindChild("Label - Progress").GetComponent<UILabel>();
         reward = transform.FindChild("Icon/Label").GetComponent<UILabel>();
@@ -21,7 +21,7 @@ public class TaskItemLogic : MonoBehaviour {
     // Update is called once per frame
     void Update () {
         if (dirty) {
-            name.text = data.name;
+            nameLabel.text = data.name;
             desc.text = data.desc;
             reward.text = data.reward.desc;
             progress.text = Strings.getStringByInt(data.curComplete) + 

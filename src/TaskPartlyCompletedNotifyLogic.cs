@@ -33,8 +33,7 @@ public class TaskPartlyCompletedNotifyLogic : MonoBehaviour {
     {
         float startTime = Time.time;
         while (Time.time < startTime + duration) {
-            float par = (Time.time - startTime) / duration;
-            selfWidget.alpha = fadeCurve.Evaluate(par);
+            selfWidget.alpha = fadeCurve.Evaluate((Time.time - startTime) / duration);
             yield return new WaitForEndOfFrame();
         }
 

@@ -30,7 +30,7 @@ public class TextureFetcher : MonoBehaviour
 	{
 		WWW w = new WWW(url);
 		yield return w;
-		if (string.IsNullOrEmpty((string)w.error) && null != w.texture) {
+		if (string.IsNullOrEmpty(w.error) && null != w.texture) {
 			Texture2D t = w.texture;
 			_actions.Add(() => { callback(t); });
 		} else {

@@ -33,11 +33,11 @@ public class TileAnimation : MonoBehaviour
 	public GameObject effectObj = null;
 	void Start()
 	{
-		playerInfo = gameObject.GetComponent<PlayerInfo>() as PlayerInfo;
+		playerInfo = gameObject.GetComponent<PlayerInfo>();
 	}
 	public IEnumerator throwTileAnim(GameObject target, int seat, GameObject discardPath, Vector3 endPos)
 	{
-		TileObj tileObj = target.GetComponent<TileObj>() as TileObj;
+		TileObj tileObj = target.GetComponent<TileObj>();
 		if(tileObj)
 		{
 			string strClipName = AudioClipName.Instance.getTileClipName(tileObj.tileFace);
@@ -185,13 +185,13 @@ public class TileAnimation : MonoBehaviour
 			pos++;
 		}
 		yield return StartCoroutine(waitSecond(sortTileTime));
-		if(playerInfo.seat == 0)
+		if(playerInfo.seat == GameModel.SELF_SEAT)
 		{
 			GameModel gm = Singleton.getInstance("GameModel") as GameModel;
 			ArrayList hands = gm.getHands(playerInfo.seat);
 			foreach(GameObject tile in hands)
 			{
-				TileObj ts = tile.GetComponent<TileObj>() as TileObj;
+				TileObj ts = tile.GetComponent<TileObj>();
 				if(ts)
 				{
 					Vector3 tilePos = tile.transform.localPosition;
@@ -287,7 +287,7 @@ public class TileAnimation : MonoBehaviour
 				playerInfo.setAnimEnable(tiles[tiles.Count - 1] as GameObject,playerInfo.getOtherAnimName);
 			}else // Local
 			{
-				if(playerInfo.seat == 0)
+				if(playerInfo.seat == GameModel.SELF_SEAT)
 				{	
 					playerInfo.setAnimEnable(tiles[tiles.Count - 1] as GameObject,playerInfo.meldAnGangShowAnimName);
 				}else
@@ -351,12 +351,12 @@ public class TileAnimation : MonoBehaviour
 	{
 		int index = 0;
 		Vector3 orgTablePos = new Vector3(-19.5f,1.0f,-26.5f);
-		int flag = 1;
+		int direction = 1;
 		GameObject tile = hands[0] as GameObject;
 		if(seat == 1)
 		{	
 			orgTablePos = new Vector3(19.5f,1.0f,23.0f);
-			flag = -1;
+			direction = -1;
 		}
 		Vector3 tileFirstPos = orgTablePos + new Vector3(tableMeldTile.Count * 3 * tileOffset,0.0f,0.0f);
 		Vector3 upPos = new Vector3(0.0f,0.0f,-2.0f);
@@ -382,7 +382,7 @@ public class TileAnimation : MonoBehaviour
 				{
 					lessPos = child.gameObject.transform.position;
 				}
-				if(seat == 0 && lessPos.x > child.gameObject.transform.position.x )
+				if(seat == GameModel.SELF_SEAT && lessPos.x > child.gameObject.transform.position.x )
 				{
 					lessPos = child.gameObject.transform.position;
 				}
@@ -393,10 +393,10 @@ public class TileAnimation : MonoBehaviour
 			for(int i = 0;i < tableMeldTile.Count;++i)
 			{
 				GameObject group = tableMeldTile[i] as GameObject;
-				Vector3 selfOffset = offset - new Vector3(i * flag,0.0f,0.0f);
+				Vector3 selfOffset = offset - new Vector3(i * direction,0.0f,0.0f);
 				Debug.Log("Meld offset" + offset + "orgPos is: "+group.transform.position);
 				iTween.MoveBy(group,iTween.Hash("amount",selfOffset,"time",hebingTime,"easeType",iTween.EaseType.easeInExpo));
-				iTween.MoveBy(group,iTween.Hash("amount",-upPos * flag,"delay",hebingTime+dengTuiTime,"time",tuiTime,"easeType",iTween.EaseType.easeInExpo));
+				iTween.MoveBy(group,iTween.Hash("amount",-upPos * direction,"delay",hebingTime+dengTuiTime,"time",tuiTime,"easeType",iTween.EaseType.easeInExpo));
 				
 				group.transform.parent = total.transform;
 			}
@@ -407,7 +407,7 @@ public class TileAnimation : MonoBehaviour
 			Vector3 newPos = tileFirstPos + Vector3.right * (tileOffset * index);
 			if(i == hands.Count - 1)//Append tile
 			{
-				if(seat == 0)
+				if(seat == GameModel.SELF_SEAT)
 				{
 					newPos += Vector3.right;
 				}else

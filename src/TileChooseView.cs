@@ -72,8 +72,8 @@ public class TileChooseView : MonoBehaviour {
 			for(int i = 0;i < len;++i)
 			{
 				Vector3 pos = getPosOfIndex(i,len);
-				GameObject prefab = createActionBtn(pos,(ArrayList)extInfo[i],thrownTile);
-				uiChoose.Add(prefab);
+				GameObject btn = createActionBtn(pos,(ArrayList)extInfo[i],thrownTile);
+				uiChoose.Add(btn);
 			}
 			idList = extInfo;
 		}else if("gang" == chooseType)
@@ -82,8 +82,8 @@ public class TileChooseView : MonoBehaviour {
 			for(int i = 0; i < len;++i)
 			{
 				Vector3 pos = getPosOfIndex(i,len);
-				GameObject prefab = createActionBtn(pos,(ArrayList)extInfo[i]);
-				uiChoose.Add(prefab);
+				GameObject btn = createActionBtn(pos,(ArrayList)extInfo[i]);
+				uiChoose.Add(btn);
 			}
 			idList = extInfo;
 		}
@@ -129,18 +129,17 @@ public class TileChooseView : MonoBehaviour {
 	}
 	private GameObject createActionBtn(Vector3 pos, ArrayList extInfo,GameObject thrownTile = null)
 	{	//one control include the tile face
-		GameObject prefab = new GameObject();
+		GameObject btn = new GameObject();
 		
 		GameObject eatBack = Instantiate(uiChoosePrefabs,pos,uiChoosePrefabs.transform.rotation) as GameObject;
-		eatBack.transform.parent = prefab.transform;
+		eatBack.transform.parent = btn.transform;
 		eatBack.tag = "ChooseAction";
 		eatBack.GetComponent<chiPlaneLogic>().thrownTile = thrownTile;//one control 
 		if("gang" == chooseType)
 		{
-			BoxCollider box = eatBack.GetComponent<BoxCollider>() as BoxCollider;
+			BoxCollider box = eatBack.GetComponent<BoxCollider>();
 			box.center = new Vector3(tileOffset/2,0.0f,0.0f);
-			Vector3 newSize = new Vector3(box.size.x * 4/3,box.size.y,box.size.z);
-			box.size = newSize;
+			box.size = new Vector3(box.size.x * 4/3,box.size.y,box.size.z);
 		}
 		pos += eachFirstOffset;
 		int throwFace = -1;
@@ -155,7 +154,7 @@ public class TileChooseView : MonoBehaviour {
 			Debug.Log("cur Face is "+id);
 			GameObject tile = createFackTile(pos,id);
 			tile.GetComponent<Animator>().SetBool(showAnimName,true);
-			tile.transform.parent = prefab.transform;
+			tile.transform.parent = btn.transform;
 			if(chooseType == "chi")
 			{
 				if(id != throwFace)
@@ -170,8 +169,8 @@ public class TileChooseView : MonoBehaviour {
 				tile.GetComponent<TileObj>().lightTile();
 			}
 		}
-		prefab.transform.localScale = new Vector3(0.9f,0.9f,0.9f);
-		return prefab;
+		btn.transform.localScale = new Vector3(0.9f,0.9f,0.9f);
+		return btn;
 	}
 	public GameObject createFackTile(Vector3 pos, int id)
 	{

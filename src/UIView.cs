@@ -48,10 +48,10 @@ public class UIView : MonoBehaviour {
 		newBtn.tag = "UIAction";
 		string texPath = "Model/Texture/Diffuse/" + actionName;
 		newBtn.renderer.material.mainTexture = Resources.Load<Texture>(texPath);
-		ActionInfo AI = newBtn.GetComponent<ActionInfo>();
-		AI.actionType = actionName; 
-		AI.thrownTile = throwTile; 
-		AI.extInfo = extInfo;
+		ActionInfo info = newBtn.GetComponent<ActionInfo>();
+		info.actionType = actionName; 
+		info.thrownTile = throwTile; 
+		info.extInfo = extInfo;
 		
 		return newBtn;
 	}

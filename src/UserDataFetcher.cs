@@ -286,9 +286,9 @@ public class UserDataFetcher : MonoBehaviour {
             }
 
             inFaceFetchingUsers[userId] = 1;
-            string faceURL = URLs.getFullFaceURL(faceUrl);
+            string fullFaceURL = URLs.getFullFaceURL(faceUrl);
 
-            TextureFetcher.Instance().Fetch(faceURL, actionBuilder(SetUserFace, userId));
+            TextureFetcher.Instance().Fetch(fullFaceURL, actionBuilder(SetUserFace, userId));
         }
         else
         {

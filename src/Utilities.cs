@@ -77,14 +77,14 @@ public class Utilities : object{
 
 	static public List<int> parseArrayList2IntList(ArrayList al)
 	{
-		List<int> arrayList = new List<int>();
+		List<int> intList = new List<int>();
 
 		for(int i = 0; i < al.Count; i++)
 		{
-			arrayList.Add((int)al[i]);
+			intList.Add((int)al[i]);
 		}
 
-		return arrayList;
+		return intList;
 	}
 	
     static public void copyArrayList2IntList(ArrayList srcArray, List<int> destList)
@@ -190,8 +190,7 @@ public class Utilities : object{
 
     static public string outputIntArrayList(ArrayList arr)
     {
-        List<int> list = parseArrayList2IntList(arr);
-        return MiniJSON.Json.Serialize(list);
+        return MiniJSON.Json.Serialize(parseArrayList2IntList(arr));
     }
 
     static public string outputMeldArrayList(ArrayList arr)
@@ -200,8 +199,7 @@ public class Utilities : object{
         string str = "[";
         foreach(ArrayList meld in arr)
         {
-            List<int> melds = parseArrayList2IntList(meld);
-            str = str + " [" + MiniJSON.Json.Serialize(melds) + "],";
+            str = str + " [" + MiniJSON.Json.Serialize(parseArrayList2IntList(meld)) + "],";
         }
         
         str = str + "]";

@@ -63,7 +63,7 @@ public class clickTouch : MonoBehaviour
 	void checkSelected()
 	{
 		GameModel gm = Singleton.getInstance("GameModel") as GameModel;
-		ArrayList hands = gm.getHands(0);
+		ArrayList hands = gm.getHands(GameModel.SELF_SEAT);
 		foreach (GameObject tile in hands)
 		{
 			TileObj tObj = tile.GetComponent<TileObj>();
@@ -168,22 +168,22 @@ public class clickTouch : MonoBehaviour
 
 	void throwSelectTile()
 	{
-		GameModel gm1 = Singleton.getInstance("GameModel") as GameModel;
-		if (gm1.m_threadState == ThreadState.tingSelect || gm1.m_threadState == ThreadState.preTingSelect)
+		GameModel gm = Singleton.getInstance("GameModel") as GameModel;
+		if (gm.m_threadState == ThreadState.tingSelect || gm.m_threadState == ThreadState.preTingSelect)
 		{
 			Global.lightAllHands();
 
 		}
-		if (gm1.m_threadState == ThreadState.tingSelect)
+		if (gm.m_threadState == ThreadState.tingSelect)
 		{
-			Messenger.Broadcast<int, int>("self_ting_action_2", dragObject.GetComponent<TileObj>().tileFace, 0);
+			Messenger.Broadcast<int, int>("self_ting_action_2", dragObject.GetComponent<TileObj>().tileFace, GameModel.SELF_SEAT);
 
 		}
-		if (gm1.m_threadState == ThreadState.tingSelect || gm1.m_threadState == ThreadState.preTingSelect)
+		if (gm.m_threadState == ThreadState.tingSelect || gm.m_threadState == ThreadState.preTingSelect)
 		{
 			dragObject.GetComponent<TileObj>().lightTile();
 		}
-		Messenger.Broadcast<GameObject, int, string>("discard_tile_req_3", dragObject, 0, string.Empty);
+		Messenger.Broadcast<GameObject, int, string>("discard_tile_req_3", dragObject, GameModel.SELF_SEAT, string.Empty);
 		Messenger.Broadcast("hide_action_btn");
 		if (showTingInfo)
 		{
@@ -253,7 +253,7 @@ public class clickTouch : MonoBehaviour
 				if (!gm.m_selfTing)
 				{
 					Debug.Log("OnFingerDown 5");
-					Global.autoPlay(false, 0);
+					Global.autoPlay(false, GameModel.SELF_SEAT);
 				}
 			}
 

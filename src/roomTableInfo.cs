@@ -36,9 +36,9 @@ public class roomTableInfo : MonoBehaviour {
 	private Texture[] _tableTextures = new Texture[2];
 	void Awake(){
 		Messenger.AddListener<HandResult>("show_hand_end_dlg", delegate(HandResult next) {
-				GameModel ms = Singleton.getInstance("GameModel") as GameModel;
-				Debug.Log("SHOW_HAND_END_DLG will be return; : " + ms.TrustRobot);
-				if (ms.TrustRobot) {
+				GameModel gm = Singleton.getInstance("GameModel") as GameModel;
+				Debug.Log("SHOW_HAND_END_DLG will be return; : " + gm.TrustRobot);
+				if (gm.TrustRobot) {
 						Messenger.Broadcast("back_button_pressed_1", true);
 						Messenger.Broadcast("control_tv_tips", 0);
             Debug.Log("SHOW_HAND_END_DLG will be return;   1");
@@ -135,11 +135,11 @@ public class roomTableInfo : MonoBehaviour {
         curRoundPlayer = seat;
 		StopAllCoroutines();
 		updateInfo ();
-		GameModel ms = Singleton.getInstance ("GameModel") as GameModel;
+		GameModel gm = Singleton.getInstance ("GameModel") as GameModel;
         switch (type) {
 			case (int)ThreadState.pick:
-				if (ms.TrustRobot) {
-					ms.TrustRobot = false;
+				if (gm.TrustRobot) {
+					gm.TrustRobot = false;
 				}
 				runLeftTime ();
 				break;
@@ -160,11 +160,11 @@ public class roomTableInfo : MonoBehaviour {
 			return;
 		}
 		//this function is triggered when user sends actions
-		GameModel ms = Singleton.getInstance("GameModel") as GameModel;
-		if(ms.TrustRobot){
-			ms.TrustRobot = false;
-			if(!AppGameData.getInstance().Player[0].Ting)
-				Global.autoPlay(false,0);
+		GameModel gm = Singleton.getInstance("GameModel") as GameModel;
+		if(gm.TrustRobot){
+			gm.TrustRobot = false;
+			if(!AppGameData.getInstance().Player[GameModel.SELF_SEAT].Ting)
+				Global.autoPlay(false,GameModel.SELF_SEAT);
 		}
 		if(curTime <= 0)
 			resetCurTime();
@@ -234,7 +234,7 @@ public class roomTableInfo : MonoBehaviour {
 		Debug.Log("ruanTime ======================> 1, curTime : " + curTime);
 		if(curTime <= 0 || gm.TrustRobot || gm.m_isAutoPlay){
 			Debug.Log("ruanTime ======================> 2 : curRoundPlayer : " + curRoundPlayer);
-			if(curRoundPlayer == 0){
+			if(curRoundPlayer == GameModel.SELF_SEAT){
 				if(gm.TrustRobot){
 					yield return StartCoroutine(WaitSecond(2.0f));
 				}
@@ -244,7 +244,7 @@ public class roomTableInfo : MonoBehaviour {
                     resetCurTime();
                     Messenger.Broadcast("control_tv_tips", 1);
 
-                    Global.autoPlay(true, 0);
+                    Global.autoPlay(true, GameModel.SELF_SEAT);
                     Messenger.Broadcast("notify_auto_play_begin");
                 }
                 if (gm.m_isAutoPlay && gm.m_selfTing && !gm.TrustRobot) {
@@ -272,7 +272,7 @@ public class roomTableInfo : MonoBehaviour {
                         Debug.Log("ruanTime ======================> 7");
 						Messenger.Broadcast("hide_action_btn");
 						Global.lightTile(gm.m_curPickTile);
-						Messenger.Broadcast("discard_tile_req_3", gm.m_curPickTile, 0, string.Empty);
+						Messenger.Broadcast("discard_tile_req_3", gm.m_curPickTile, GameModel.SELF_SEAT, string.Empty);
 					}
 					hideTimeCounter();
                 } else if (gm.m_threadState == ThreadState.discard) {
@@ -290,23 +290,23 @@ public class roomTableInfo : MonoBehaviour {
                     }
                 } else if (gm.m_threadState == ThreadState.preTingSelect) {
                     Debug.Log("ruanTime ======================> 8.1");
-					ArrayList hands = gm.getHands(0);
-					GameObject tiles = hands[hands.Count-1] as GameObject;
-					tiles.GetComponent<TileObj>().lightTile();
-					Messenger.Broadcast("discard_tile_req_3", tiles, 0, string.Empty);
+					ArrayList hands = gm.getHands(GameModel.SELF_SEAT);
+					GameObject tile = hands[hands.Count-1] as GameObject;
+					tile.GetComponent<TileObj>().lightTile();
+					Messenger.Broadcast("discard_tile_req_3", tile, GameModel.SELF_SEAT, string.Empty);
                 } else if (gm.m_threadState == ThreadState.tingSelect) {
                     Debug.Log("ruanTime ======================> 8.2");
-					ArrayList hands = gm.getHands(0);
-					GameObject tiles = hands[hands.Count-1] as GameObject;
-					tiles.GetComponent<TileObj>().lightTile();
+					ArrayList hands = gm.getHands(GameModel.SELF_SEAT);
+					GameObject tile = hands[hands.Count-1] as GameObject;
+					tile.GetComponent<TileObj>().lightTile();
 					gm.m_threadState = ThreadState.pick;
-                    Messenger.Broadcast("discard_tile_req_3", tiles, 0, string.Empty);
+                    Messenger.Broadcast("discard_tile_req_3", tile, GameModel.SELF_SEAT, string.Empty);
                 } else if (gm.m_threadState == ThreadState.init) {
                     Debug.Log("ruanTime ======================> 9");
-					ArrayList hands = gm.getHands(0);
-					GameObject tiles = hands[hands.Count-1] as GameObject;
-					Global.lightTile(tiles);
-                    Messenger.Broadcast("discard_tile_req_3", tiles, 0, string.Empty);
+					ArrayList hands = gm.getHands(GameModel.SELF_SEAT);
+					GameObject tile = hands[hands.Count-1] as GameObject;
+					Global.lightTile(tile);
+                    Messenger.Broadcast("discard_tile_req_3", tile, GameModel.SELF_SEAT, string.Empty);
 					hideTimeCounter();
                 } else if (gm.m_threadState == ThreadState.winOrDouble) {
                     Debug.Log("III=>thread state : " + gm.m_threadState + ", last : " + gm.lastStateBeforeDouble);
@@ -315,7 +315,7 @@ public class roomTableInfo : MonoBehaviour {
 					yield return StartCoroutine(this.doActionFunc(delegate()
 					{
 						Messenger.Broadcast("control_tv_tips", 0);
-						Messenger.Broadcast("finish_game_1", 0);
+						Messenger.Broadcast("finish_game_1", GameModel.SELF_SEAT);
 						MJMessageHelper.sendPassToServer("hu");
                     }, 0.1f));
 					yield return StartCoroutine(this.doActionFunc(delegate(){
