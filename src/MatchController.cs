@@ -27,7 +27,7 @@ public class MatchController : MonoBehaviour {
 
     string _matchId;
     int prize , _type;
-    string name;
+    string _matchName;
     bool _stageChanged;
     bool _showInfoDlg;
 
@@ -37,7 +37,7 @@ public class MatchController : MonoBehaviour {
 
     public string MatchName
     {
-        get{return name;}
+        get{return _matchName;}
     }
     public int MatchPrize
     {
@@ -140,7 +140,7 @@ public class MatchController : MonoBehaviour {
             _matchId = smi.matchId;
             Messenger.Broadcast("match_info_init");
             prize = gc.Prize;
-            name = gc.Name;
+            _matchName = gc.Name;
             _type = gc.FieldType;
             _showInfoDlg = true;
             _beforeMatchChips = MiscData.Instance().Chips - gc.Entry;
@@ -328,8 +328,7 @@ public class MatchController : MonoBehaviour {
             {
                 case MatchStage.QUARTER:
                 case MatchStage.SEMI:
-                    int enemyChips = MiscData.Instance().enemyChipsOnTable - (_winchips - MiscData.Instance().ChipsOnTable);
-                    MiscData.Instance().enemyChipsOnTable = enemyChips;
+                    MiscData.Instance().enemyChipsOnTable = MiscData.Instance().enemyChipsOnTable - (_winchips - MiscData.Instance().ChipsOnTable);
                     MiscData.Instance().ChipsOnTable = _winchips;
                     Messenger.Broadcast("update_my_money_on_table");
                     Messenger.Broadcast("update_enemy_money_on_table");
@@ -417,10 +416,9 @@ public class MatchController : MonoBehaviour {
         } else if (MiscData.Instance().getUid() == loser) //i lose
         {
             resetData();
-            int _loseChips = _winchips;
            
-            MiscData.Instance().ChipsOnTable -= _loseChips - MiscData.Instance().enemyChipsOnTable;
-            MiscData.Instance().enemyChipsOnTable = _loseChips;
+            MiscData.Instance().ChipsOnTable -= _winchips - MiscData.Instance().enemyChipsOnTable;
+            MiscData.Instance().enemyChipsOnTable = _winchips;
             Messenger.Broadcast("update_my_money_on_table");
             Messenger.Broadcast("update_enemy_money_on_table");
 

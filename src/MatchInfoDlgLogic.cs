@@ -113,7 +113,7 @@ public class MatchInfoDlgLogic : MonoBehaviour
             {
                 _leftSeconds = (int)t;
                 StringBuilder ss = new StringBuilder();
-                if (_stage == 0)
+                if (_stage == (int)MatchStage.QUARTER)
                 {
                     ss.AppendFormat(_infoList[5], _leftSeconds);
                 }
@@ -147,28 +147,27 @@ public class MatchInfoDlgLogic : MonoBehaviour
         _name.GetComponent<UILabel>().enabled = true;
         Utilities.SetUILableText(_name, gc.Name);
         _trophyInfo.GetComponent<UILabel>().enabled = true;
-        string s = "奖励：" + gc.Prize;
-        Utilities.SetUILableText(_trophyInfo, s);
+        Utilities.SetUILableText(_trophyInfo, "奖励：" + gc.Prize);
         _tipInfo.GetComponent<UILabel>().enabled = true;
 
-        string[] aList = { "s_chu", "s_zhong", "s_gao" };
-        _awardCup.GetComponent<UISprite>().spriteName = aList[gc.FieldType];
+        string[] cupSprites = { "s_chu", "s_zhong", "s_gao" };
+        _awardCup.GetComponent<UISprite>().spriteName = cupSprites[gc.FieldType];
     }
 
 
     void onMatchStageGameStart(int stage)
     {
         int iStart = 0, iEnd = 0;
-        if (stage == 0)
+        if (stage == (int)MatchStage.QUARTER)
         {
             iEnd = 3;
         }
-        else if (stage == 1)
+        else if (stage == (int)MatchStage.SEMI)
         {
             iStart = 4;
             iEnd = 5;
         }
-        else if (stage == 2)
+        else if (stage == (int)MatchStage.FINAL)
         {
             iStart = 6;
             iEnd = 6;
@@ -216,8 +215,7 @@ public class MatchInfoDlgLogic : MonoBehaviour
         if (info != null)
         {
             info.GetComponent<UILabel>().enabled = true;
-            string s = "奖励：" + awardCount;
-            Utilities.SetUILableText(info, s);
+            Utilities.SetUILableText(info, "奖励：" + awardCount);
         }
     }
 
@@ -226,19 +224,19 @@ public class MatchInfoDlgLogic : MonoBehaviour
         int iStart = 0;
         switch (stage)
         {
-            case 0:
+            case (int)MatchStage.QUARTER:
                 iStart = 0;
                 break;
-            case 1:
+            case (int)MatchStage.SEMI:
                 iStart = 4;
                 break;
-            case 2:
+            case (int)MatchStage.FINAL:
                 iStart = 6;
                 break;
             default:
                 return null;
         }
-        int iPair = iStart + pos / 2;
+        int iPair = iStart + pos / MATCH_GAME_PLAYER_PER_PAIR;
         return _matchPairList[iPair];
     }
 
@@ -249,7 +247,7 @@ public class MatchInfoDlgLogic : MonoBehaviour
         MatchPairItem mp = getPairItem(pos, stage);
         if (mp != null)
         {
-            return mp._players[pos % 2];
+            return mp._players[pos % MATCH_GAME_PLAYER_PER_PAIR];
         }
         Debug.LogError(pos + ":" + stage);
         return null;

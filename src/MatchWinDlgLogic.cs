@@ -48,8 +48,8 @@ public class MatchWinDlgLogic : MonoBehaviour {
             sb.AppendFormat("恭喜您获得{0}比赛冠军！请领取您的奖金吧！", MatchController._instance.MatchName);
             lblTipInfo.text = sb.ToString();
         }
-        var p_list = new string[] { "s_chu", "s_zhong", "s_gao" };
-        _cupAward.GetComponent<UISprite>().spriteName = p_list[MatchController._instance.MatchType];
+        var cupSprites = new string[] { "s_chu", "s_zhong", "s_gao" };
+        _cupAward.GetComponent<UISprite>().spriteName = cupSprites[MatchController._instance.MatchType];
         StartCoroutine(DelayUpdateClickableObject(Global.getDlgTouchBtn(transform)));
     }
     IEnumerator DelayUpdateClickableObject(ArrayList res) {

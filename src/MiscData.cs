@@ -492,7 +492,7 @@ public class MiscData : MonoBehaviour
     {
         if (string.Empty == accountId)
         {
-            if (dataStore.loginPid != "0")
+            if (dataStore.loginPid != PlatformIds.DEVICE_ID_PLATFORM)
             {
                 // retreat from gc login to device id login
                 PlayerPrefs.DeleteKey(PrefKeys.PERSISTENT_AID);

@@ -305,13 +305,13 @@ public class MiscUICtrl : MonoBehaviour
 		{
 			current.GetComponent<TaskPartlyCompletedNotifyLogic>().MoveUp();
 		}
-		GameObject gameObject = NGUITools.AddChild(base.gameObject, taskPartlyCompletedNotifyPrefab);
-		UIWidget component = gameObject.GetComponent<UIWidget>();
-		gameObject.transform.localPosition = new Vector3(0f, taskPartlyCompletedNotifyBottomMargin * SimpleUI.getActiveUIHeight() + (component.height - SimpleUI.getActiveUIHeight()) / 2f, 0f);
-		TaskPartlyCompletedNotifyLogic component2 = gameObject.GetComponent<TaskPartlyCompletedNotifyLogic>();
-		component2.SetTaskData(task);
-		component2.StartFadeOut();
-		taskPartlyCompletedShowing.Add(gameObject);
+		GameObject notify = NGUITools.AddChild(base.gameObject, taskPartlyCompletedNotifyPrefab);
+		UIWidget widget = notify.GetComponent<UIWidget>();
+		notify.transform.localPosition = new Vector3(0f, taskPartlyCompletedNotifyBottomMargin * SimpleUI.getActiveUIHeight() + (widget.height - SimpleUI.getActiveUIHeight()) / 2f, 0f);
+		TaskPartlyCompletedNotifyLogic notifyLogic = notify.GetComponent<TaskPartlyCompletedNotifyLogic>();
+		notifyLogic.SetTaskData(task);
+		notifyLogic.StartFadeOut();
+		taskPartlyCompletedShowing.Add(notify);
 	}
 	private void onTaskStatusUpdate(TaskData task)
 	{
@@ -511,8 +511,8 @@ public class MiscUICtrl : MonoBehaviour
 	private void onShowLocalEnemyInfo()
 	{
 		enemyNameLabel.text = MiscData.Instance().dataStore.localEnemyName;
-		enemyMoneyLabel.text = Strings.getStringByInt(AppGameData.getInstance().Player[1].LocalChips);
-		myMoneyLabel.text = Strings.getStringByInt(AppGameData.getInstance().Player[0].LocalChips);
+		enemyMoneyLabel.text = Strings.getStringByInt(AppGameData.getInstance().Player[LocalGame.ROBOT_SEAT].LocalChips);
+		myMoneyLabel.text = Strings.getStringByInt(AppGameData.getInstance().Player[LocalGame.PLAYER_SEAT].LocalChips);
 		isShowingMyMoney = false;
 	}
 	private bool UISwitch_i(string dlgName)
@@ -679,14 +679,14 @@ public class MiscUICtrl : MonoBehaviour
 		{
 			UnityEngine.Debug.Log("show fan detail log!!!");
 			GameController gc = Singleton.getInstance("GameController") as GameController;
-			if (!gc.m_isOffLine && gc.matchType != -1)
+			if (!gc.m_isOffLine && gc.matchType != (int)MATCH_TYPE.Practice)
 			{
 				enemyMoneyLabel.text = Strings.getStringByInt(MiscData.Instance().enemyChipsOnTable);
 			}
 			onSetBackButtonVisible(true);
 			MiscData.Instance().FlushSendUpdateTask();
 			winningDlgLogic.gameObject.SetActive(true);
-			if (!gc.m_isOffLine || gc.matchType != -1)
+			if (!gc.m_isOffLine || gc.matchType != (int)MATCH_TYPE.Practice)
 			{
 				base.StartCoroutine(Utilities.delayAction(delegate
 				{
@@ -736,16 +736,16 @@ public class MiscUICtrl : MonoBehaviour
 				}
 				else
 				{
-					string text = target.name.Substring(7);
-					if (text == "self_avator")
+					string dlgName = target.name.Substring(7);
+					if (dlgName == "self_avator")
 					{
-						text = "profile";
+						dlgName = "profile";
 					}
 					else
 					{
 						if ("enemyHead" == target.name)
 						{
-							text = "enemyProfile";
+							dlgName = "enemyProfile";
 						}
 					}
 					modalDlgLogic.gameObject.SetActive(false);
@@ -759,8 +759,7 @@ public class MiscUICtrl : MonoBehaviour
 							}
 							Messenger.Broadcast<GameObject>("ui_close_dlg", curUIDlg);
 						}
-						EmbeddedButtonLogic component = target.GetComponent<EmbeddedButtonLogic>();
-						PerformAction(component.GetButtonAction());
+						PerformAction(target.GetComponent<EmbeddedButtonLogic>().GetButtonAction());
 					}
 					else
 					{
@@ -770,7 +769,7 @@ public class MiscUICtrl : MonoBehaviour
 						}
 						else
 						{
-							if (UISwitch_i(text))
+							if (UISwitch_i(dlgName))
 							{
 								SetLobbyUIVisiable(false);
 							}
@@ -797,7 +796,7 @@ public class MiscUICtrl : MonoBehaviour
 	private void onEnemyTableInfo(string enemyUserId, int enemyChips)
 	{
 		onRecvEnemyChips(enemyChips);
-		string enemyUserID = enemyProfileDlgLogic.getEnemyUserID();
+		string previousEnemyUserId = enemyProfileDlgLogic.getEnemyUserID();
 		enemyProfileDlgLogic.SetEnemyUserID(enemyUserId);
 		if (string.Empty == enemyUserId)
 		{
@@ -814,7 +813,7 @@ public class MiscUICtrl : MonoBehaviour
 			showFindingOpponentPrompt = false;
 		}
 		UserDataFetcher.Instance().Fetch(enemyProfileDlgLogic.getEnemyUserID(), new Action<bool, ProfileData, string, int>(fetchEnemyDataCallback), new Action<Texture2D>(fetchEnemyFaceCallback));
-		if (enemyUserID != enemyUserId)
+		if (previousEnemyUserId != enemyUserId)
 		{
 			Messenger.Broadcast<Texture2D, bool>("stop_scroll_enemy_head_2", null, true);
 		}
@@ -872,8 +871,7 @@ public class MiscUICtrl : MonoBehaviour
 		string text = url + "?";
 		foreach (KeyValuePair<string, string> current in args)
 		{
-			string prefix = text;
-			text = prefix + "&" + current.Key + "=" + current.Value;
+			text = text + "&" + current.Key + "=" + current.Value;
 		}
 		UnityEngine.Debug.Log("fullURL " + text);
 		WWW w = new WWW(URLs.getFullURL(text));
@@ -897,15 +895,15 @@ public class MiscUICtrl : MonoBehaviour
 		}
 		if (action.actionType == ButtonActionType.GET)
 		{
-			Dictionary<string, string> dictionary = new Dictionary<string, string>();
+			Dictionary<string, string> queryArgs = new Dictionary<string, string>();
 			foreach (KeyValuePair<string, string> current in action.args)
 			{
 				if (current.Key.StartsWith("_"))
 				{
-					dictionary[current.Key.Substring(1)] = current.Value;
+					queryArgs[current.Key.Substring(1)] = current.Value;
 				}
 			}
-			base.StartCoroutine(PerformGetAction(action.args["url"], dictionary));
+			base.StartCoroutine(PerformGetAction(action.args["url"], queryArgs));
 		}
 		else
 		{

@@ -59,7 +59,7 @@ public class ModalDlgLogic : MonoBehaviour
         {
             gc = Singleton.getInstance("GameController") as GameController;
 
-            if (gc.matchType == 1)
+            if (gc.matchType == (int)MATCH_TYPE.ThreeMatch)
             {
                 Utilities.SetUILableText(_exitInfo, "你确定要退出比赛吗？");
                 Utilities.SetUILableText(_tipInfo, string.Empty);

@@ -83,7 +83,6 @@ public class MsgDlgLogic : MonoBehaviour {
         this.ClearMsgItems();
 
         GameObject below = null;
-        int index = 0;
         foreach (MsgData v in mds)
         {
             GameObject go = NGUITools.AddChild(this.scrollView, this.msgItemPrefab);
@@ -100,10 +99,6 @@ public class MsgDlgLogic : MonoBehaviour {
             if (below)
             {
                 DlgLayoutUtil.PutBelow(w, below.transform, 0);
-            }
-            else
-            {
-                int h = w.height;
             }
 
             below = go;

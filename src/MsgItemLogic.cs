@@ -60,7 +60,7 @@ public class MsgItemLogic : MonoBehaviour {
             {
                 w.rightAnchor.target = below.transform;
                 w.rightAnchor.relative = 0f;
-                w.rightAnchor.absolute = -10;
+                w.rightAnchor.absolute = -buttonMargin;
                 w.leftAnchor.target = below.transform;
                 w.leftAnchor.relative = 0;
                 w.leftAnchor.absolute = -(w.width + buttonMargin);

@@ -184,19 +184,19 @@ public class PizzaScrollView : MonoBehaviour {
 		{
 			centerIdx = 0;
 		}
-		string path1 = "UI_Texture/Lobby/" + orders[0].mtlName;
-        firstItem.renderer.materials[1].mainTexture = Resources.Load<Texture>(path1);
+		string texPath = "UI_Texture/Lobby/" + orders[0].mtlName;
+        firstItem.renderer.materials[1].mainTexture = Resources.Load<Texture>(texPath);
          
-        string path2 = "UI_Texture/Lobby/" + orders[0].mtlName + "_nor";
-        firstItem.renderer.materials[1].SetTexture("_BumpMap", Resources.Load<Texture>(path2));
+        string normalMapPath = "UI_Texture/Lobby/" + orders[0].mtlName + "_nor";
+        firstItem.renderer.materials[1].SetTexture("_BumpMap", Resources.Load<Texture>(normalMapPath));
 
 
         if (firstItem.transform.FindChild("topPlane") != null)
         {
             if (orders[0].mtlName.Contains("bisai") == false)
             {
-                string path3 = "Model/Texture/Diffuse/" + orders[0].mtlName;
-                Texture tex = Resources.Load<Texture>(path3);
+                string topPlaneTexPath = "Model/Texture/Diffuse/" + orders[0].mtlName;
+                Texture tex = Resources.Load<Texture>(topPlaneTexPath);
                     
                 if (null != tex)
                 {
@@ -245,19 +245,19 @@ public class PizzaScrollView : MonoBehaviour {
 			lastRot = item.transform.rotation;
 
 
-            path1 = "UI_Texture/Lobby/" + orders[i].mtlName;
-            item.renderer.materials[1].mainTexture = Resources.Load<Texture>(path1);
+            texPath = "UI_Texture/Lobby/" + orders[i].mtlName;
+            item.renderer.materials[1].mainTexture = Resources.Load<Texture>(texPath);
 
 
-            path2 = "UI_Texture/Lobby/" + orders[i].mtlName + "_nor";
-            item.renderer.materials[1].SetTexture("_BumpMap", Resources.Load<Texture>(path2));
+            normalMapPath = "UI_Texture/Lobby/" + orders[i].mtlName + "_nor";
+            item.renderer.materials[1].SetTexture("_BumpMap", Resources.Load<Texture>(normalMapPath));
 
             if (item.transform.FindChild("topPlane") != null)
             {
-                string path3 = "Model/Texture/Diffuse/" + orders[i].mtlName;
+                string topPlaneTexPath = "Model/Texture/Diffuse/" + orders[i].mtlName;
                 if(orders[i].mtlName.Contains("bisai") == false)
                 {
-                    Texture tex = Resources.Load<Texture>(path3);
+                    Texture tex = Resources.Load<Texture>(topPlaneTexPath);
                     if (null != tex)
                     {
                         item.transform.FindChild("topPlane").renderer.material.mainTexture = tex;
@@ -282,16 +282,16 @@ public class PizzaScrollView : MonoBehaviour {
 	
 	void setObjectMaterial(GameObject item, string name)
 	{
-		string path1 = "UI_Texture/Lobby/" + name;
-        item.renderer.materials[1].mainTexture = Resources.Load<Texture>(path1);
+		string texPath = "UI_Texture/Lobby/" + name;
+        item.renderer.materials[1].mainTexture = Resources.Load<Texture>(texPath);
 
 		//比赛的Nor
-		string path2 = "UI_Texture/Lobby/" + name + "_nor";
+		string normalMapPath = "UI_Texture/Lobby/" + name + "_nor";
 		if(name.Contains("bisai"))
 		{
-			path2 = "UI_Texture/Lobby/bisai1_nor";
+			normalMapPath = "UI_Texture/Lobby/bisai1_nor";
 		}
-        item.renderer.materials[1].SetTexture("_BumpMap", Resources.Load<Texture>(path2));
+        item.renderer.materials[1].SetTexture("_BumpMap", Resources.Load<Texture>(normalMapPath));
 	}
 
     void SetMaterialsAlpha(Renderer r, float alpha)
@@ -352,7 +352,6 @@ public class PizzaScrollView : MonoBehaviour {
                 }
                 else if (dist < blendDistance)
                 {
-                    float t = dist / blendDistance;
                 }
                 else
                 {
@@ -511,20 +510,20 @@ public class PizzaScrollView : MonoBehaviour {
         {
             return;
         }
-        Vector3 tmp;
-        if (!GetWorldPos(screenPos, out tmp))
+        Vector3 hitPoint;
+        if (!GetWorldPos(screenPos, out hitPoint))
         {
             Debug.Log("Miss!!");
             return;
         }
         
 
-        Vector3 outVec = tmp - this.transform.position;
+        Vector3 outVec = hitPoint - this.transform.position;
         angle = Vector3.Angle(outVec, initVec);
 
         if (dragStatus == ContinuousGesturePhase.Started)
         {
-            Debug.Log("raw angle " + angle + " hitPoint " + tmp);
+            Debug.Log("raw angle " + angle + " hitPoint " + hitPoint);
         }
 
         if (Vector3.Cross(outVec, initVec).y < 0)
